@@ -1,0 +1,73 @@
+namespace Dragonfly
+{
+    using Microsoft.Xna.Framework;
+    using System;
+
+    public class xRoundLine
+    {
+        private Vector2 _p0 = Vector2.Zero;
+        private Vector2 _p1;
+        private float _lenght;
+        private float _rotation;
+
+        public Vector2 P0
+        {
+            get
+            {
+                return _p0;
+            }
+            set
+            {
+                _p0 = value;
+                calculateLenghtAndAngle();
+            }
+        }
+
+        public Vector2 P1
+        {
+            get
+            {
+                return _p1;
+            }
+            set
+            {
+                _p1 = value;
+                calculateLenghtAndAngle();
+            }
+        }
+
+        public float Lenght
+        {
+            get { return _lenght; }
+        }
+
+        public float Rotation
+        {
+            get { return _rotation; }
+        }
+
+        public xRoundLine(Vector2 p0, Vector2 p1)
+        {
+            _p0 = p0;
+            _p1 = p1;
+            calculateLenghtAndAngle();
+        }
+
+        public xRoundLine(float x0, float y0, float x1, float y1)
+        {
+            _p0.X = x0;
+            _p0.Y = y0;
+
+            _p1.X = x1;
+            _p1.Y = y1;
+            calculateLenghtAndAngle();
+        }
+
+        private void calculateLenghtAndAngle()
+        {
+            Vector2 d = (_p0 - _p1);
+            _lenght = d.Length();
+            _rotation = (float)Math.Atan2(d.Y, d.X);
+        }
+    }
+}

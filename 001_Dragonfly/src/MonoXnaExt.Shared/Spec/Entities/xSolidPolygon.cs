@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Dragonfly
+{
+    public class xSolidPolygon
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dragonfly
+{
+  public class xBackgroundTimer : xTimer
+  {
+    public xBackgroundTimer(float duration) : base(duration)
+    {
+      xCore.Timers.Add(this);
+    }
+  }
+}

@@ -1,0 +1,34 @@
+namespace RenviRen
+{
+    public class gxCheetah : gxVehicle
+    {
+        public gxCheetah(FarseerPhysics.Dynamics.World world, Microsoft.Xna.Framework.Vector2 position, Dragonfly.xAssetManager assets)
+        {
+
+            int vehicleType = (int)gxVehicleTypes.Cheetah;
+            gxVehicleBaseSpecs specs = gxVehicleIconWidget.GetSpecs(vehicleType);
+
+
+            _linDamping = 0.02f;
+            _rearTorque = 0.1f;
+            _rearSpringFreq = 3.5f;
+            _frontSpringFreq = 3.0f;
+            _springDamping = 0.85f;
+            _density = 2.5f;  //Overall weight
+
+            _springAxis = new Microsoft.Xna.Framework.Vector2(0, -1.35f);
+
+            _rearWheelBase = 34;
+            _frontWheelBase = 33;
+            _wheelHeight = 17;
+
+            _trailDistance = 45;
+            _trailRotation = 0;
+
+
+            // Init
+            init(world, position, (int)gxVehicleTypes.Cheetah, assets);
+        }
+
+    }
+}

@@ -1,0 +1,35 @@
+namespace RenviRen
+{
+    public class gxNano : gxVehicle
+    {
+        public gxNano(FarseerPhysics.Dynamics.World world, Microsoft.Xna.Framework.Vector2 position, Dragonfly.xAssetManager assets)
+        {
+
+            int vehicleType = (int)gxVehicleTypes.Nano;
+            gxVehicleBaseSpecs specs = gxVehicleIconWidget.GetSpecs(vehicleType);
+
+
+            _linDamping = 0.02f;
+            _rearTorque = 0.1f;
+            _rearSpringFreq = 4.15f;
+            _frontSpringFreq = 4.0f;
+            _springDamping = 0.85f;
+            _density = 2.5f;  //Overall weight
+
+            _springAxis = new Microsoft.Xna.Framework.Vector2(0, -1.35f);
+
+            _rearWheelBase = 32;
+            _frontWheelBase = 31;
+            _wheelHeight = 25;
+
+            _trailDistance = 60;
+            _trailRotation = 0;
+
+            _chassisOffset = new Microsoft.Xna.Framework.Vector2(-2, 0);
+
+            // Init
+            init(world, position, (int)gxVehicleTypes.Nano, assets);
+        }
+
+    }
+}

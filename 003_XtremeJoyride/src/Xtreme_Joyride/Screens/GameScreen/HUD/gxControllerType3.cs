@@ -1,0 +1,118 @@
+using Dragonfly;
+using System;
+using Microsoft.Xna.Framework;
+using RenviRenContentData;
+
+namespace RenviRen
+{
+    public class gxControllerType3 : gxController
+    {
+        private Vector2 _speedoPosition;
+        //---------------------------------------------------
+        //
+        // gxControllerType3
+        //
+        //
+        //---------------------------------------------------
+        public gxControllerType3(gxHudDescription hudData, gxVehicle vehicle, xScreen screen)
+            : base(vehicle, screen)
+        {
+            gxHudDescription data = hudData.Clone();
+            
+            String type;
+            String sheetName = "ui_hud_3";
+            String huds = GetHUDSpriteName();
+            
+            Int32 screenWidth = xCore.Settings.BackBufferWidth;
+            Int32 screenHeight = xCore.Settings.BackBufferHeight;
+
+            Vector2 speedDisplacement = data.GetSpeedNeedleDisplacement();
+            Vector2 gasDisplacement = data.GetGasNeedleDisplacement();
+            Vector2 nosDisplacement = data.GetNitroNeedleDisplacement();
+
+            Vector2 base_position = new Vector2(screenWidth * 0.5f, screenHeight - 5);
+
+            //---------------------------------------------------
+            // Create the HUD sprite
+            //---------------------------------------------------
+
+            _hudSprite = xSprite.CreateFromSpritesheet(sheetName, huds, screen.LocalAssets);
+            _hudSprite.HorizontalAlignment = xHorizontalAlignment.Center;
+            _hudSprite.VerticalAlignment = xVerticalAlignment.Bottom;
+            _hudSprite.Layer = 0.85f;
+            _hudSprite.Position = base_position;
+
+            //---------------------------------------------------
+            // Calculate the new positions for the needle sprites,
+            // based on the SOURCE hudBasePosition
+            //---------------------------------------------------
+
+            Vector2 source_position = base_position;
+            source_position.Y = base_position.Y - (_hudSprite.SourceRectangle.Height * 0.5f);
+
+            data.SpeedNeedlePosition = source_position + speedDisplacement;
+            data.GasNeedlePosition = source_position + gasDisplacement;
+            data.NitroNeedlePosition = source_position + nosDisplacement;
+
+            //---------------------------------------------------
+            // Create the needle sprites
+            //---------------------------------------------------
+
+            for (Int32 i = 0; i < 3; i++)
+            {
+                type = i == 0 ? "ui_needle_speed_3" : "ui_needle_aux_3";
+                _needleSprites[i] = xSprite.CreateFromSpritesheet(type, huds, screen.LocalAssets);
+                _needleSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
+                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _needleSprites[i].Layer = 0.8f;
+                _needleSprites[i].Color = Color.Black;
+            }
+
+            _needleSprites[0].Position = data.SpeedNeedlePosition - new Vector2(0, 5);
+            _needleSprites[1].Position = data.NitroNeedlePosition;
+            _needleSprites[2].Position = data.GasNeedlePosition;
+
+            //---------------------------------------------------
+            // Set up the speed text
+            //---------------------------------------------------
+
+            _speedSprite.Position = xEntity.TransformForResolution(new Vector2(400, 417));
+
+            _speedoPosition = _needleSprites[0].Position;
+
+            setNitroPosition();
+        }
+        //---------------------------------------------------
+        //
+        // Update
+        //
+        //
+        //---------------------------------------------------
+        public override void Update()
+        {
+            _needleSprites[0].Position.X = _speedoPosition.X + (100.0f * (_vehicle.Speed / 30.0f));
+            
+            updateCommon();
+
+            if (_vehicle.NitroFuel >= 0)
+            {
+                _needleSprites[1].Rotation = (3.1415927f / 2.0f) + (3.1415927f * _vehicle.NitroFuel);
+                if (_nitroButton.IsEnabled == false)
+                {
+                    _nitroButton.IsEnabled = true;
+                }
+            }
+            else
+            {
+                if (gxLevelManager.Instance.IsGameOver == false && _nitroButton.IsEnabled == true)
+                {
+                    _nitroButton.IsEnabled = false;
+                }
+            }
+
+            _needleSprites[2].Rotation = (3.1415927f / 2.0f) - (3.1415927f * _vehicle.RegularFuel);
+            _speedSprite.Text = ((Int32)(this._vehicle.Speed * 10f)).ToString(xCore.Culture);
+        }
+
+    }
+}
