@@ -187,11 +187,38 @@ namespace FarseerPhysics.Collision
             }
             else
             {
+                // in a valley the neighbour whose line is nearer owns the circle: one edge of a chain at a time
+                Vector2 v0 = xf.Apply(edge.Vertex0);
+                Vector2 v3 = xf.Apply(edge.Vertex3);
+
+                if ((edge.HasVertex0 && Vector2.Dot(v1 - v0, n) < 0.0f && isNearer(c, v0, v1, n, s)) ||
+                    (edge.HasVertex3 && Vector2.Dot(v3 - v2, n) > 0.0f && isNearer(c, v2, v3, n, s)))
+                {
+                    return;
+                }
+
                 float sep = s - r;
 
                 if (sep <= margin)
                     add(ref m, c - n * (r + 0.5f * sep), n, sep, 0);
             }
+        }
+
+        // whether the line through a neighbouring edge, seen from the same side, is nearer to c than distance s
+        static bool isNearer(Vector2 c, Vector2 p1, Vector2 p2, Vector2 n, float s)
+        {
+            Vector2 e = p2 - p1;
+            float length = e.Length();
+
+            if (length < 1e-6f)
+                return false;
+
+            Vector2 nn = new Vector2(e.Y, -e.X) / length;
+
+            if (Vector2.Dot(nn, n) < 0.0f)
+                nn = -nn;
+
+            return Vector2.Dot(c - p1, nn) < s;
         }
 
         static void circleCorner(Vector2 c, float r, Vector2 corner, Vector2 n, float margin, int id, ref Manifold m)
