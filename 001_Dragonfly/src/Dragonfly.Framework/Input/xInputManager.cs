@@ -74,6 +74,10 @@ namespace Dragonfly
 			// Read currents
 			for (PlayerIndex pIndex = PlayerIndex.One; pIndex <= PlayerIndex.Four; pIndex += 1)
 				_currentGamePadStates[(int)pIndex] = GamePad.GetState(pIndex);
+
+			// Escape is the phone's Back key on the desktop
+			if (Keyboard.GetState().IsKeyDown(Keys.Escape))
+				_currentGamePadStates[(int)_activeController] = new GamePadState(Vector2.Zero, Vector2.Zero, 0f, 0f, Buttons.Back);
 		}
 
 		public void SetActiveController(PlayerIndex Controller)
@@ -213,5 +217,9 @@ namespace Dragonfly
 		{
 			return _currentGamePadStates[(int)controller];
 		}
+	}
+
+	public class xDisconnectEventArgs : EventArgs
+	{
 	}
 }

@@ -245,8 +245,6 @@ namespace Dragonfly
 
 		public byte Alpha = 255;
 
-		public bool IsPressScaleEnabled = true; // opt-out
-		public bool IsPressColorEnabled = true; // opt-out
 		
 		private xTextSprite _textSprite;
 		public xTextSprite TextSprite

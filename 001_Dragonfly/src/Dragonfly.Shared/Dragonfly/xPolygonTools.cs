@@ -208,7 +208,7 @@ namespace Dragonfly
         /// <param name="startPoint">The position of the first Vertex</param>
         /// <param name="endPoint">The position of the last Vertex</param>
         /// <param name="thickness">The thickness of the thick line.</param>
-        public static void CreateThickLine(ref Vector2 startPoint, ref Vector2 endPoint, float thickness, out Vector2[] result, out int numVertices)
+        public static void CreateThickLine(ref Vector2 startPoint, ref Vector2 endPoint, float thickness, ref Vector2[] result, ref int numVertices)
         {
             _d.X = endPoint.X - startPoint.X;
             _d.Y = endPoint.Y - startPoint.Y;
@@ -234,8 +234,6 @@ namespace Dragonfly
 
             _p3.X = endPoint.X - _p.X;
             _p3.Y = endPoint.Y - _p.Y;
-
-            result = new Vector2[6];
 
             result[0] = _p0;
             result[1] = _p2;
