@@ -54,8 +54,6 @@ namespace XtremeJoyride.ContentGenerator
             writeTexture("Graphics/x_null", solid(4, 4, 0xFFFFFFFF));
             writeTexture("FarseerPhysics/Materials/pavement", pattern(64, 0xFFF4F0E8, 0xFFDCD4C4, false));
             writeTexture("FarseerPhysics/Materials/dots", pattern(64, 0xFFFFFFFF, 0xFFD0D0D0, true));
-            writeTexture("FarseerPhysics/Materials/circles", pattern(64, 0xFFFFFFFF, 0xFFC8D8C8, true));
-            writeTexture("FarseerPhysics/Materials/waves", pattern(64, 0xFFFFFFFF, 0xFFC8D0E0, false));
 
             writeSheets();
 
@@ -131,10 +129,6 @@ namespace XtremeJoyride.ContentGenerator
             foreach (string n in new[] { "engine", "nitro", "health" })
             {
                 add(shop, "icon_upgrade_" + n, 160, 160, 'B', Panel);
-            }
-            foreach (string car in _cars)
-            {
-                add(shop, "icon_" + car, 160, 100, 'B', Panel);
             }
             writeSheet("shop", shop);
 
@@ -212,17 +206,6 @@ namespace XtremeJoyride.ContentGenerator
                 add(desert, "desert_" + i, 480 + 20 * i, 150 + 10 * i, 'H', Sand);
             }
             writeSheet("desert", desert);
-
-            var city = new List<Sprite>();
-            for (int i = 0; i < 16; i++)
-            {
-                add(city, "city_" + i, 96 + 8 * (i % 4), 160 + 10 * (i % 5), 'B', Panel);
-            }
-            for (int i = 0; i < 9; i++)
-            {
-                add(city, "farcity_" + i, 128, 200 + 10 * (i % 4), 'B', Panel);
-            }
-            writeSheet("city", city);
 
             var background = new List<Sprite>();
             add(background, "ui_sun", 160, 160, 'C', 0xFFFFE080);
