@@ -89,7 +89,7 @@ namespace RenviRen
 				
 				case gxGameModes.Traffic:
 				{
-					_gameMode = new gxTrafficMode(camera, screen.LocalAssets);
+					_gameMode = new gxRaceMode(camera, screen.LocalAssets);
 					break;
 				}
 

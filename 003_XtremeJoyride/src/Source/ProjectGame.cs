@@ -23,8 +23,8 @@ namespace RenviRen
 
             Content.RootDirectory = "Content";
 
-            int width = Activity.WindowManager.DefaultDisplay.Width;
-            int height = Activity.WindowManager.DefaultDisplay.Height;
+            int width = Game.Activity.WindowManager.DefaultDisplay.Width;
+            int height = Game.Activity.WindowManager.DefaultDisplay.Height;
             float ratio = (float)width / (float)height;
             
             int newWidth = 800;
@@ -60,7 +60,7 @@ namespace RenviRen
         protected override void Initialize()
         {
             xCore.InitEngine(_spriteBatch, false);
-            xCore.UserID = Android.Provider.Settings.Secure.GetString(Activity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+            xCore.UserID = Android.Provider.Settings.Secure.GetString(Game.Activity.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
             base.Initialize();
         }
 
