@@ -129,11 +129,14 @@ namespace FarseerPhysics.Common.Decomposition
             return pts;
         }
 
+        // points on the border count as inside, so that no diagonal runs through another point
         static bool isInTriangle(Vector2 p, Vector2 a, Vector2 b, Vector2 c)
         {
-            return MathUtils.Cross(b - a, p - a) >= 0.0f &&
-                MathUtils.Cross(c - b, p - b) >= 0.0f &&
-                MathUtils.Cross(a - c, p - c) >= 0.0f;
+            const float eps = -1e-6f;
+
+            return MathUtils.Cross(b - a, p - a) >= eps &&
+                MathUtils.Cross(c - b, p - b) >= eps &&
+                MathUtils.Cross(a - c, p - c) >= eps;
         }
 
         static List<int> tryMerge(List<int> p, List<int> q, Vertices pts, int maxVertices)
