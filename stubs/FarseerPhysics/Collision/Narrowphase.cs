@@ -320,10 +320,32 @@ namespace FarseerPhysics.Collision
             Vector2 normal = -nv[best];
 
             // at a crest only the directions between the two edges' normals push the polygon off
-            if (isShared && (Vector2.Dot(normal, n) < 0.0f || Vector2.Dot(normal, n0) < 0.0f))
+            if (isShared && !isBetween(normal, n0, n))
+                return;
+
+            // a corner still outside the polygon must lie in front of the face, or that face is not the nearest
+            Vector2 face = v[(best + 1) % count] - v[best];
+            float t = Vector2.Dot(corner - v[best], face);
+
+            if (maxSep > 0.0f && (t < 0.0f || t > face.LengthSquared()))
                 return;
 
             add(ref m, corner - nv[best] * (0.5f * maxSep), normal, maxSep, id);
+        }
+
+        // whether the direction u lies between the directions a and b (less than half a turn apart), give or take a degree
+        static bool isBetween(Vector2 u, Vector2 a, Vector2 b)
+        {
+            const float tolerance = 0.02f;
+            float ab = MathUtils.Cross(a, b);
+
+            if (Math.Abs(ab) < 1e-4f)
+                return Vector2.Dot(u, a) > 1.0f - tolerance;
+
+            float sign = Math.Sign(ab);
+
+            return MathUtils.Cross(a, u) * sign >= -tolerance && MathUtils.Cross(u, b) * sign >= -tolerance &&
+                Vector2.Dot(u, a + b) > 0.0f;
         }
 
         static void polygonPolygon(Vector2[] va, Vector2[] na, int ca, Vector2[] vb, Vector2[] nb, int cb,
