@@ -22,7 +22,7 @@ namespace RenviRen
             get { return _shade; }
         }
 
-        public gxBackgroundScreen() : base("background")
+        public gxBackgroundScreen()
         {
             _assetManifest.Add("ss_background", "SSXML", xAssetType.Spritesheet);
         }
