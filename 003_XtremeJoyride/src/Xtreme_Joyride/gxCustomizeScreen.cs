@@ -281,7 +281,7 @@ namespace RenviRen
 
             _part = _partChassis;
             _scrollY = 0f;
-            _minScrollY = Math.Min(0f, height - (720 + gxRimSelectWidget.NumRimPacks * 90));
+            _minScrollY = Math.Min(0f, height - (740 + gxRimSelectWidget.NumRimPacks * 125));
 
             refreshLayout();
             refreshPart();
@@ -346,7 +346,7 @@ namespace RenviRen
 
             for (int i = 0; i < _rims.Count; ++i)
             {
-                _rims[i].Position = new Vector2(left + 50 + _rims[i].RimType * 90, 720 + _rims[i].PackType * 90 + y);
+                _rims[i].Position = new Vector2(left + 60 + _rims[i].RimType * 125, 740 + _rims[i].PackType * 125 + y);
             }
         }
     }
