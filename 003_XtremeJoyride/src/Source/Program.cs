@@ -6,6 +6,9 @@ namespace RenviRen
         {
             using (ProjectGame game = new ProjectGame())
             {
+                // on the desktop the mouse is the touch screen
+                Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+                Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseGestures = true;
                 game.Run();
             }
         }

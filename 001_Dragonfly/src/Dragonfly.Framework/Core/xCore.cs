@@ -106,7 +106,7 @@ namespace Dragonfly
 			graphics = new GraphicsDeviceManager(game);
 			graphics.PreferredBackBufferWidth = Settings.BackBufferWidth;
 			graphics.PreferredBackBufferHeight = Settings.BackBufferHeight;
-			graphics.PreferMultiSampling = true;
+			graphics.PreferMultiSampling = false;
 			graphics.IsFullScreen = Settings.IsFullscreen;
 			UserID = "not_set_android"; // temporary unique ID for IAP
 			game.IsFixedTimeStep = Settings.IsFixedTimestep;
