@@ -13,7 +13,7 @@ namespace XtremeJoyride.Tests.Dragonfly
 {
     // xCore is static: tests that set it up share this collection so they never run side by side.
     [Collection("xCore")]
-    public class DragonflyInputTests
+    public class DragonflyInputTests : IDisposable
     {
         private class TestScreen : xScreen
         {
@@ -25,6 +25,9 @@ namespace XtremeJoyride.Tests.Dragonfly
         }
 
         private readonly TestScreen _screen;
+        private readonly xResolution _gameResolution = xCore.Resolution;
+        private readonly xScreenManager _gameScreens = xCore.Screens;
+        private readonly xTouchInputManager _gameTouchInput = xCore.TouchInput;
 
         // A 1600x960 device showing the game's 800x480 virtual resolution; no GraphicsDevice is needed.
         public DragonflyInputTests()
@@ -36,6 +39,14 @@ namespace XtremeJoyride.Tests.Dragonfly
             xCore.Screens = (xScreenManager)RuntimeHelpers.GetUninitializedObject(typeof(xScreenManager));
             xCore.TouchInput = new xTouchInputManager();
             _screen = new TestScreen();
+        }
+
+        // the game the other tests run keeps its own
+        public void Dispose()
+        {
+            xCore.Resolution = _gameResolution;
+            xCore.Screens = _gameScreens;
+            xCore.TouchInput = _gameTouchInput;
         }
 
         private static TouchCollection touchAt(TouchLocationState state, float x, float y)
