@@ -281,6 +281,7 @@ namespace RenviRen
 				case(gxGameoverReason.OutofGas):
 					_textSprites[0].Text = "You ran out of gas";
 					break;
+				case(gxGameoverReason.Flipped):
 				case(gxGameoverReason.Other):
 					_textSprites[0].Text = (gxLevelManager.Instance.Vehicle.RegularFuel <= 0) ? "You ran out of gas" : "Your vehicle stopped moving...";
 					break;

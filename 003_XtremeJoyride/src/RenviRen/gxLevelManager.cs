@@ -93,6 +93,12 @@ namespace RenviRen
 					break;
 				}
 
+				case gxGameModes.Level:
+				{
+					_gameMode = new gxLevelMode(camera, screen);
+					break;
+				}
+
 				case gxGameModes.Cruise:
 				{
 					_gameMode = new gxCruiseMode(camera, screen.LocalAssets);

@@ -211,7 +211,7 @@ namespace RenviRen
 
 			for ( int i = 0; i < health; i++ )
 			{
-				_healthSprites[i] = xSprite.CreateFromSpritesheet( "ui_health", "ss_objects", screen.SharedAssets );
+				_healthSprites[i] = xSprite.CreateFromSpritesheet( "ui_health", "ss_objects", screen.LocalAssets );
 				_healthSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
 				_healthSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_healthSprites[i].Layer = 0.5f;

@@ -359,7 +359,7 @@ namespace RenviRen
             int updatedCash = (int)((_totalCashEarned + _totalBonusCashEarned) * _cashMultiplier);
             int updatedBonus = (int)(_totalBonusCashEarned * _cashMultiplier);
             _gameoverWidget.TriggerAnimation(_vehicle.GameoverReason, updatedCash);
-            _metrics.SetCash(updatedCash, updatedBonus);
+            _metrics.SetCash(updatedCash - updatedBonus, updatedBonus);
 
             gxProfile.Instance.RecordMetrics(_vehicle.Type, _metrics);
             gxProfile.Instance.SaveScore(_metrics);

@@ -66,15 +66,15 @@ namespace RenviRen
 
         // ctor
         public gxLevelMode(xCamera2D camera, xScreen screen)
-            : base(camera,screen.SharedAssets)
+            : base(camera,screen.LocalAssets)
         {
-            _assets = screen.SharedAssets;
+            _assets = screen.LocalAssets;
 
             float width = xCore.Settings.BackBufferWidth;
 
             gxLevelDescription levelData = screen.Content.Load<gxLevelDescription>("Levels/test_0");
 
-            _terrainTex = screen.SharedAssets.GetTex("pavement");
+            _terrainTex = screen.LocalAssets.GetTex("pavement");
             _landTextureName = levelData.LandTextureName;
 
             loadLandPlatforms(levelData);
@@ -90,7 +90,7 @@ namespace RenviRen
             // setup vehicle
             int vType = gxProfile.Instance.Data.ActiveVehicle;
 
-            _vehicle = gxVehicle.Create(_world,spawn,vType,screen.SharedAssets);
+            _vehicle = gxVehicle.Create(_world,spawn,vType,screen.LocalAssets);
             _vehicle.Immobilized += new EventHandler(onVehicleImmobilized);
             _vehicle.JumpStarted += new EventHandler(onVehicleJumpStarted);
             _vehicle.JumpSuccess += new EventHandler(onVehicleJumpSuccess);
@@ -125,7 +125,7 @@ namespace RenviRen
             _miscSprites[4].Text = "and earned";
             _miscSprites[5].Text = "checking rank...";
 
-           _cityscape = new gxLandscape(gxLandscapeType.Desert, 400, 140, screen.SharedAssets);
+           _cityscape = new gxLandscape(gxLandscapeType.Desert, 400, 140, screen.LocalAssets);
         }
 
         // polygon vertex graphics

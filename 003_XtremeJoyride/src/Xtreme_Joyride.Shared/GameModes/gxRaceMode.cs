@@ -42,7 +42,7 @@ namespace RenviRen
 
 			Vector2 spawn = _lowerTerrain[0].LeadingEdge;
 			spawn.X += 1200f;
-			spawn.Y -= 10f;
+			spawn.Y -= 100f;
 			_vehicleStartPoint = spawn.X;
 
 			// --- setup the game vehicle
@@ -81,7 +81,7 @@ namespace RenviRen
 
 
 			// --- setup AI vehicles
-			int aiCars = 0;
+			int aiCars = 4;
 			_aiManager = new gxAiManager(aiCars, _world);
 			_aiManager.VehicleDisposed += new EventHandler(onAiVehicleDisposed);
 
@@ -183,10 +183,12 @@ namespace RenviRen
 
 		void onAiVehicleDisposed(object sender, EventArgs e)
 		{
+			_aiManager.Deploy(new Vector2(_vehicle.Position.X + 2000f, -300f), _rand.Next(9), _assets);
 		}
 
 		protected override void onVehicleImmobilized(object sender, EventArgs e)
     {
+			base.onVehicleImmobilized(sender, e);
     }
 
 		public void SendScore()

@@ -73,7 +73,7 @@ namespace RenviRen
 
         public override void Update()
         {
-            if(this.State  == xScreenState.Preview)
+            if(this.State  == xScreenState.Paused)
             {
                 _pauseWidget.Update();
             }
@@ -110,7 +110,7 @@ namespace RenviRen
             sb.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, null, null, null, null, xCore.Resolution.ScaleMatrix);
             gxLevelManager.Instance.DrawOverlay(sb);
 
-            if(State == xScreenState.Preview)
+            if(State == xScreenState.Paused)
             {
                 _pauseWidget.Draw(sb);
             }
@@ -130,7 +130,7 @@ namespace RenviRen
                 else
                 {
                     //pause
-                    if(this.State == xScreenState.Preview)
+                    if(this.State == xScreenState.Paused)
                     {
                         //unpause
                         UnPause();

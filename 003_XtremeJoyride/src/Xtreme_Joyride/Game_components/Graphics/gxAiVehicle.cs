@@ -86,6 +86,7 @@ namespace RenviRen
         {
 
             _vehicle = gxVehicle.Create(_world, position, vehicleType, assets);
+            _vehicle.IsAiControlled = true;
 
             _vehicle.MainBody.CollisionGroup = _aiNumber;
 

@@ -499,6 +499,9 @@ namespace RenviRen
                 _isWheelOnGround[1] = true;
             }
 
+            IsWheelOnGround = _isWheelOnGround[0] || _isWheelOnGround[1];
+            IsOnGround = IsWheelOnGround || _isChassisOnGround;
+
             _totalDriveTime += xCore.ElapsedGameTime;
 
             // update the sprite
@@ -616,7 +619,7 @@ namespace RenviRen
             // determine if the vehicle is completely motionless
             if (IsBroken == false && Speed < 1.0f && _totalDriveTime > 5.0f)
             {
-                if (IsWheelOnGround == false)
+                if (IsWheelOnGround == false || RegularFuel <= 0.0f)
                 {
                     if (_stopTimer.IsActive == false)
                     {
@@ -739,7 +742,9 @@ namespace RenviRen
                 if (f2.xMiscInt == 1)
                 {
                     _chassisBody.MainBody.AngularDamping = _angDamping;
-                    _dampingTimer.Start();
+
+                    if (gxLevelManager.Mode == gxGameModes.Traffic)
+                        _dampingTimer.Start();
                 }
 
                 _isChassisOnGround = true;
@@ -789,7 +794,7 @@ namespace RenviRen
             {
                 _isWheelCurrentlyOnGround[f1.xMiscInt] = false;
 
-                if (IsOnGround == false)
+                if (!_isWheelCurrentlyOnGround[0] && !_isWheelCurrentlyOnGround[1])
                 {
                     if (JumpStarted != null)
                         JumpStarted(this, null);
@@ -844,7 +849,8 @@ namespace RenviRen
                     _chassisBody.Break();
                 }
 
-                gxLevelManager.Instance.Controller.TriggerHealthLoss();
+                if (IsAiControlled == false)
+                    gxLevelManager.Instance.Controller.TriggerHealthLoss();
 
                 if (IsAiControlled == false)
                     _backgroundScreen.TriggerDamageTint();

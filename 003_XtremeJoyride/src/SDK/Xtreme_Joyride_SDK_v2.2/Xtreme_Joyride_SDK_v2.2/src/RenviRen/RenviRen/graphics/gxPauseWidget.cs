@@ -170,7 +170,7 @@ namespace RenviRen
             xScreen game = xCore.Screens["game"];
             if (game.State != xScreenState.Inactive)
             {
-                game.State = xScreenState.Inactive;
+                game.State = xScreenState.Paused;
                 _animDir = gxPauseAnimDirection.Entering;
                 _animTimer.Start();
                 _shade.FadeIn();

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Dragonfly;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using RenviRen;
+using Xunit;
+
+namespace XtremeJoyride.Tests.Gameplay
+{
+    // Runs played through the game screen, as gxGameScreen.StartInstant starts them, frame by frame in the test game.
+    [Collection("xCore")]
+    public class GameplayTests
+    {
+        private static gxVehicle vehicle
+        {
+            get { return gxLevelManager.Instance.Vehicle; }
+        }
+
+        private static object member(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (f != null)
+                    return f.GetValue(o);
+            }
+
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        private static object gameMode
+        {
+            get { return member(gxLevelManager.Instance, "_gameMode"); }
+        }
+
+        private static void start(gxGameModes mode)
+        {
+            TestGame.Frames(2);
+            TestGame.Run(() => gxGameScreen.StartInstant(mode));
+            TestGame.FramesUntil(() => vehicle.IsWheelOnGround && vehicle.Speed > 1.0f);
+        }
+
+        [Fact]
+        public void AClassicRunEndsWithItsCashInTheWalletOnceAndItsHighscoreSaved()
+        {
+            // a first start: no highscores yet
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "profile_data.txt"));
+            TestGame.Run(() => gxProfile.Initialize());
+            TestGame.Run(() => gxProfile.Instance.Nickname = "tester");
+            start(gxGameModes.Classic);
+            int cash = TestGame.Run(() => gxProfile.Instance.Data.Cash);
+
+            // a jump high into the air, landed on the wheels with a flip counted: its bonus is paid
+            TestGame.Run(() => vehicle.MainBody.LinearVelocity = new Vector2(2.0f, -9.0f));
+            TestGame.FramesUntil(() => !vehicle.IsOnGround);
+            TestGame.Run(() => vehicle.NumRotations = 1);
+            TestGame.FramesUntil(() => vehicle.IsOnGround);
+            TestGame.Frames(10);
+
+            // the last heart: thrown into the air and turned over until the car lands on its roof and breaks apart
+            TestGame.Run(() => vehicle.Health = 1);
+            TestGame.FramesUntil(() =>
+            {
+                if (!vehicle.IsBroken && vehicle.IsOnGround && vehicle.MainBody.LinearVelocity.Y > -1.0f)
+                    vehicle.MainBody.LinearVelocity = new Vector2(0.0f, -8.0f);
+                else if (!vehicle.IsBroken && !vehicle.IsOnGround && Math.Abs(vehicle.MainBody.AngularVelocity) < 3.0f)
+                    vehicle.ApplyAngularImpulse(vehicle.MainBody.Mass * 0.5f);
+                return gxLevelManager.Instance.IsGameOver;
+            }, 30);
+            TestGame.Frames(30);
+
+            object widget = member(gameMode, "_gameoverWidget");
+            string shownTotal = TestGame.Run(() => ((xTextSprite)((System.Collections.IList)member(widget, "_dataSprites"))[3]).Text);
+            Assert.Equal(gxGameoverReason.Destroyed, TestGame.Run(() => vehicle.GameoverReason));
+            Assert.True(TestGame.Run(() => vehicle.IsBroken));
+            Assert.Equal(shownTotal, (TestGame.Run(() => gxProfile.Instance.Data.Cash) - cash).ToString("$#,###", xCore.Culture));
+
+            gxGameMetrics metrics = TestGame.Run(() => (gxGameMetrics)member(gameMode, "_metrics"));
+            int cashAfter = TestGame.Run(() => gxProfile.Instance.Data.Cash);
+
+            // what was saved is there at the next start: the wallet and the run in the local highscores
+            TestGame.Run(() => gxProfile.Initialize());
+            Assert.Equal(cashAfter, TestGame.Run(() => gxProfile.Instance.Data.Cash));
+            gxLocalHighscoreData[] highscores = TestGame.Run(() => gxProfile.Instance.Data.Highscores);
+            Assert.Single(highscores, h => h.Distance == metrics.Distance && h.CashEarned == metrics.TotalCash && h.NumFlips == metrics.Flips);
+            Assert.True(metrics.Distance > 0 && metrics.Flips > 0);
+        }
+
+        [Fact]
+        public void EscapePausesTheRunAndResumeGoesOn()
+        {
+            start(gxGameModes.Classic);
+
+            TestGame.Press(Keys.Escape);
+            TestGame.Frames(30);
+            Assert.Equal(xScreenState.Paused, TestGame.Run(() => xCore.Screens["game"].State));
+            float x = TestGame.Run(() => vehicle.Position.X);
+            TestGame.Frames(30);
+            Assert.Equal(x, TestGame.Run(() => vehicle.Position.X));
+
+            TestGame.Tap(550, 420);
+            TestGame.FramesUntil(() => xCore.Screens["game"].State == xScreenState.Active);
+            TestGame.Frames(30);
+            Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
+        }
+
+        [Fact]
+        public void RushHourATapChangesLaneAndTheCarDrivesOnPastTheTraffic()
+        {
+            start(gxGameModes.Traffic);
+            Assert.True(TestGame.Run(() => ((gxAiManager)member(gameMode, "_aiManager")).ActiveVehicles.Count) > 0);
+
+            TestGame.Tap(400, 240);
+            TestGame.Frames(60);
+
+            Assert.Equal(1, TestGame.Run(() => vehicle.Level));
+            float x = TestGame.Run(() => vehicle.Position.X);
+            TestGame.Frames(30);
+            // on the upper lane, 1.7 m above the lower one, and moving
+            Assert.InRange(TestGame.Run(() => vehicle.WheelPositions[0].Y), -1.7f - 0.5f, -1.7f);
+            Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
+        }
+
+        [Fact]
+        public void TheLevelModeLoadsTest0AndDrivesOnItsGround()
+        {
+            start(gxGameModes.Level);
+
+            Assert.IsType<gxLevelMode>(TestGame.Run(() => gameMode));
+            float x = TestGame.Run(() => vehicle.Position.X);
+            TestGame.Frames(30);
+            // the level's ground is 40 level units (x10 px) down
+            Assert.InRange(TestGame.Run(() => vehicle.WheelPositions[0].Y), 3.0f, 4.0f);
+            Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
+        }
+    }
+}
