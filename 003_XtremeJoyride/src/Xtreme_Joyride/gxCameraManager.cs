@@ -29,6 +29,7 @@ namespace RenviRen
 
 			_vehicle = gxLevelManager.Instance.Vehicle;
 			_maxSpeed = _vehicle.MaxSpeed;
+			Reset(_vehicle.ChassisSprite.Position);
 
 			int screenResY = xCore.Settings.BackBufferHeight;
 
