@@ -101,7 +101,7 @@ namespace RenviRen
 
             _loadingSprite = new xAnimatedTextSprite("mainfont_48", gxAssets.Common, xBezier2D.EaseIn, 0.5f);
             _loadingSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _loadingSprite.VerticalAlignment = xVerticalAlignment.Top;
+            _loadingSprite.VerticalAlignment = xVerticalAlignment.Bottom;
             _loadingSprite.Layer = 0.8f;
             _loadingSprite.Color = Color.Orange;
             _loadingSprite.Text = "loading...";
