@@ -129,6 +129,24 @@ namespace XtremeJoyride.Tests.Gameplay
         }
 
         [Fact]
+        public void InCruiseAHeadOnCrashWithTrafficGoesOnShowingThePlayersOwnHearts()
+        {
+            start(gxGameModes.Cruise);
+            gxAiManager traffic = TestGame.Run(() => (gxAiManager)member(gameMode, "_aiManager"));
+            TestGame.FramesUntil(() => traffic.ActiveVehicles.Count > 0, 20);
+
+            // sent back down the road: the two cars meet head on
+            gxVehicle car = TestGame.Run(() => traffic.ActiveVehicles[0].Vehicle);
+            int health = TestGame.Run(() => vehicle.Health);
+            TestGame.Run(() => car.MainBody.LinearVelocity = new Vector2(-15.0f, 0.0f));
+            TestGame.FramesUntil(() => car.Health < car.GetMaxHealth() || vehicle.Health < health, 5);
+            TestGame.Frames(60);
+
+            Assert.True(car.IsAiControlled);
+            Assert.Equal(TestGame.Run(() => vehicle.Health), TestGame.Run(() => (int)member(gxLevelManager.Instance.Controller, "_activeHealth")));
+        }
+
+        [Fact]
         public void TheLevelModeLoadsTest0AndDrivesOnItsGround()
         {
             start(gxGameModes.Level);
