@@ -2,6 +2,7 @@ using System;
 using Dragonfly;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using RenviRen;
 using Xunit;
 
@@ -18,7 +19,9 @@ namespace XtremeJoyride.Tests.Physics
         {
             TestGame.Run(() =>
             {
-                xAssetManager assets = xCore.Screens["main"].LocalAssets;
+                ContentManager content = new ContentManager(xCore.Game.Services, xCore.CoreContent.RootDirectory);
+                xAssetManager assets = new xAssetManager(content);
+                assets.AddSpritesheet("ss_objects", "SSXML");
                 World world = new World(new Vector2(0.0f, 4.5f));
                 gxTerrainSegment terrain = gxTerrainSegment.CreateClassicStyle(world, 0, Vector2.Zero, Vector2.Zero, true);
                 Vector2 start = terrain.LeadingEdge;
@@ -40,7 +43,94 @@ namespace XtremeJoyride.Tests.Physics
                 Assert.True(truck.MainBody.Position.X - x > 15.0f);
                 Assert.True(truck.Speed > 5.0f);
                 Assert.False(truck.IsBroken);
+                content.Dispose();
             });
+        }
+
+        [Fact]
+        public void AHardLandingOnTheChassisCostsHealth()
+        {
+            gxVehicle car = startClassicRun();
+
+            try
+            {
+                int health = TestGame.Run(() => car.Health);
+
+                landOnTheRoof(car);
+
+                Assert.Equal(health - 1, TestGame.Run(() => car.Health));
+                Assert.False(TestGame.Run(() => car.IsBroken));
+            }
+            finally
+            {
+                backToTheMainMenu();
+            }
+        }
+
+        [Fact]
+        public void LosingTheLastHealthBreaksTheChassisIntoItsParts()
+        {
+            gxVehicle car = startClassicRun();
+
+            try
+            {
+                Assert.NotEmpty(TestGame.Run(() => car.MainBody.FixtureList));
+                TestGame.Run(() => car.Health = 1);
+
+                landOnTheRoof(car);
+
+                TestGame.FramesUntil(() => car.IsBroken);
+                Assert.Empty(TestGame.Run(() => car.MainBody.FixtureList));
+                Assert.False(float.IsNaN(TestGame.Run(() => car.MainBody.Position.Y)));
+            }
+            finally
+            {
+                backToTheMainMenu();
+            }
+        }
+
+        // a Classic run as a player starts it: main menu, Start game, the garage's Start, a tap on the loading screen
+        static gxVehicle startClassicRun()
+        {
+            backToTheMainMenu();
+            TestGame.Tap(630, 50);
+            TestGame.FramesUntil(() => xCore.Screens.FocusedScreen.ID == "garage");
+            TestGame.Tap(600, 350);
+            TestGame.FramesUntil(() => xCore.Screens.FocusedScreen.ID == "loading");
+
+            // the loading screen takes the tap once the level is loaded
+            for (int i = 0; i < 20 && TestGame.ActiveScreen != "game"; i++)
+            {
+                TestGame.Tap(400, 240);
+                TestGame.Frames(20);
+            }
+
+            Assert.Equal("game", TestGame.ActiveScreen);
+            TestGame.Frames(60);
+
+            return TestGame.Run(() => gxLevelManager.Instance.Vehicle);
+        }
+
+        static void backToTheMainMenu()
+        {
+            TestGame.Run(() => xCore.Screens.GotoNow("main"));
+            TestGame.Frames(2);
+        }
+
+        // the car's jump, tilted (as the accelerometer tilts it) until upside down, and down on its roof
+        static void landOnTheRoof(gxVehicle car)
+        {
+            int health = TestGame.Run(() => car.Health);
+            float upright = TestGame.Run(() => car.MainBody.Rotation);
+            TestGame.Run(() => car.TriggerJumpUp());
+
+            for (int i = 0; i < 300 && Math.Abs(TestGame.Run(() => car.MainBody.Rotation) - upright) < MathHelper.Pi - 0.3f; i++)
+            {
+                TestGame.Run(() => car.ApplyAngularImpulse(-0.05f * car.MainBody.Mass));
+                TestGame.Frames(1);
+            }
+
+            TestGame.FramesUntil(() => car.Health < health);
         }
 
         static void run(World world, gxVehicle vehicle, float seconds)
