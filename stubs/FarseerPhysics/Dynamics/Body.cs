@@ -30,8 +30,6 @@ namespace FarseerPhysics.Dynamics
         internal Vector2 AabbLower;
         internal Vector2 AabbUpper;
         internal List<Joint> JointList = new List<Joint>();
-        // a broken chassis keeps its mass after giving its fixtures away
-        internal bool KeepMassData;
 
         private BodyType _bodyType = BodyType.Static;
         private List<Fixture> _fixtureList = new List<Fixture>();
@@ -294,10 +292,6 @@ namespace FarseerPhysics.Dynamics
         internal void ResetMassData()
         {
             _extent = 0.0f;
-
-            if (KeepMassData)
-                return;
-
             Vector2 oldCenter = _center;
             _mass = 0.0f;
             _invMass = 0.0f;
@@ -341,12 +335,6 @@ namespace FarseerPhysics.Dynamics
 
             foreach (var f in _fixtureList)
                 _extent = Math.Max(_extent, f.Shape.GetExtent(_localCenter));
-        }
-
-        internal void RemoveFixtures()
-        {
-            _fixtureList.Clear();
-            _extent = 0.0f;
         }
     }
 }

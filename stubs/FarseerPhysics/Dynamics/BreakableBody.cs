@@ -1,6 +1,6 @@
 // Stands in for Farseer Physics' BreakableBody: a body made of convex parts that falls apart into one free body
-// per part when a contact pushes harder than Strength, or when Break() is called. MainBody stays in the world
-// (with its mass and joints, without fixtures) so that what is attached to it carries on.
+// per part when a contact pushes harder than Strength, or when Break() is called. MainBody then leaves the world
+// with its joints (what hung on it comes loose) and keeps its last position and motion for whoever still reads it.
 using System.Collections.Generic;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Common;
@@ -72,8 +72,8 @@ namespace FarseerPhysics.Dynamics
                 BrokenBodies.Add(piece);
             }
 
-            main.KeepMassData = true;
-            _world.RemoveFixtures(main);
+            _world.RemoveBody(main);
+            main.FixtureList.Clear();
         }
     }
 }

@@ -125,23 +125,6 @@ namespace FarseerPhysics.Dynamics
             }
         }
 
-        // the fixtures leave the body (a chassis breaking); their contacts end
-        internal void RemoveFixtures(Body body)
-        {
-            var gone = _contacts.FindAll(c => c.FixtureA.Body == body || c.FixtureB.Body == body);
-
-            foreach (var c in gone)
-                destroyContact(c);
-
-            body.RemoveFixtures();
-
-            foreach (var c in gone)
-            {
-                if (c.IsTouching)
-                    fireSeparation(c);
-            }
-        }
-
         public void Step(float dt)
         {
             if (dt <= 0.0f)

@@ -93,22 +93,24 @@ namespace XtremeJoyride.Tests.Physics
         static gxVehicle startClassicRun()
         {
             backToTheMainMenu();
-            TestGame.Tap(630, 50);
-            TestGame.FramesUntil(() => xCore.Screens.FocusedScreen.ID == "garage");
-            TestGame.Tap(600, 350);
-            TestGame.FramesUntil(() => xCore.Screens.FocusedScreen.ID == "loading");
-
-            // the loading screen takes the tap once the level is loaded
-            for (int i = 0; i < 20 && TestGame.ActiveScreen != "game"; i++)
-            {
-                TestGame.Tap(400, 240);
-                TestGame.Frames(20);
-            }
-
-            Assert.Equal("game", TestGame.ActiveScreen);
+            tapUntil(630, 50, "garage");
+            tapUntil(600, 350, "loading");
+            tapUntil(400, 240, "game");
             TestGame.Frames(60);
 
             return TestGame.Run(() => gxLevelManager.Instance.Vehicle);
+        }
+
+        // taps until the screen shows (a screen takes taps once it has loaded and come in)
+        static void tapUntil(float x, float y, string screen)
+        {
+            for (int i = 0; i < 40 && TestGame.ActiveScreen != screen; i++)
+            {
+                TestGame.Tap(x, y);
+                TestGame.Frames(10);
+            }
+
+            Assert.Equal(screen, TestGame.ActiveScreen);
         }
 
         static void backToTheMainMenu()
@@ -117,20 +119,24 @@ namespace XtremeJoyride.Tests.Physics
             TestGame.Frames(2);
         }
 
-        // the car's jump, tilted (as the accelerometer tilts it) until upside down, and down on its roof
+        // the car's jump, tilted (as the accelerometer tilts it) until upside down, until the first landing that hurts
         static void landOnTheRoof(gxVehicle car)
         {
             int health = TestGame.Run(() => car.Health);
             float upright = TestGame.Run(() => car.MainBody.Rotation);
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
             TestGame.Run(() => car.TriggerJumpUp());
 
-            for (int i = 0; i < 300 && Math.Abs(TestGame.Run(() => car.MainBody.Rotation) - upright) < MathHelper.Pi - 0.3f; i++)
+            while (TestGame.Run(() => car.Health) == health)
             {
-                TestGame.Run(() => car.ApplyAngularImpulse(-0.05f * car.MainBody.Mass));
+                Assert.True(DateTime.UtcNow < end, "the car did not land on its roof");
+                TestGame.Run(() =>
+                {
+                    if (Math.Abs(car.MainBody.Rotation - upright) < MathHelper.Pi - 0.3f)
+                        car.ApplyAngularImpulse(-0.05f * car.MainBody.Mass);
+                });
                 TestGame.Frames(1);
             }
-
-            TestGame.FramesUntil(() => car.Health < health);
         }
 
         static void run(World world, gxVehicle vehicle, float seconds)
