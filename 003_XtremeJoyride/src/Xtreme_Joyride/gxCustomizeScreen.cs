@@ -208,14 +208,14 @@ namespace RenviRen
             int height = xCore.Settings.BackBufferHeight;
 
             #region UI
-            _data.Add(new xTextSprite("mainfont_64", gxAssets.Common));
+            _data.Add(new xTextSprite("mainfont_48", gxAssets.Common));
             _data[0].HorizontalAlignment = xHorizontalAlignment.Left;
             _data[0].VerticalAlignment = xVerticalAlignment.Top;
             _data[0].Color = Color.Black;
             _data[0].Layer = 0.5f;
             _data[0].Scale = 0.8f;
             _data[0].Text = "Customize";
-            _data[0].Position = new Vector2(20, 10);
+            _data[0].Position = new Vector2(20, 20);
 
             // section titles of the scrolling column
             _data.Add(new xTextSprite("mainfont_36", gxAssets.Common));
@@ -233,26 +233,25 @@ namespace RenviRen
 
             for (int i = 0; i < _partNames.Length; ++i)
             {
-                _partButtons.Add(new xTextTouchButton("mainfont_36", gxAssets.Common, this));
+                _partButtons.Add(new xTextTouchButton("mainfont_24", gxAssets.Common, this));
                 _partButtons[i].HorizontalAlignment = xHorizontalAlignment.Center;
                 _partButtons[i].VerticalAlignment = xVerticalAlignment.Center;
                 _partButtons[i].Text = _partNames[i];
-                _partButtons[i].Position = new Vector2(85 + (i % 2) * 130, 300 + (i / 2) * 50);
                 _partButtons[i].Released += new EventHandler(onPartButtonReleased);
             }
 
-            _shopButton = new xTextTouchButton("mainfont_36", gxAssets.Common, this);
+            _shopButton = new xTextTouchButton("mainfont_48", gxAssets.Common, this);
             _shopButton.HorizontalAlignment = xHorizontalAlignment.Center;
             _shopButton.VerticalAlignment = xVerticalAlignment.Center;
             _shopButton.Enable(Color.DarkGreen);
-            _shopButton.Text = "Customize shop";
-            _shopButton.Position = new Vector2(150, height - 50);
+            _shopButton.Text = "Shop";
+            _shopButton.Position = new Vector2(150, height - 80);
             _shopButton.Released += new EventHandler(onShopButtonReleased);
             #endregion
 
             #region Preview and Choices
             _preview = new gxVehicleIconWidget(VehicleType, _sharedAssetManager);
-            _preview.Position = new Vector2(150, 180);
+            _preview.Position = new Vector2(150, 200);
 
             _colorSlider = new gxColorSliderWidget(this);
             _colorSlider.ColorChanged += new EventHandler(onColorChanged);
@@ -327,13 +326,19 @@ namespace RenviRen
             }
         }
 
-        // the right column (color, decals, rims) scrolls; the title, preview and buttons stay
+        // the right column (color, decals, rims) scrolls; the title, preview and shop button stay
         private void refreshLayout()
         {
             float left = xCore.Settings.BackBufferWidth - 530;
             float y = _scrollY;
 
             _colorSlider.Position = new Vector2(left, 150 + y);
+
+            // the part the slider colors is chosen on the slider's panel
+            for (int i = 0; i < _partButtons.Count; ++i)
+            {
+                _partButtons[i].Position = new Vector2(left + 65 + i * 125, 110 + y);
+            }
 
             _data[1].Position = new Vector2(left, 290 + y);
 

@@ -98,14 +98,14 @@ namespace RenviRen
             _assetManifest.Load(_sharedAssetManager);
 
             #region UI
-            _data.Add(new xTextSprite("mainfont_64", gxAssets.Common));
+            _data.Add(new xTextSprite("mainfont_48", gxAssets.Common));
             _data[0].HorizontalAlignment = xHorizontalAlignment.Left;
             _data[0].VerticalAlignment = xVerticalAlignment.Top;
             _data[0].Color = Color.Black;
             _data[0].Layer = 0.5f;
             _data[0].Scale = 0.8f;
             _data[0].Text = "Customize Shop";
-            _data[0].Position = new Vector2(20, 10);
+            _data[0].Position = new Vector2(20, 20);
 
             // cash
             _data.Add(new xTextSprite("mainfont_48", gxAssets.Common));

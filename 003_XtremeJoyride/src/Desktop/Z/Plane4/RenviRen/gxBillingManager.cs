@@ -98,22 +98,22 @@ namespace RenviRen
 
                     if (isMultiplier(index))
                     {
-                        xCore.Toast.Show("Cash multiplier x" + _multipliers[index - _cashAmounts.Length] + " unlocked!");
+                        xCore.Toast.Show("Cash x" + _multipliers[index - _cashAmounts.Length] + " unlocked!");
                     }
                     else
                     {
-                        xCore.Toast.Show(_cashAmounts[index].ToString("$#,###", xCore.Culture) + " added to your bank!");
+                        xCore.Toast.Show(_cashAmounts[index].ToString("$#,###", xCore.Culture) + " added!");
                     }
                 }
             }
             else if (response == BillingResponse.ItemAlreadyOwned)
             {
                 restorePurchases();
-                xCore.Toast.Show("You already own this");
+                xCore.Toast.Show("Already yours");
             }
             else
             {
-                xCore.Toast.Show("Purchase cancelled, nothing was charged");
+                xCore.Toast.Show("Purchase cancelled");
             }
         }
 
