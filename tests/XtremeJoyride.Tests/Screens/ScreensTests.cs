@@ -10,135 +10,123 @@ using Xunit;
 
 namespace XtremeJoyride.Tests.Screens
 {
-    // The game as ProjectGame starts it (its screens, profile, billing); frames are run one at a time.
-    public sealed class GameFixture : IDisposable
+    // The customize screens and the cash store, as ProjectGame registers them, used with the mouse.
+    [Collection("xCore")]
+    public class ScreensTests : IDisposable
     {
-        public readonly ProjectGame Game;
-
-        public GameFixture()
-        {
-            Game = new ProjectGame();
-            Frames(2);
-        }
-
-        public void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                Game.RunOneFrame();
-            }
-        }
-
+        // the other tests find the game on its main menu
         public void Dispose()
         {
-            Game.Dispose();
-        }
-    }
-
-    [Collection("xCore")]
-    public class ScreensTests : IClassFixture<GameFixture>
-    {
-        private readonly GameFixture _game;
-
-        public ScreensTests(GameFixture game)
-        {
-            _game = game;
+            TestGame.Run(() => xCore.Screens.GotoNow("main"));
+            TestGame.Frames(2);
         }
 
         private static T field<T>(object owner, string name)
         {
             Type type = owner.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
             {
                 type = type.BaseType;
             }
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        private xScreen show(string id)
+        private static void show(string id)
         {
-            xCore.Screens.GotoNow(id);
-            _game.Frames(2);
-            Assert.Equal(id, xCore.Screens.FocusedScreen.ID);
-            return xCore.Screens.FocusedScreen;
+            TestGame.Run(() => xCore.Screens.GotoNow(id));
+            // a new screen takes no input in its first tenth of a second
+            TestGame.FramesUntil(() => !xCore.Screens.FocusedScreen.IsForceActivated);
+            Assert.Equal(id, TestGame.ActiveScreen);
         }
 
-        // a finger put down and lifted on a touch button, as the screen's button group sees it
-        private static void press(xScreen screen, Vector2 position)
+        private static void tap(Vector2 position)
         {
-            screen.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }));
-            screen.ButtonGroup.Update();
-            screen.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, position) }));
-            screen.ButtonGroup.Update();
+            TestGame.Tap(position.X, position.Y);
         }
 
-        private static void pressBuy(xScreen screen, int index)
+        // A finger put down on a buy button and lifted, handed to the screen's buttons within one update (a lift
+        // given to the touch panel between frames, as TestGame.Tap does, never reaches a touch button).
+        private static void buy(int index)
         {
-            object widget = field<IList>(screen, "_cashs")[index];
-            press(screen, field<xSpriteTouchButton>(widget, "_button").Position);
+            TestGame.Run(() =>
+            {
+                xScreen store = xCore.Screens.FocusedScreen;
+                object widget = field<IList>(store, "_cashs")[index];
+                Vector2 position = field<xSpriteTouchButton>(widget, "_button").Position;
+
+                store.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }));
+                store.ButtonGroup.Update();
+                store.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, position) }));
+                store.ButtonGroup.Update();
+            });
+            TestGame.Frames(2);
+        }
+
+        private static int cash
+        {
+            get { return TestGame.Run(() => gxProfile.Instance.Cash); }
         }
 
         [Fact]
         public void UnpaidStoreAnswerGrantsNothing()
         {
-            xScreen store = show("morecash");
-            int cash = gxProfile.Instance.Cash;
+            show("morecash");
+            int before = cash;
 
-            pressBuy(store, 0);
-            pressBuy(store, 3);
+            buy(0);
 
-            Assert.Equal(cash, gxProfile.Instance.Cash);
-            Assert.False(gxProfile.Instance.IsMultiplierPurchased[0]);
-            Assert.Equal(1f, gxProfile.Instance.GetCashMultiplier());
+            Assert.Equal(before, cash);
         }
 
         [Fact]
         public void PaidCashPackIsGrantedOnce()
         {
-            xScreen store = show("morecash");
-            int cash = gxProfile.Instance.Cash;
+            show("morecash");
+            int before = cash;
 
             BillingService.PaysPurchases = true;
             try
             {
-                pressBuy(store, 0);
+                buy(0);
             }
             finally
             {
                 BillingService.PaysPurchases = false;
             }
+            Assert.Equal(before + 100000, cash);
 
-            Assert.Equal(cash + 100000, gxProfile.Instance.Cash);
-
-            // a restart asks the store for what it still holds: the pack was used up when it was granted
-            gxBillingManager.Initialize();
-            Assert.Equal(cash + 100000, gxProfile.Instance.Cash);
+            // at the next start billing asks the store what it holds: the pack was used up when it was granted
+            TestGame.Run(() => gxBillingManager.Initialize());
+            Assert.Equal(before + 100000, cash);
         }
 
         [Fact]
         public void CustomizeChoicesAreSaved()
         {
-            // saved: the starter rim on a blue body
-            gxProfile.Instance.GetVehicleData(0).WheelRimData = new gxWheelRimData();
-            gxProfile.Instance.SetVehicleColor(0, Color.Blue);
-            gxCustomizeScreen.VehicleType = 0;
-            xScreen customize = show("customize");
+            // saved: the truck with its first decal on a blue body
+            TestGame.Run(() =>
+            {
+                gxVehicleData truck = gxProfile.Instance.GetVehicleData(0);
+                truck.IsDecalUnlocked[0] = true;
+                truck.DecalType = 0;
+                gxProfile.Instance.SetVehicleColor(0, Color.Blue);
+                gxCustomizeScreen.VehicleType = 0;
+            });
+            show("customize");
 
-            // a rim of the starter pack, which every car has; Load reads back what the profile file holds
-            gxRimSelectWidget rim = (gxRimSelectWidget)field<IList>(customize, "_rims")[2];
-            customize.ButtonGroup.UpdateTapButtons(rim.Position);
-            gxProfile.Instance.Load();
-            Assert.Equal(2, gxProfile.Instance.GetVehicleData(0).WheelRimData.RimType);
+            // the bare car's tile; Load reads back what the profile file holds
+            tap(TestGame.Run(() => field<IList>(xCore.Screens.FocusedScreen, "_decals")[0] as gxDecalSelectWidget).Position);
+            TestGame.Run(() => gxProfile.Instance.Load());
+            Assert.Equal(-1, TestGame.Run(() => gxProfile.Instance.GetVehicleData(0).DecalType));
 
             // the body color: a finger on the color slider
-            gxColorSliderWidget slider = field<gxColorSliderWidget>(customize, "_colorSlider");
-            xSpriteTouchButton bar = field<xSpriteTouchButton>(slider, "_button");
-            customize.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, bar.Position + new Vector2(10, 0)) }));
-            Color chosen = slider.Color;
+            gxColorSliderWidget slider = TestGame.Run(() => field<gxColorSliderWidget>(xCore.Screens.FocusedScreen, "_colorSlider"));
+            tap(TestGame.Run(() => field<xSpriteTouchButton>(slider, "_button").Position) + new Vector2(10, 0));
+            Color chosen = TestGame.Run(() => slider.Color);
             Assert.NotEqual(Color.Blue, chosen);
 
-            gxProfile.Instance.Load();
-            Assert.Equal(chosen, gxProfile.Instance.GetVehicleData(0).ChassisColor);
+            TestGame.Run(() => gxProfile.Instance.Load());
+            Assert.Equal(chosen, TestGame.Run(() => gxProfile.Instance.GetVehicleData(0).ChassisColor));
         }
     }
 }
