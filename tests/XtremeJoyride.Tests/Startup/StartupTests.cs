@@ -14,6 +14,12 @@ namespace XtremeJoyride.Tests.Startup
 
             Assert.Equal("main", TestGame.ActiveScreen);
             Assert.True(TestGame.Run(() => xCore.Screens.BackgroundScreen is gxBackgroundScreen));
+
+            // its buttons answer a finger, and Back (Escape) comes back
+            TestGame.Tap(640, 430);
+            Assert.Equal("settings", TestGame.ActiveScreen);
+            TestGame.Press(Microsoft.Xna.Framework.Input.Keys.Escape);
+            Assert.Equal("main", TestGame.ActiveScreen);
         }
     }
 }
