@@ -375,14 +375,19 @@ namespace GameServer
         [DataMember] public OverallHighscore[] Highscores;
     }
 
+    // The game's gxSingleMessageData, all of it: the game saves the messages as they come (unset times in UTC).
     [DataContract]
     public class Message
     {
         [DataMember] public int MessageID;
+        [DataMember] public int ShowAttempts;
         [DataMember] public int Type;
+        [DataMember] public bool HasBeenShown;
         [DataMember] public string UriAddress;
         [DataMember] public string ClickAddress;
         [DataMember] public DateTime TimeCreated;
+        [DataMember] public DateTime TimeReceived = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
+        [DataMember] public DateTime TimeLastShown = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
     }
 
     [DataContract]
