@@ -29,6 +29,9 @@ namespace XtremeJoyride.Tests
         private static Exception _startError;
         private static readonly MethodInfo _addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic,
             null, new Type[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+        // MonoGame's own loop runs the graphics work other threads queue (textures made from a download) after each frame
+        private static readonly MethodInfo _runQueuedGraphicsWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
         private static readonly MethodInfo _setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.Static | BindingFlags.NonPublic);
 
         public static ProjectGame Game
@@ -99,7 +102,10 @@ namespace XtremeJoyride.Tests
             Run(() =>
             {
                 for (int i = 0; i < n; i++)
+                {
                     _game.RunOneFrame();
+                    _runQueuedGraphicsWork.Invoke(null, null);
+                }
             });
         }
 

@@ -295,7 +295,7 @@ namespace RenviRen
 				return;
 			}
 		
-			Vector2 pos = _flags[index].Position;
+			Vector2 pos = _flags[index] != null ? _flags[index].Position : Vector2.Zero;
 
 			try
 			{

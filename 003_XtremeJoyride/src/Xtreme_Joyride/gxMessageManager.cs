@@ -66,6 +66,7 @@ namespace RenviRen
 				gxProfile.Instance.LoadMessages();
 
 				_state = gxMessageState.WaitingToRequestMessages;
+				_timer.Start();
 			}
 			else if(_state == gxMessageState.ReadyToRequestMessages)
 			{

@@ -16,8 +16,6 @@ namespace XtremeJoyride.Tests.Web
     public class WebTests : IDisposable
     {
         private readonly string _previousAddress = Environment.GetEnvironmentVariable("XJ_SERVER");
-        private static readonly MethodInfo _runUIThreadWork = typeof(Microsoft.Xna.Framework.Game).Assembly
-            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
         private GameServer.GameServer _server;
 
         private void pointGameAt(string address)
@@ -155,13 +153,8 @@ namespace XtremeJoyride.Tests.Web
                 TestGame.FramesUntil(() => state() == gxMessageState.ReadyToShowNextMessage);
                 TestGame.Run(() => xCore.Screens.Goto("main"));
 
-                TestGame.FramesUntil(() =>
-                {
-                    // the image's texture is made on the game's thread: MonoGame's own loop runs that work after each frame
-                    _runUIThreadWork.Invoke(null, null);
-                    return xCore.Screens.FocusedScreen.ID == "message" && field(xCore.Screens.FocusedScreen, "_messageSprite") != null
-                        && File.ReadAllText(messages).Contains("\"HasBeenShown\":true");
-                });
+                TestGame.FramesUntil(() => xCore.Screens.FocusedScreen.ID == "message" && field(xCore.Screens.FocusedScreen, "_messageSprite") != null
+                    && File.ReadAllText(messages).Contains("\"HasBeenShown\":true"));
                 Assert.Null(TestGame.Run(() => gxProfile.Instance.NextMessage));
             }
             finally

@@ -38,7 +38,7 @@ namespace RenviRen
 
         public override void Draw(SpriteBatch sb)
         {
-            sb.Begin(SpriteSortMode.FrontToBack, 
+            sb.Begin(SpriteSortMode.BackToFront, 
                      BlendState.NonPremultiplied, 
                      null, null, null, null, 
                      xCore.Resolution.ScaleMatrix);

@@ -47,7 +47,7 @@ namespace RenviRen
 
         public override void Draw(SpriteBatch sb)
         {
-            sb.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend, null, null, null,
+            sb.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null,
                 null, xCore.Resolution.ScaleMatrix);
 
             _bgSprites[0].Draw(sb);
