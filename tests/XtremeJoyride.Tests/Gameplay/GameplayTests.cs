@@ -112,7 +112,7 @@ namespace XtremeJoyride.Tests.Gameplay
         }
 
         [Fact]
-        public void RushHourATapChangesLaneAndTheCarDrivesOnPastTheTraffic()
+        public void RushHourHasTrafficAndATapTakesTheCarToTheUpperLaneWhereItDrivesOn()
         {
             start(gxGameModes.Traffic);
             Assert.True(TestGame.Run(() => ((gxAiManager)member(gameMode, "_aiManager")).ActiveVehicles.Count) > 0);
@@ -138,8 +138,9 @@ namespace XtremeJoyride.Tests.Gameplay
             // sent back down the road: the two cars meet head on
             gxVehicle car = TestGame.Run(() => traffic.ActiveVehicles[0].Vehicle);
             int health = TestGame.Run(() => vehicle.Health);
+            int carHealth = TestGame.Run(() => car.Health);
             TestGame.Run(() => car.MainBody.LinearVelocity = new Vector2(-15.0f, 0.0f));
-            TestGame.FramesUntil(() => car.Health < car.GetMaxHealth() || vehicle.Health < health, 5);
+            TestGame.FramesUntil(() => car.Health < carHealth || vehicle.Health < health, 5);
             TestGame.Frames(60);
 
             Assert.True(car.IsAiControlled);
