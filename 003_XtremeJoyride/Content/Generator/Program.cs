@@ -115,8 +115,8 @@ namespace XtremeJoyride.ContentGenerator
             {
                 add(shop, "button_" + n, 140, 56, 'B', Button);
             }
-            add(shop, "button_colorslider", 32, 64, 'B', Button);
-            add(shop, "button_toneslider", 32, 64, 'B', Button);
+            add(shop, "button_colorslider", 460, 62, 'B', Button);
+            add(shop, "button_toneslider", 460, 62, 'B', Button);
             add(shop, "icon_background", 160, 160, 'B', Panel);
             add(shop, "icon_frame", 160, 160, 'F', Part);
             add(shop, "icon_locked", 48, 48, 'B', 0xFF909090);

@@ -172,6 +172,9 @@ namespace RenviRen
             xCore.Screens.AddScreen(new gxLeaderboardsSelectScreen());
             xCore.Screens.AddScreen(new gxMessageScreen());
             xCore.Screens.AddScreen(new gxMoreCashScreen());
+            xCore.Screens.AddScreen(new gxUpgradeScreen());
+            xCore.Screens.AddScreen(new gxLostSaveScreen());
+            xCore.Screens.AddScreen(new gxGiftAwardedScreen());
 
             // reset static properties we may have changed
             xTouchButton.IsGlobalPressScaleEnabled = false;

@@ -354,7 +354,7 @@ namespace RenviRen
                 _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Center;
                 _wheelSprites[i].Layer = 0.5f;
                 _wheelSprites[i].Color = color;
-                _wheelSprites[i].Scale = _spriteScale;
+                _wheelSprites[i].Scale = _wheelSprites[2].Scale;
             }
 
             // Set the wheel offsets.

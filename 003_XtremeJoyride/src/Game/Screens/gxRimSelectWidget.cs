@@ -118,6 +118,8 @@ namespace RenviRen {
 		}
 
 		protected override void onButtonReleased(object sender, EventArgs e) {
+			if (IsPurchased)
+				return;
 			if (gxProfile.Instance.Cash >= _prices[PackType]) {
 				gxProfile.Instance.Cash -= _prices[PackType];
 				gxProfile.Instance.PurchaseRimPack(PackType);

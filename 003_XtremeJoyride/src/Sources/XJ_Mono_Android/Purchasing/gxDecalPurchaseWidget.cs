@@ -187,6 +187,7 @@ namespace RenviRen
 
         protected override void onButtonReleased(object sender, EventArgs e)
         {
+            if (IsPurchased) return;
             if (gxProfile.Instance.Cash >= _prices[DecalType])
             {
                 gxProfile.Instance.Cash -= _prices[DecalType]; gxProfile.Instance.PurchaseDecal(VehicleType, DecalType); SetToPurchased(_screen.SharedAssets);

@@ -43,7 +43,7 @@ namespace RenviRen
 
         public override void Draw(SpriteBatch sb)
         {
-            sb.Begin(SpriteSortMode.FrontToBack, BlendState.NonPremultiplied, null, null, null,
+            sb.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, null, null, null,
                 null, xCore.Resolution.ScaleMatrix);
 
             for (int i = 0; i < _data.Count; i++)
