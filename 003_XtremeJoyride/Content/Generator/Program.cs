@@ -144,13 +144,13 @@ namespace XtremeJoyride.ContentGenerator
                 add(objects, "obj_wheel_" + _cars[i], wheel, wheel, 'C', Part);
             }
             add(objects, "obj_wheel_base", 32, 32, 'C', Part);
-            add(objects, "hi_obj_wheel_base", 96, 96, 'C', Part);
+            add(objects, "hi_obj_wheel_base", 64, 64, 'C', Part);
             for (int p = 0; p < 6; p++)
             {
                 for (int r = 0; r < 4; r++)
                 {
                     add(objects, "rim_pack_" + p + "_" + r, 32, 32, 'W', Part);
-                    add(objects, "hi_rim_pack_" + p + "_" + r, 96, 96, 'W', Part);
+                    add(objects, "hi_rim_pack_" + p + "_" + r, 64, 64, 'W', Part);
                 }
             }
             add(objects, "obj_smoke", 16, 16, 'C', Part);

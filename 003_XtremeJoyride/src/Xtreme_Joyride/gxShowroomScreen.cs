@@ -16,7 +16,7 @@ namespace RenviRen
         private List<xSpriteTouchButton> _buttons = new List<xSpriteTouchButton>();
         private List<xTextSprite> _data = new List<xTextSprite>();
 
-        private float _lastPosition;
+        private float _lastPosition = 120;
 
         private List<gxVehiclePurchaseWidget> _vehicles = new List<gxVehiclePurchaseWidget>();
 
@@ -42,6 +42,12 @@ namespace RenviRen
         public override void Update()
         {
             _camera.Update();            
+
+            // purchases happen inside the widgets
+            if (_data.Count > 1)
+            {
+                updateCashTextSprite();
+            }
         }
 
         public override void Draw(SpriteBatch sb)

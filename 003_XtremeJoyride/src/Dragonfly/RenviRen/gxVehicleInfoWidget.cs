@@ -155,7 +155,7 @@ namespace RenviRen
             _icon = new gxVehicleIconWidget(type, assets);
             _icon.Position = new Vector2(40.0f, 0.0f);
 
-            _details[1].Text = string.Empty;
+            _details[1].Text = _icon.Name;
 
             // Get the vehicle rating data.
             gxVehicleData data = gxProfile.Instance.GetVehicleData(_icon.Type);

@@ -168,7 +168,7 @@ namespace RenviRen
             //Control Type buttons
             if (gxLevelManager.Mode != gxGameModes.Traffic)
             {
-                float y = _buttons[0].Sprite.Position.Y + 130;
+                float y = _buttons[0].Sprite.Position.Y + 70;
 
                 for (int i = 0; i < 2; i++)
                 {
