@@ -18,6 +18,7 @@ namespace XtremeJoyride.Tests.Startup
             // its buttons answer a finger, and Back (Escape) comes back
             TestGame.Tap(640, 430);
             Assert.Equal("settings", TestGame.ActiveScreen);
+            TestGame.FramesUntil(() => !xCore.Screens.FocusedScreen.IsForceActivated);
             TestGame.Press(Microsoft.Xna.Framework.Input.Keys.Escape);
             Assert.Equal("main", TestGame.ActiveScreen);
         }

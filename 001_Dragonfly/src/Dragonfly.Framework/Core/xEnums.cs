@@ -80,7 +80,7 @@ namespace Dragonfly
 	{
 		Horizontal,
 		Vertical,
-		Lateral = Horizontal
+		Lateral
 	}
 
 	public enum xPlatformType

@@ -271,6 +271,7 @@ namespace Dragonfly
             Visibility = xVisibility.Hidden;
             _transitionSprite.Texture = null;
             CurrentActiveTime = 0.0f;
+            IsForceActivated = false;
             OnSuspended();
         }
 
