@@ -17,6 +17,7 @@ namespace RenviRen
         private List<xTextSprite> _data = new List<xTextSprite>();
 
         private float _lastPosition = 120;
+        private int _shownCash;
 
         private List<gxVehiclePurchaseWidget> _vehicles = new List<gxVehiclePurchaseWidget>();
 
@@ -44,7 +45,7 @@ namespace RenviRen
             _camera.Update();            
 
             // purchases happen inside the widgets
-            if (_data.Count > 1)
+            if (_data.Count > 1 && _shownCash != gxProfile.Instance.Cash)
             {
                 updateCashTextSprite();
             }
@@ -229,6 +230,7 @@ namespace RenviRen
 
         private void updateCashTextSprite()
         {
+            _shownCash = gxProfile.Instance.Cash;
             if (gxProfile.Instance.Cash == 0)
             {
                 _data[1].Text = "$0";
