@@ -21,12 +21,15 @@ namespace XtremeJoyride.Tests
     /// The game, built as Program.Main builds it (a ProjectGame with the mouse as its touch screen), running on a
     /// thread of its own one frame at a time, as a test asks: the graphics context stays on that thread.
     /// Needs a display (Xvfb in CI) and the content the game's build makes (copied beside the tests).
+    /// Each frame is one of the game's fixed 5 ms steps, however fast the machine runs, so a test sees the same game
+    /// on every machine, and its deadlines count game time.
     /// </summary>
     public static class TestGame
     {
         private static readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
         private static ProjectGame _game;
         private static Exception _startError;
+        private static int _frame;
         private static readonly MethodInfo _addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic,
             null, new Type[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
         // MonoGame's own loop runs the graphics work other threads queue (textures made from a download) after each frame
@@ -51,6 +54,8 @@ namespace XtremeJoyride.Tests
                         try
                         {
                             _game = new ProjectGame();
+                            // MonoGame catches up on time lost to a slow frame with extra steps; a test's frame makes one
+                            _game.MaxElapsedTime = _game.TargetElapsedTime;
                             TouchPanel.EnableMouseTouchPoint = true;
                             TouchPanel.EnableMouseGestures = true;
                             _game.RunOneFrame();
@@ -96,26 +101,28 @@ namespace XtremeJoyride.Tests
             Run(() => { action(); return true; });
         }
 
-        /// <summary>Runs n frames of the game, in real time.</summary>
+        /// <summary>Runs n frames (game steps) of the game.</summary>
         public static void Frames(int n)
         {
             Run(() =>
             {
                 for (int i = 0; i < n; i++)
                 {
+                    // drawn as often as a slow machine draws: steps cost little, a draw under Xvfb much more
+                    if (++_frame % 8 != 0)
+                        _game.SuppressDraw();
                     _game.RunOneFrame();
                     _runQueuedGraphicsWork.Invoke(null, null);
                 }
             });
         }
 
-        /// <summary>Runs frames until the condition holds on the game's thread, or fails after the given seconds.</summary>
-        public static void FramesUntil(Func<bool> condition, float seconds = 10f)
+        /// <summary>Runs frames until the condition holds on the game's thread, or fails after the given seconds of game time.</summary>
+        public static void FramesUntil(Func<bool> condition, float seconds = 10f, string failure = "the game did not get there in time")
         {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!Run(condition))
+            for (int frames = Run(() => (int)(seconds / _game.TargetElapsedTime.TotalSeconds)); !Run(condition); frames--)
             {
-                Assert.True(DateTime.UtcNow < end, "the game did not get there in time");
+                Assert.True(frames > 0, failure);
                 Frames(1);
             }
         }

@@ -9,7 +9,8 @@ using Xunit;
 
 namespace XtremeJoyride.Tests.Gameplay
 {
-    // Runs played through the game screen, as gxGameScreen.StartInstant starts them, frame by frame in the test game;
+    // Runs played through the game screen, as gxGameScreen.StartInstant starts them, frame by frame in the test game
+    // (200 frames a second of game time);
     // each test leaves the game on the main menu, where it starts.
     [Collection("xCore")]
     public class GameplayTests : IDisposable
@@ -64,7 +65,7 @@ namespace XtremeJoyride.Tests.Gameplay
             TestGame.FramesUntil(() => !vehicle.IsOnGround);
             TestGame.Run(() => vehicle.NumRotations = 1);
             TestGame.FramesUntil(() => vehicle.IsOnGround);
-            TestGame.Frames(10);
+            TestGame.Frames(60);
 
             // the last heart: thrown into the air and turned over until the car lands on its roof, breaks apart or lies there
             TestGame.Run(() => vehicle.Health = 1);
@@ -76,7 +77,7 @@ namespace XtremeJoyride.Tests.Gameplay
                     vehicle.ApplyAngularImpulse(vehicle.MainBody.Mass * 0.5f);
                 return gxLevelManager.Instance.IsGameOver;
             }, 30);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
 
             object widget = member(gameMode, "_gameoverWidget");
             string shownTotal = TestGame.Run(() => ((xTextSprite)((System.Collections.IList)member(widget, "_dataSprites"))[3]).Text);
@@ -99,15 +100,15 @@ namespace XtremeJoyride.Tests.Gameplay
             start(gxGameModes.Classic);
 
             TestGame.Press(Keys.Escape);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
             Assert.Equal(xScreenState.Paused, TestGame.Run(() => xCore.Screens["game"].State));
             float x = TestGame.Run(() => vehicle.Position.X);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
             Assert.Equal(x, TestGame.Run(() => vehicle.Position.X));
 
             TestGame.Tap(550, 420);
             TestGame.FramesUntil(() => xCore.Screens["game"].State == xScreenState.Active);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
             Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
         }
 
@@ -118,11 +119,11 @@ namespace XtremeJoyride.Tests.Gameplay
             Assert.True(TestGame.Run(() => ((gxAiManager)member(gameMode, "_aiManager")).ActiveVehicles.Count) > 0);
 
             TestGame.Tap(400, 240);
-            TestGame.Frames(60);
+            TestGame.Frames(400);
 
             Assert.Equal(1, TestGame.Run(() => vehicle.Level));
             float x = TestGame.Run(() => vehicle.Position.X);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
             // on the upper lane, 1.7 m above the lower one, and moving
             Assert.InRange(TestGame.Run(() => vehicle.WheelPositions[0].Y), -1.7f - 0.5f, -1.7f);
             Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
@@ -141,7 +142,7 @@ namespace XtremeJoyride.Tests.Gameplay
             int carHealth = TestGame.Run(() => car.Health);
             TestGame.Run(() => car.MainBody.LinearVelocity = new Vector2(-15.0f, 0.0f));
             TestGame.FramesUntil(() => car.Health < carHealth || vehicle.Health < health, 5);
-            TestGame.Frames(60);
+            TestGame.Frames(400);
 
             Assert.True(car.IsAiControlled);
             Assert.Equal(TestGame.Run(() => vehicle.Health), TestGame.Run(() => (int)member(gxLevelManager.Instance.Controller, "_activeHealth")));
@@ -154,7 +155,7 @@ namespace XtremeJoyride.Tests.Gameplay
 
             Assert.IsType<gxLevelMode>(TestGame.Run(() => gameMode));
             float x = TestGame.Run(() => vehicle.Position.X);
-            TestGame.Frames(30);
+            TestGame.Frames(200);
             // the level's ground is 40 level units (x10 px) down
             Assert.InRange(TestGame.Run(() => vehicle.WheelPositions[0].Y), 3.0f, 4.0f);
             Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);

@@ -89,10 +89,12 @@ namespace XtremeJoyride.Tests.Physics
             }
         }
 
-        // a Classic run as a player starts it: main menu, Start game, the garage's Start, a tap on the loading screen
+        // a Classic run with the truck as a player starts it: main menu, Start game, the garage's Start, a tap on the
+        // loading screen
         static gxVehicle startClassicRun()
         {
             backToTheMainMenu();
+            TestGame.Run(() => gxProfile.Instance.Data.ActiveVehicle = 0);
             tapUntil(630, 50, "garage");
             tapUntil(600, 350, "loading");
             tapUntil(400, 240, "game");
@@ -119,24 +121,20 @@ namespace XtremeJoyride.Tests.Physics
             TestGame.Frames(2);
         }
 
-        // the car's jump, tilted (as the accelerometer tilts it) until upside down, until the first landing that hurts
+        // the car's jump, tilted (as the accelerometer tilts it) over until upside down and held there, until the first
+        // landing that hurts
         static void landOnTheRoof(gxVehicle car)
         {
             int health = TestGame.Run(() => car.Health);
             float upright = TestGame.Run(() => car.MainBody.Rotation);
-            DateTime end = DateTime.UtcNow.AddSeconds(20);
             TestGame.Run(() => car.TriggerJumpUp());
 
-            while (TestGame.Run(() => car.Health) == health)
+            TestGame.FramesUntil(() =>
             {
-                Assert.True(DateTime.UtcNow < end, "the car did not land on its roof");
-                TestGame.Run(() =>
-                {
-                    if (Math.Abs(car.MainBody.Rotation - upright) < MathHelper.Pi - 0.3f)
-                        car.ApplyAngularImpulse(-0.05f * car.MainBody.Mass);
-                });
-                TestGame.Frames(1);
-            }
+                float turned = upright - car.MainBody.Rotation;
+                car.ApplyAngularImpulse(-0.05f * car.MainBody.Mass * MathHelper.Clamp(MathHelper.Pi - turned + 0.5f * car.MainBody.AngularVelocity, -1.0f, 1.0f));
+                return car.Health != health;
+            }, 20, "the car did not land on its roof");
         }
 
         static void run(World world, gxVehicle vehicle, float seconds)
