@@ -101,6 +101,29 @@ namespace XtremeJoyride.Tests.Dragonfly
         }
 
         [Fact]
+        public void ADragThatStartsAndEndsOnAButtonReleasesNothing()
+        {
+            xTouchButton button = new xTouchButton(_screen);
+            button.ConvertToTouch();
+            button.SetHitRect(100, 100, 200, 50);
+            int triggered = 0, released = 0;
+            button.Triggered += (s, e) => triggered++;
+            button.Released += (s, e) => released++;
+
+            // the finger slides 80 virtual pixels along the button, as a scrolled list moves it along, and is lifted on it
+            float[] xs = { 220, 260, 300, 380, 380 };
+            TouchLocationState[] frames = { TouchLocationState.Pressed, TouchLocationState.Moved, TouchLocationState.Moved, TouchLocationState.Moved, TouchLocationState.Released };
+            for (int i = 0; i < frames.Length; i++)
+            {
+                _screen.ButtonGroup.UpdateTouchButtons(touchAt(frames[i], xs[i], 250));
+                _screen.ButtonGroup.Update();
+            }
+
+            Assert.Equal(1, triggered);
+            Assert.Equal(0, released);
+        }
+
+        [Fact]
         public void DisposedButtonsStopAndAnUnloadedScreenTakesNewButtons()
         {
             xTouchButton disposed = new xTouchButton(_screen);

@@ -31,6 +31,9 @@ namespace Dragonfly
 		protected Rectangle _hitRect;
 		protected Vector2 _hitPosition;
 		protected Vector2 _padding;
+		// where the finger came down on the button: one moved further than the touch panel's tap jitter is a drag
+		private Vector2 _pressPosition;
+		private const float _dragTolerance = 35.0f;
 
 		private xScreen _parent;
 
@@ -118,7 +121,7 @@ namespace Dragonfly
 				{
 					if (touches[i].State == TouchLocationState.Released)
 					{
-						isLiftedInside = true;
+						isLiftedInside |= Vector2.Distance(touches[i].Position, _pressPosition) <= _dragTolerance;
 					}
 					else
 					{
@@ -131,7 +134,10 @@ namespace Dragonfly
 			if (CurrentState == xButtonState.Pressed)
 			{
 				if (PreviousState != xButtonState.Pressed)
+				{
+					_pressPosition = TouchPosition;
 					onTriggered();
+				}
 				if (Pressed != null)
 					Pressed(this, null);
 			}
