@@ -86,11 +86,11 @@ namespace XtremeJoyride.ContentGenerator
             {
                 add(common, "button_" + n, 280, 64, 'B', Button);
             }
-            foreach (string n in new[] { "facebook", "twitter", "options", "rate" })
+            foreach (string n in new[] { "facebook", "twitter", "options", "rate", "back" })
             {
                 add(common, "button_" + n, 72, 72, 'B', Button);
             }
-            foreach (string n in new[] { "pause_quit", "pause_resume", "go_highscores", "go_replay", "start" })
+            foreach (string n in new[] { "pause_quit", "pause_resume", "go_highscores", "go_replay", "start", "upgrade" })
             {
                 add(common, "button_" + n, 220, 64, 'B', Button);
             }

@@ -112,7 +112,7 @@ namespace XtremeJoyride.Tests.Screens
                 { "leaderboardsselect", "main" }, { "morecash", "main" }, { "customize", "showroom" },
                 { "customizeshop", "customize" }, { "upgrade", "main" }, { "lostsave", "settings" }, { "gift", "settings" }
             };
-            TestGame.Run(() => { gxCustomizeScreen.VehicleType = 0; });
+            TestGame.Run(() => { gxCustomizeScreen.VehicleType = 0; gxUpgradeScreen.PreviousScreen = null; });
 
             for (int i = 0; i < backs.GetLength(0); i++)
             {
@@ -211,6 +211,30 @@ namespace XtremeJoyride.Tests.Screens
         }
 
         [Fact]
+        public void InTrialUnlockTakesNoCashAndOffersTheUpgrade()
+        {
+            int before = cash;
+            show("showroom");
+            try
+            {
+                // the hippie, $40,000, kept for the full version
+                cash = 150000;
+                press(() => purchaseButton("_vehicles", w => ((gxVehiclePurchaseWidget)w).Type == 4));
+                settle("upgrade");
+                Assert.Equal(150000, cash);
+                Assert.False(TestGame.Run(() => gxProfile.Instance.GetVehicleData(4).IsPurchased || gxProfile.Instance.GetVehicleData(4).IsUnlocked));
+
+                TestGame.Press(Keys.Escape);
+                settle("showroom");
+            }
+            finally
+            {
+                cash = before;
+                TestGame.Run(() => gxProfile.Instance.SaveProfile());
+            }
+        }
+
+        [Fact]
         public void WhatIsOwnedIsNotSoldAgain()
         {
             int before = cash;
@@ -247,14 +271,26 @@ namespace XtremeJoyride.Tests.Screens
             int active = TestGame.Run(() => gxProfile.Instance.Data.ActiveVehicle);
             TestGame.Run(() => { gxProfile.Instance.GetVehicleData(14).IsUnlocked = true; gxProfile.Instance.Data.ActiveVehicle = 0; });
             show("garage");
+            Func<object> start = () => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0];
             try
             {
-                // the tinker, second in the strip
+                // the tinker, second in the strip, owned by a profile from the full version: in trial it is not started,
+                // the upgrade is offered in Start's place
                 TestGame.Tap(350, 170);
                 object info = TestGame.Run(() => field<object>(xCore.Screens.FocusedScreen, "_vehicleInfo"));
                 Assert.Equal("tinker", TestGame.Run(() => field<IList>(info, "_details")[1] as xTextSprite).Text);
+                Assert.Equal("Not available in trial mode", TestGame.Run(() => field<IList>(info, "_details")[0] as xTextSprite).Text);
+                Assert.False(TestGame.Run(() => ((xTouchButton)start()).IsEnabled));
+                press(start);
+                settle("upgrade");
+                TestGame.Press(Keys.Escape);
+                settle("garage");
 
-                press(() => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0]);
+                // the full version starts it
+                Guide.IsTrialMode = false;
+                TestGame.Run(() => { xCore.IsTrialMode = false; });
+                TestGame.Tap(350, 170);
+                press(start);
                 settle("loading");
                 Assert.Equal(14, TestGame.Run(() => gxProfile.Instance.Data.ActiveVehicle));
 
@@ -269,7 +305,32 @@ namespace XtremeJoyride.Tests.Screens
                     gxProfile.Instance.Data.ActiveVehicle = active;
                     gxProfile.Instance.SaveProfile();
                 });
+                Guide.IsTrialMode = true;
+                TestGame.Run(() => { xCore.IsTrialMode = true; });
             }
+        }
+
+        [Fact]
+        public void TheGaragesBackButtonLeadsToARushHourRun()
+        {
+            show("garage");
+            press(() => field<object>(xCore.Screens.FocusedScreen, "_backButton"));
+            settle("gameselect");
+
+            // Rush Hour: its garage has no Touch/Tilt choice
+            TestGame.Tap(400, 310);
+            settle("garage");
+            Assert.Null(TestGame.Run(() => field<object[]>(xCore.Screens.FocusedScreen, "_controlButtons")[0]));
+            press(() => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0]);
+            settle("loading");
+            for (int i = 0; i < 40 && TestGame.ActiveScreen != "game"; i++)
+            {
+                TestGame.Tap(400, 240);
+                TestGame.Frames(10);
+            }
+
+            Assert.Equal("game", TestGame.ActiveScreen);
+            Assert.Equal(gxGameModes.Traffic, TestGame.Run(() => gxLevelManager.Mode));
         }
 
         [Fact]

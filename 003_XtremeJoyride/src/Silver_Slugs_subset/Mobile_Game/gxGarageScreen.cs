@@ -69,6 +69,7 @@ namespace RenviRen
 
             _vehicleSlider.Draw(sb);
             _vehicleInfo.Draw(sb);
+            _backButton.Draw(sb);
             sb.End();
         }
 
@@ -90,6 +91,12 @@ namespace RenviRen
             gxLoadingScreen.Show();
         }
 
+        private void onUpgradeButtonReleased(object sender, EventArgs e)
+        {
+            gxUpgradeScreen.PreviousScreen = ID;
+            xCore.Screens.Goto("upgrade");
+        }
+
         protected override void onBackButtonReleased(object sender, EventArgs e)
         {
             xCore.Screens.Goto("gameselect");
@@ -99,6 +106,7 @@ namespace RenviRen
         {
             _activeVehicleType = e.Type;
             _vehicleInfo.SetVehicle(e.Type, _sharedAssetManager);
+            refreshAvailability();
 
         }
 
@@ -162,8 +170,18 @@ namespace RenviRen
            
             _buttons[0].Position = new Vector2(bbw - 200, bbh - 130);
 
+            // in trial, in the start button's place for a car of the full version
+            _buttons.Add(new xSpriteTouchButton("button_upgrade", ss, this));
+            _buttons[1].HorizontalAlignment = xHorizontalAlignment.Middle;
+            _buttons[1].VerticalAlignment = xVerticalAlignment.Middle;
+            _buttons[1].DisabledColor = Color.Transparent;
+            _buttons[1].Position = _buttons[0].Position;
+
+            loadBackButton("button_back", "ss_common");
+
             //events
             _buttons[0].Triggered += onStartButtonReleased;
+            _buttons[1].Released += onUpgradeButtonReleased;
 
             //Control Type buttons
             if (gxLevelManager.Mode != gxGameModes.Traffic)
@@ -209,6 +227,7 @@ namespace RenviRen
             base.Unload();
 
             _buttons.Clear();
+            Array.Clear(_controlButtons, 0, _controlButtons.Length);
         }
 
         public override void PreviewActivate()

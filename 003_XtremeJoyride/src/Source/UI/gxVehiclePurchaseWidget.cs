@@ -99,6 +99,11 @@ namespace RenviRen
                 gxCustomizeScreen.VehicleType = Type;
                 xCore.Screens.Goto("customize");
             }
+            else if (xCore.IsTrialMode && _isUpgradeRequiredToUnlock)
+            {
+                gxUpgradeScreen.PreviousScreen = _screen.ID;
+                xCore.Screens.Goto("upgrade");
+            }
             else
             {
                 if (gxProfile.Instance.Cash >= _icon.Specs.Price)
