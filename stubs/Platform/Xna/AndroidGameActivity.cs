@@ -12,6 +12,9 @@ namespace Microsoft.Xna.Framework
         public void SetContentView(GameWindow window)
         {
             ContentView = window;
+            // this device's touch screen is the mouse, once the game's window exists
+            Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+            Input.Touch.TouchPanel.EnableMouseGestures = true;
         }
     }
 
