@@ -141,6 +141,18 @@ namespace XtremeJoyride.Tests
             Frames(3);
         }
 
+        /// <summary>Taps until the screen shows (a screen takes taps once it has loaded and come in).</summary>
+        public static void TapUntil(float x, float y, string screen)
+        {
+            for (int i = 0; i < 40 && ActiveScreen != screen; i++)
+            {
+                Tap(x, y);
+                Frames(10);
+            }
+
+            Assert.Equal(screen, ActiveScreen);
+        }
+
         private static void touch(TouchLocationState state, float x, float y)
         {
             Run(() => _addTouchEvent.Invoke(null, new object[] { 0, state, new Vector2(x, y), true }));

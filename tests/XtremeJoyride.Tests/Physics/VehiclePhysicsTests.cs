@@ -95,24 +95,12 @@ namespace XtremeJoyride.Tests.Physics
         {
             backToTheMainMenu();
             TestGame.Run(() => gxProfile.Instance.Data.ActiveVehicle = 0);
-            tapUntil(630, 50, "garage");
-            tapUntil(600, 350, "loading");
-            tapUntil(400, 240, "game");
+            TestGame.TapUntil(630, 50, "garage");
+            TestGame.TapUntil(600, 350, "loading");
+            TestGame.TapUntil(400, 240, "game");
             TestGame.Frames(60);
 
             return TestGame.Run(() => gxLevelManager.Instance.Vehicle);
-        }
-
-        // taps until the screen shows (a screen takes taps once it has loaded and come in)
-        static void tapUntil(float x, float y, string screen)
-        {
-            for (int i = 0; i < 40 && TestGame.ActiveScreen != screen; i++)
-            {
-                TestGame.Tap(x, y);
-                TestGame.Frames(10);
-            }
-
-            Assert.Equal(screen, TestGame.ActiveScreen);
         }
 
         static void backToTheMainMenu()

@@ -323,13 +323,7 @@ namespace XtremeJoyride.Tests.Screens
             Assert.Null(TestGame.Run(() => field<object[]>(xCore.Screens.FocusedScreen, "_controlButtons")[0]));
             press(() => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0]);
             settle("loading");
-            for (int i = 0; i < 40 && TestGame.ActiveScreen != "game"; i++)
-            {
-                TestGame.Tap(400, 240);
-                TestGame.Frames(10);
-            }
-
-            Assert.Equal("game", TestGame.ActiveScreen);
+            TestGame.TapUntil(400, 240, "game");
             Assert.Equal(gxGameModes.Traffic, TestGame.Run(() => gxLevelManager.Mode));
         }
 
