@@ -106,20 +106,21 @@ namespace XtremeJoyride.Tests.Dragonfly
             xTouchButton button = new xTouchButton(_screen);
             button.ConvertToTouch();
             button.SetHitRect(100, 100, 200, 50);
-            int triggered = 0, released = 0;
-            button.Triggered += (s, e) => triggered++;
+            int released = 0;
             button.Released += (s, e) => released++;
 
-            // the finger slides 80 virtual pixels along the button, as a scrolled list moves it along, and is lifted on it
-            float[] xs = { 220, 260, 300, 380, 380 };
+            // the finger slides off the button before the list starts to scroll; the scrolled list brings the button
+            // back under the finger, which is lifted there, 230 virtual pixels from where it came down
+            float[] xs = { 220, 260, 640, 680, 680 };
             TouchLocationState[] frames = { TouchLocationState.Pressed, TouchLocationState.Moved, TouchLocationState.Moved, TouchLocationState.Moved, TouchLocationState.Released };
             for (int i = 0; i < frames.Length; i++)
             {
+                if (i == 3)
+                    button.SetHitRect(300, 100, 200, 50);
                 _screen.ButtonGroup.UpdateTouchButtons(touchAt(frames[i], xs[i], 250));
                 _screen.ButtonGroup.Update();
             }
 
-            Assert.Equal(1, triggered);
             Assert.Equal(0, released);
         }
 

@@ -31,7 +31,7 @@ namespace Dragonfly
 		protected Rectangle _hitRect;
 		protected Vector2 _hitPosition;
 		protected Vector2 _padding;
-		// where the finger came down on the button: one moved further than the touch panel's tap jitter is a drag
+		// where the last finger came down: one lifted further from it than the touch panel's tap jitter is a drag
 		private Vector2 _pressPosition;
 		private const float _dragTolerance = 35.0f;
 
@@ -117,6 +117,8 @@ namespace Dragonfly
 			CurrentState = xButtonState.Released;
 			for (int i = 0; IsEnabled && i < touches.Length; i++)
 			{
+				if (touches[i].State == TouchLocationState.Pressed)
+					_pressPosition = touches[i].Position;
 				if (_hitRect.Contains(touches[i].Position))
 				{
 					if (touches[i].State == TouchLocationState.Released)
@@ -134,10 +136,7 @@ namespace Dragonfly
 			if (CurrentState == xButtonState.Pressed)
 			{
 				if (PreviousState != xButtonState.Pressed)
-				{
-					_pressPosition = TouchPosition;
 					onTriggered();
-				}
 				if (Pressed != null)
 					Pressed(this, null);
 			}
