@@ -2,6 +2,7 @@
 // another assembly only through a type declared in it, hence the empty internal classes.
 namespace Dragonfly.Utilities
 {
+	internal class xNamespace { }
 }
 
 namespace Dragonfly.NetComm

@@ -85,7 +85,7 @@ namespace Dragonfly
       }
       else
       {
-        int w = 0; for (int i = 0; i < _items.Count; i++) { if (_items[i].Dimensions.X > w) { w = (int)_items[i].Dimensions.X; } }
+        int w = 0; for (int i = 0; i < _items.Count; i++) { if (_items[i].CaptionWidth > w) { w = (int)_items[i].CaptionWidth; } }
         for (int i = 0; i < _items.Count; i++)
         {
           _v1.Y += (_items[i].Dimensions.Y * 0.5f) + _vPadding;

@@ -65,6 +65,10 @@ namespace Dragonfly
         return _v1;
       }
     }
+    public float CaptionWidth
+    {
+      get { return _captionText.Dimensions.X; }
+    }
     public event EventHandler EntryCompleted;
     public event EventHandler ExitCompleted;
     public event EventHandler TranslationCompleted;
@@ -188,6 +192,7 @@ namespace Dragonfly
     public void SetFixedWidth(int width)
     {
       _fixedWidth = width;
+      _isFixedWidth = true;
 
       float halfWidth = _fixedWidth * 0.5f + _hPadding;
       _lineSprites[0].Position.X = _captionText.Position.X - halfWidth;

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Net;
+using System.Globalization;
 
 namespace Dragonfly
 {
@@ -35,13 +36,13 @@ namespace Dragonfly
       if (_isFirstParam) {_stringBuilder.Append("?"); _isFirstParam = false; }
       else { _stringBuilder.Append("&"); }
 
-      value = Uri.EscapeUriString(value);
+      value = Uri.EscapeDataString(value);
       _stringBuilder.Append(key);
       _stringBuilder.Append("=");
       _stringBuilder.Append(value);
     }
     public void AddParam(string key, int value) { AddParam(key, value.ToString()); }
-    public void AddParam(string key, float value) { AddParam(key, value.ToString()); }
+    public void AddParam(string key, float value) { AddParam(key, value.ToString(CultureInfo.InvariantCulture)); }
     public void AddParam(string key, bool value) { AddParam(key, value.ToString()); }
     public void AddSecret(string value)
     {
@@ -54,7 +55,7 @@ namespace Dragonfly
       _stringBuilder.Append(secret);
     }
     public void AddSecret(int value) { AddSecret(value.ToString()); }
-    public void AddSecret(float value) { AddSecret(value.ToString()); }
+    public void AddSecret(float value) { AddSecret(value.ToString(CultureInfo.InvariantCulture)); }
 
     public IAsyncResult SendRequest()
     {
