@@ -100,6 +100,10 @@ namespace XtremeJoyride.Tests
             Assert.Equal(new Color(90, 60, 30), land.StrokeColor);
             Assert.Equal(new[] { new Vector2(0, 40), new Vector2(20, 40), new Vector2(40, 30) }, land.StrokeVertices);
             Assert.Equal(new[] { new Vector2(0, 40), new Vector2(20, 40), new Vector2(40, 30) }, level.LandPhysicsEdges[0].StrokeVertices);
+            Assert.Equal(new Vector2(20, 50), land.Center);
+            Assert.Equal(new Vector2(20, 35), level.LandPhysicsEdges[0].Center);
+            level.LandPhysicsEdges[0].Scale(2);
+            Assert.Equal(new Vector2(40, 70), level.LandPhysicsEdges[0].Center);
             Assert.Empty(level.ObjectPolygons);
             Assert.Empty(level.SandPhysicsEdges);
             Assert.Equal("pavement", level.LandTextureName);

@@ -85,6 +85,8 @@ namespace RenviRenContentData
 
         public void Scale(float sf)
         {
+            _min = new Vector2(float.MaxValue);
+            _max = new Vector2(float.MinValue);
             for (int i = 0, n = _edges.Count; i < n; ++i)
             {
                 gxLine l = default(gxLine);
@@ -106,6 +108,11 @@ namespace RenviRenContentData
                 existingInstance = new gxPath();
             }
             existingInstance.Edges             = input.ReadObject<List<gxLine>>();
+            foreach (gxLine l in existingInstance.Edges)
+            {
+                existingInstance.UpdateBoundingBox(l.P0.X, l.P0.Y);
+                existingInstance.UpdateBoundingBox(l.P1.X, l.P1.Y);
+            }
             existingInstance.StrokeColor       = input.ReadColor();
             existingInstance.StrokeThickness   = input.ReadSingle();
 

@@ -169,6 +169,17 @@ namespace RenviRenContentData
             }
             existingInstance.Edges = input.ReadObject<List<gxLine>>();
             existingInstance.Triangles = input.ReadObject<List<gxTriangle>>();
+            foreach (gxLine l in existingInstance.Edges)
+            {
+                existingInstance.UpdateBoundingBox(l.P0.X, l.P0.Y);
+                existingInstance.UpdateBoundingBox(l.P1.X, l.P1.Y);
+            }
+            foreach (gxTriangle t in existingInstance.Triangles)
+            {
+                existingInstance.UpdateBoundingBox(t.P0.X, t.P0.Y);
+                existingInstance.UpdateBoundingBox(t.P1.X, t.P1.Y);
+                existingInstance.UpdateBoundingBox(t.P2.X, t.P2.Y);
+            }
             existingInstance.FillColor = input.ReadColor();
             existingInstance.StrokeColor = input.ReadColor();
             existingInstance.StrokeThickness = input.ReadSingle();
