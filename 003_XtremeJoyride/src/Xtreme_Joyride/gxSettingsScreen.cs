@@ -149,7 +149,7 @@ namespace RenviRen
                 "\n" + "ANONID: " + xCore.UserID + "\n";
 
             var intent = new Intent(Intent.ActionSend);
-            intent.PutExtra(Intent.ExtraEmail, email);
+            intent.PutExtra(Intent.ExtraEmail, new string[] { email });
             intent.PutExtra(Intent.ExtraSubject, subject);
             intent.PutExtra(Intent.ExtraText, text);
             intent.SetType("message/rfc822");

@@ -40,6 +40,13 @@ namespace Android.Content
             return this;
         }
 
+        // a list (the recipients of an e-mail), shown in brackets
+        public Intent PutExtra(string name, string[] value)
+        {
+            _extras[name] = "[" + string.Join(", ", value) + "]";
+            return this;
+        }
+
         public Intent SetType(string type)
         {
             _type = type;
