@@ -284,6 +284,7 @@ namespace RenviRen
 			}
 			catch(Exception)
 			{
+				_cars[index].IsVisible = false;
 			}
 		}
 

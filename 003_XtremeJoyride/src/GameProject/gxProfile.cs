@@ -735,7 +735,8 @@ namespace RenviRen
     {
       try
       {
-        gxRecordData gxRecordData = xJSON.Deserialize<gxRecordData>(((HttpWebResponse) ((HttpWebRequest) result.AsyncState).EndGetResponse(result)).GetResponseStream());
+        using HttpWebResponse response = (HttpWebResponse) ((HttpWebRequest) result.AsyncState).EndGetResponse(result);
+        gxRecordData gxRecordData = xJSON.Deserialize<gxRecordData>(response.GetResponseStream());
         gxProfile.Instance.Data.CloudSaveID = gxRecordData.RecordID;
         gxProfile.Instance.SaveProfile();
         if (this.SavedToCloud == null)

@@ -91,7 +91,7 @@ namespace RenviRen
 			try
 			{
 				HttpWebRequest request = (HttpWebRequest)result.AsyncState;
-				HttpWebResponse webResponse = (HttpWebResponse)request.EndGetResponse(result);
+				using HttpWebResponse webResponse = (HttpWebResponse)request.EndGetResponse(result);
 				
 				gxWebMessagesData response = xJSON.Deserialize<gxWebMessagesData>(webResponse.GetResponseStream());
 				

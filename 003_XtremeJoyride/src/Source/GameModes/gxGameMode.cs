@@ -395,7 +395,7 @@ namespace RenviRen
             {
                 HttpWebRequest webRequest = (HttpWebRequest)result.AsyncState;
 
-                HttpWebResponse webResponse = (HttpWebResponse)webRequest.EndGetResponse(result);
+                using HttpWebResponse webResponse = (HttpWebResponse)webRequest.EndGetResponse(result);
             }
             catch (Exception)
             {

@@ -148,21 +148,22 @@ namespace RenviRen
             try
             {
                 HttpWebRequest request = (HttpWebRequest)result.AsyncState;
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result);
+                using HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result);
 
                 Texture2D texture = Texture2D.FromStream(xCore.GraphicsDevice, response.GetResponseStream());
 
                 int w = texture.Width;
                 float scale = (w <= _msgWidth) ? 1.0f : (float)_msgWidth / w;
 
-                _messageSprite = new xSprite(texture);
-                _messageSprite.InitializeFromTexture();
-                _messageSprite.HorizontalAlignment = xHorizontalAlignment.CENTER;
-                _messageSprite.VerticalAlignment = xVerticalAlignment.CENTER;
-                _messageSprite.Layer = 0.500f;
-                _messageSprite.Scale = scale;
-                _messageSprite.Color = Color.White;
-                _messageSprite.Position = xEntity.TransformForResolution(new Vector2(400, 240));
+                xSprite sprite = new xSprite(texture);
+                sprite.InitializeFromTexture();
+                sprite.HorizontalAlignment = xHorizontalAlignment.CENTER;
+                sprite.VerticalAlignment = xVerticalAlignment.CENTER;
+                sprite.Layer = 0.500f;
+                sprite.Scale = scale;
+                sprite.Color = Color.White;
+                sprite.Position = xEntity.TransformForResolution(new Vector2(400, 240));
+                _messageSprite = sprite;
 
                 if (_message != null)
                 {
