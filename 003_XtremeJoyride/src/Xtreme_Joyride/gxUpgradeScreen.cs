@@ -252,7 +252,7 @@ namespace RenviRen
             try
             {
                 HttpWebRequest request = (HttpWebRequest)result.AsyncState;
-                HttpWebResponse webResponse = (HttpWebResponse)request.EndGetResponse(result);
+                using HttpWebResponse webResponse = (HttpWebResponse)request.EndGetResponse(result);
 
                 gxUpgradeLinkData linkData = xJSON.Deserialize<gxUpgradeLinkData>(webResponse.GetResponseStream());
             }

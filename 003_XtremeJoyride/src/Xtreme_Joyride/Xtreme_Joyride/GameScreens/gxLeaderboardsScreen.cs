@@ -208,7 +208,7 @@ namespace RenviRen
             {
                 #region Read the response as json
                 var request = (HttpWebRequest)result.AsyncState;
-                var response = (HttpWebResponse)request.EndGetResponse(result);
+                using var response = (HttpWebResponse)request.EndGetResponse(result);
                 gxSingleRunHighscoreData data = xJSON.Deserialize<gxSingleRunHighscoreData>(response.GetResponseStream());
                 #endregion
 
@@ -239,7 +239,7 @@ namespace RenviRen
             {
                 #region Read the response as json
                 var request = (HttpWebRequest)result.AsyncState;
-                var response = (HttpWebResponse)request.EndGetResponse(result);
+                using var response = (HttpWebResponse)request.EndGetResponse(result);
                 gxOverallHighscoreData data = xJSON.Deserialize<gxOverallHighscoreData>(response.GetResponseStream());
                 #endregion
 

@@ -371,7 +371,7 @@ namespace RenviRen
             try
             {
                 HttpWebRequest request = (HttpWebRequest)result.AsyncState;
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result);
+                using HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result);
 
                 gxSendUserData data = xJSON.Deserialize<gxSendUserData>(response.GetResponseStream());
                 gxProfile.Instance.SetCheckInData(data);
