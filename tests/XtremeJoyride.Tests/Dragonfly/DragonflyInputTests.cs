@@ -148,6 +148,34 @@ namespace XtremeJoyride.Tests.Dragonfly
         }
 
         [Fact]
+        public void ATextButtonGetsItsTextColourBackWhenTheFingerLifts()
+        {
+            // a font of one 10x20 letter
+            SpriteFont font = new SpriteFont(null, new List<Rectangle> { new Rectangle(0, 0, 10, 20) }, new List<Rectangle> { new Rectangle(0, 0, 10, 20) },
+                new List<char> { 'A' }, 20, 0f, new List<Vector3> { new Vector3(0, 10, 0) }, null);
+            xTextTouchButton button = new xTextTouchButton(font, new Vector2(100, 100), _screen);
+            button.Text = "AAAA";
+            button.IsPressColorEnabled = true;
+            button.ConvertToTouch();
+            Color textColor = button.TextSprite.Color;
+
+            xTouchButton.IsGlobalPressColorEnabled = true;
+            try
+            {
+                _screen.ButtonGroup.UpdateTouchButtons(touchAt(TouchLocationState.Pressed, 220, 220));
+                _screen.ButtonGroup.Update();
+                Assert.Equal(button.PressedColor, button.TextSprite.Color);
+                _screen.ButtonGroup.UpdateTouchButtons(touchAt(TouchLocationState.Released, 220, 220));
+                _screen.ButtonGroup.Update();
+            }
+            finally
+            {
+                xTouchButton.IsGlobalPressColorEnabled = false;
+            }
+            Assert.Equal(textColor, button.TextSprite.Color);
+        }
+
+        [Fact]
         public void EscapeIsTheBackButton()
         {
             // the desktop platform hands its pressed keys to Keyboard this way

@@ -141,7 +141,7 @@ namespace Dragonfly
 		/// <param name="spriteBatch">SpriteBatch for rendering</param>
 		public static void InitEngine(SpriteBatch spriteBatch)
 		{
-			InitEngine(spriteBatch, true);
+			InitEngine(spriteBatch, Assembly.GetCallingAssembly().GetName().Version, true);
 		}
 
 		/// <summary>

@@ -214,6 +214,7 @@ namespace Dragonfly
 			_normalSprite.Position = oldSprite.Position;
 			_hitRect.Width = _normalSprite.SourceRectangle.Width;
 			_hitRect.Height = _normalSprite.SourceRectangle.Height;
+			updateHitRect();
 		}
 
 		private void updateHitRect()
@@ -239,7 +240,7 @@ namespace Dragonfly
 	/// </summary>
 	public class xTextTouchButton : xTouchButton
 	{
-		public Color EnabledColor;
+		public Color EnabledColor = Color.Black;
 		public Color DisabledColor = new Color(80, 80, 80);
 		public Color PressedColor = Color.Yellow;
 

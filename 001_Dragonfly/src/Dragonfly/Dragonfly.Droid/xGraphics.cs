@@ -69,7 +69,7 @@ namespace Dragonfly
         {
             get
             {
-                return (xCore.GraphicsDevice.GraphicsProfile == GraphicsProfile.HiDef) ? 65535 : 1048575;
+                return (xCore.GraphicsDevice.GraphicsProfile == GraphicsProfile.HiDef) ? 1048575 : 65535;
             }
         }
 
@@ -340,7 +340,7 @@ namespace Dragonfly
         {
             int vertexSize = vertices.Length;
 
-            if (vertexSize == 3 && (_tmpSolidFillCount * 3 + 2 < _maxVertices))
+            if (vertexSize == 3 && (_tmpSolidFillCount * 3 + 2 < _tmpSolidVertsFill.Length))
             {
                 _tmpSolidVertsFill[_tmpSolidFillCount * 3].Position = vertices[0];
                 _tmpSolidVertsFill[_tmpSolidFillCount * 3].Color = fillColor;
@@ -370,7 +370,7 @@ namespace Dragonfly
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (_solidFillCount * 3 + 2 >= _maxVertices)
+                if (_solidFillCount * 3 + 2 >= _solidVertsFill.Length)
                     break;
 
                 _solidVertsFill[_solidFillCount * 3].Position = new Vector3(vertices[0], -depth);
@@ -399,7 +399,7 @@ namespace Dragonfly
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (_solidFillCount * 3 + 2 >= _maxVertices)
+                if (_solidFillCount * 3 + 2 >= _solidVertsFill.Length)
                     break;
 
                 _solidVertsFill[_solidFillCount * 3].Position = new Vector3(vertices[0], -depth);
@@ -428,7 +428,7 @@ namespace Dragonfly
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (startFillCount * 3 + 2 >= _maxVertices)
+                if (startFillCount * 3 + 2 >= _solidVertsFill.Length)
                     break;
 
                 _solidVertsFill[startFillCount * 3].Position = new Vector3(vertices[0], -depth);
@@ -458,7 +458,7 @@ namespace Dragonfly
 
             for (int i = 0; i < numTriangles; i++)
             {
-                if (startFillCount * 3 + 2 >= _maxVertices)
+                if (startFillCount * 3 + 2 >= _solidVertsFill.Length)
                     break;
 
                 _solidVertsFill[startFillCount * 3].Position.X = vertices[i * 3].X;
@@ -502,7 +502,7 @@ namespace Dragonfly
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (_texFillCount * 3 + 2 >= _maxVertices)
+                if (_texFillCount * 3 + 2 >= _texVertsFill.Length)
                     break;
 
                 _texVertsFill[_texFillCount * 3].Position.X = vertices[0].X;
@@ -542,7 +542,7 @@ namespace Dragonfly
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (_fillCount * 3 + 2 >= _maxVertices)
+                if (_fillCount * 3 + 2 >= _texVertsFill.Length)
                     break;
 
                 _texVertsFill[_fillCount * 3].Position = new Vector3(vertices[0], -depth);

@@ -118,6 +118,11 @@ namespace Dragonfly
             _screens.Remove(_activeScreen);
             listLength = _screens.Count;
 
+            // The stored indexes of screens after the removed one move down with them
+            if (_focusedScreenIndex > i) --_focusedScreenIndex;
+            if (_enteringScreenIndex > i) --_enteringScreenIndex;
+            if (_exitingScreenIndex > i) --_exitingScreenIndex;
+
             // Update the current index after screen removal so we don't update a screen twice 
             --i;
           }

@@ -71,9 +71,9 @@ namespace Dragonfly
     public override void HandleInput()
     {
 
-      for (PlayerIndex i = PlayerIndex.One; i < PlayerIndex.One + 3; ++i)
+      for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; ++i)
       {
-        if (xCore.Input.IsButtonTriggered(Buttons.Start))
+        if (xCore.Input.IsButtonTriggered(Buttons.Start, i))
         {
           xCore.Input.SetActiveController(i);
           _splash.MoveVertically(50f);

@@ -337,7 +337,7 @@ namespace Dragonfly
         {
             PresentationParameters pp = gd.PresentationParameters;
 
-            int size = gd.GraphicsProfile == GraphicsProfile.HiDef ? 1024 : 2048;
+            int size = gd.GraphicsProfile == GraphicsProfile.HiDef ? 2048 : 1024;
 
             for (int i = 0; i < _numRenderTargets; ++i)
             {

@@ -183,7 +183,7 @@ namespace Dragonfly
 
         public Color IconColor
         {
-            set { _icon.Color = value; }
+            set { if (_icon != null) _icon.Color = value; }
         }
 
         public Color TextColor
