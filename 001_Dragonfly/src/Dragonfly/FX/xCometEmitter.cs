@@ -93,7 +93,7 @@ namespace Dragonfly
             _particle.Elapsed = 0f;
             _particle.Position = Position;
 
-			_particle.Duration += ParticleLifetimeRange * (ParticleSpeedRange - _particle.Speed) / ParticleSpeedRange;
+			if(ParticleSpeedRange != 0f) _particle.Duration += ParticleLifetimeRange * (ParticleSpeed + ParticleSpeedRange - _particle.Speed) / ParticleSpeedRange;
 
             _active.Add(_particle);
 

@@ -64,7 +64,7 @@ namespace Dragonfly
 
 					_particle.Color.A = (byte)(Math.Pow(1f - _lifeRatio, 0.5d) * 255d);
 
-					_particle.Scale = _particle.InitialScale + _particle.ScaleRange * _lifeRatio;
+					_particle.Scale = _particle.InitialScale + _particle.ScaleRange * _particle.Elapsed;
 				} else {
                     _pool.Enqueue(_particle);
                     _active.Remove(_particle);
@@ -101,6 +101,7 @@ namespace Dragonfly
                 _particle = _pool.Dequeue();
 
 				_particle.InitialScale = InitialScale;
+				_particle.Drag = Drag;
 				_particle.Speed = ParticleSpeed + ParticleSpeedRange * (float)_rand.NextDouble();
 				_particle.Heading = ParticleHeading + ParticleHeadingRange * ((float)_rand.NextDouble() - 0.5f);
 				_particle.Duration = ParticleLifetime + ParticleLifetimeRange * (float)_rand.NextDouble();

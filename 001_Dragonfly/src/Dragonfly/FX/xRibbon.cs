@@ -44,7 +44,7 @@ namespace Dragonfly
 
 			_vertsFillCount = 0;
 
-            for (i = 0; i < _activeIndex - 1; i++)
+            for (i = 0; i < _activeIndex; i++)
             {
                 node = _active[i];
                 if (i > 0)

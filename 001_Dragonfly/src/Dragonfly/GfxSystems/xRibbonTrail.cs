@@ -94,7 +94,7 @@ namespace Dragonfly
                     // percentage being completed
                     alpha = node.Elapsed / node.Duration;
                     // fade colour
-                    node.Color = Color.Lerp(node.Color, Color.Transparent, alpha);
+                    node.Color = Color.Lerp(this.Color, Color.Transparent, alpha);
                     // check if conditions are met
                     if (IsRelativePositionEnabled)
                     {

@@ -92,7 +92,7 @@ namespace Dragonfly
 
                     _lifeRatio = _particle.Elapsed / _particle.Duration;
                     _particle.Color.A = (byte)((1.0f - _lifeRatio) * 255);
-                    _particle.Scale = _particle.InitialScale + _particle.ScaleRange * _lifeRatio;                    
+                    _particle.Scale = _particle.InitialScale + _particle.ScaleRange * _particle.Elapsed;                    
                 }
                 else
                 {
@@ -161,6 +161,7 @@ namespace Dragonfly
 
             _particle = _pool.Dequeue();
             _particle.InitialScale = InitialScale;
+            _particle.Drag = Drag;
             _particle.Speed = ParticleSpeed + ParticleSpeedRange * (float)_rand.NextDouble();
             _particle.Heading = this.ParticleHeading + ParticleHeadingRange * ((float)_rand.NextDouble() - 0.5f);
             _particle.Duration = ParticleLifetime + ParticleLifetimeRange * (float)_rand.NextDouble();
@@ -214,6 +215,7 @@ namespace Dragonfly
                 _particle = _pool.Dequeue();
 
                 _particle.InitialScale = InitialScale;
+                _particle.Drag = Drag;
                 _particle.Speed = ParticleSpeed + ParticleSpeedRange * (float)_rand.NextDouble();
                 _particle.Heading = this.ParticleHeading + ParticleHeadingRange * ((float)_rand.NextDouble() - 0.5f);
                 _particle.Duration = ParticleLifetime + ParticleLifetimeRange * (float)_rand.NextDouble();

@@ -263,6 +263,11 @@ namespace Dragonfly
 			Matrix.CreateTranslation(ref _v3d, out _viewportMatrix);
 			Transform = _translationMatrix * _rotationMatrix * _scaleMatrix * _viewportMatrix;
 
+            if (IsScaleMatrixEnabled)
+            {
+                Matrix.Multiply(ref Transform, ref ScaleMatrix, out Transform);
+            }
+
 			// camera matrices
 			Matrix.CreateTranslation(-Position.X, -Position.Y, 0, out ViewMatrix);
 			Matrix.CreateOrthographicOffCenter(-Viewport.X / (2.0f * Zoom), Viewport.X / (2.0f * Zoom), Viewport.Y / (2.0f * Zoom), -Viewport.Y / (2.0f * Zoom), 0.0f, 1.0f, out ProjMatrix);

@@ -31,6 +31,7 @@ namespace Dragonfly
         {
             _camera = new xCamera2D();
             _camera.Zoom = cameraZoom;
+            _camera.TargetZoom = cameraZoom;
         }
 
         public void Update()
