@@ -71,7 +71,7 @@ namespace Dragonfly
     public override void HandleInput()
     {
 
-      for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; ++i)
+      for (PlayerIndex i = PlayerIndex.One; i < PlayerIndex.One + 3; ++i)
       {
         if (xCore.Input.IsButtonTriggered(Buttons.Start, i))
         {
