@@ -71,6 +71,29 @@ namespace XtremeJoyride.Tests.Dragonfly
         }
 
         [Fact]
+        public void CreateThickLineAppendsToTheCallersList()
+        {
+            Vector2[] earlier = { new Vector2(5, 5), new Vector2(6, 5), new Vector2(5, 6) };
+            List<Vector2[]> triangles = new List<Vector2[]> { earlier };
+
+            xPolygonTools.CreateThickLine(new Vector2(0, 0), new Vector2(10, 0), 2f, triangles);
+
+            Assert.Equal(new[] { new Vector2(5, 5), new Vector2(6, 5), new Vector2(5, 6) }, triangles[0]);
+            Assert.Equal(new[] { new Vector2(-1, 2), new Vector2(11, 2), new Vector2(-1, -2) }, triangles[1]);
+            Assert.Equal(new[] { new Vector2(-1, -2), new Vector2(11, 2), new Vector2(11, -2) }, triangles[2]);
+        }
+
+        [Fact]
+        public void PadGrowsTheSpriteOnBothSides()
+        {
+            xSprite sprite = new xSprite() { SourceRectangle = new Rectangle(10, 20, 30, 40) };
+
+            sprite.Pad(new Vector2(4, 6));
+
+            Assert.Equal(new Rectangle(8, 17, 34, 46), sprite.SourceRectangle);
+        }
+
+        [Fact]
         public void ChassisOutlineJsonReadsIntoVertexData()
         {
             string json = "[{\"Name\":\"phys_car_truck\",\"X\":[55,75,79],\"Y\":[0,0,13]},{\"Name\":\"phys_car_rally\",\"X\":[3,11],\"Y\":[0,3]}]";

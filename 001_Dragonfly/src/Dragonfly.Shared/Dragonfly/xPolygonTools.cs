@@ -170,13 +170,13 @@ namespace Dragonfly
             result.Add(new Vector2[3]);
             result.Add(new Vector2[3]);
 
-            result[0][0] = point1;
-            result[0][1] = point3;
-            result[0][2] = point2;
+            result[result.Count - 2][0] = point1;
+            result[result.Count - 2][1] = point3;
+            result[result.Count - 2][2] = point2;
 
-            result[1][0] = point2;
-            result[1][1] = point3;
-            result[1][2] = point4;
+            result[result.Count - 1][0] = point2;
+            result[result.Count - 1][1] = point3;
+            result[result.Count - 1][2] = point4;
 
             //start Dot
             int count = result.Count;

@@ -51,6 +51,7 @@ namespace Dragonfly
 			set {
 				_shadePosition = value;
 				_textPosition = value;
+				_background.Position = value;
 			}
 		}
 

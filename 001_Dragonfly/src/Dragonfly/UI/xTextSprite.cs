@@ -87,7 +87,7 @@ namespace Dragonfly
 			set {
 				_isWrapTextEnabled = value;
 				if(_isWrapTextEnabled == true) {
-					Text = xTextSprite.ProcessWrap(_text, _font, MaxWidth);
+					Text = _text.ToString();
 				} else {
 					Text = xTextSprite.RemoveWrap(_text).ToString();
 				}

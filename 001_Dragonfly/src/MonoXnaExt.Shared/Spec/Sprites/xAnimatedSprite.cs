@@ -43,6 +43,7 @@ namespace Dragonfly
 
             SourceRectangle.Width = (int)FrameSize.X;
             SourceRectangle.Height = (int)FrameSize.Y;
+            RefreshOrigin();
         }
 
         #endregion

@@ -84,6 +84,7 @@ namespace Dragonfly
             SourceRectangle.Y = top;
             SourceRectangle.Width = width;
             SourceRectangle.Height = height;
+            RefreshOrigin();
         }
 
         public xSprite(Texture2D texture, 
@@ -151,10 +152,10 @@ namespace Dragonfly
 
         /// <summary>
         /// Just to add something that resembles RAII. <br></br>On disbanding a xSprite you need to release the texture.
+        /// The texture itself stays alive: the content, its spritesheet or clones may share it.
         /// </summary>
         public void Dispose()
         {
-            Texture.Dispose();
             Texture = null;
         }
 
@@ -166,8 +167,8 @@ namespace Dragonfly
         {
             SourceRectangle.X -= (int)(padding.X * 0.5f);
             SourceRectangle.Y -= (int)(padding.Y * 0.5f);
-            SourceRectangle.Width  += (int)(padding.X * 0.5f);
-            SourceRectangle.Height += (int)(padding.Y * 0.5f);
+            SourceRectangle.Width  += (int)padding.X;
+            SourceRectangle.Height += (int)padding.Y;
         }
 
         /// <summary>
