@@ -74,7 +74,7 @@ namespace Dragonfly {
 		// AddLegacySpritesheet
 		//=============================================================================================================
 		public void AddLegacySpritesheet( string sheetName, string path ) {
-			AddTex( sheetName.Replace( "ss_", "sst_" ), path );
+			AddTex( "sst_" + sheetName.Substring( 3 ), path );
 			Dictionary<string, Rectangle> xmlData = _content.Load<Dictionary<string, Rectangle>>( path + "/" + sheetName );
 			Add( sheetName, new xSpritesheet( xmlData, sheetName, this ) );
 		}
@@ -85,7 +85,7 @@ namespace Dragonfly {
 		/// <param name="sheetName"></param>
 		/// <param name="path"></param>
 		public void AddSpritesheet(string sheetName, string path) {
-			AddTex(sheetName.Replace("ss_", "sst_"), path);
+			AddTex("sst_" + sheetName.Substring(3), path);
 			TextureAtlas info = _content.Load<TextureAtlas>(path + "/" + sheetName);
 			Add(sheetName, new xSpritesheet(info, sheetName, this));
 		}

@@ -22,7 +22,7 @@ namespace Dragonfly
 			_texture = texture;
 		}
 
-		public xSpritesheet(Dictionary<string, Rectangle> sourceRects, string name, xAssetManager assets) : this(assets.GetTex(name.Replace("ss_", "sst_")), sourceRects, name) {
+		public xSpritesheet(Dictionary<string, Rectangle> sourceRects, string name, xAssetManager assets) : this(assets.GetTex("sst_" + name.Substring(3)), sourceRects, name) {
 		}
 
         public xSpritesheet(TextureAtlas atlas, string name, xAssetManager assets)
@@ -35,7 +35,7 @@ namespace Dragonfly
                 _sourceRects.Add(r.Key.Replace(".png", string.Empty), r.Value.Bounds);
             }
 
-            _texture = assets.GetTex(name.Replace("ss_", "sst_"));
+            _texture = assets.GetTex("sst_" + name.Substring(3));
         }
 
 		public xSprite GetSprite(string spriteName) {

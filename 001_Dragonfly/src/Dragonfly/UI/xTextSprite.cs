@@ -144,7 +144,7 @@ namespace Dragonfly
 			string[] wordArray = text.ToString().Split(' ');
 
 			foreach (String word in wordArray) {
-				if (font.MeasureString(line + word).Length() > width) {
+				if (font.MeasureString(line + word).X > width) {
 					returnString = returnString + line + '\n';
 					line = string.Empty;
 				}
@@ -157,7 +157,7 @@ namespace Dragonfly
 		//Static method that removes the wrapping
         public static StringBuilder RemoveWrap(StringBuilder text)
         {
-            return text.Replace('\n', ' ');
+            return text.Replace(" \n", " ").Replace('\n', ' ');
         }
 	}
 }

@@ -15,7 +15,7 @@ namespace Dragonfly
         public xSplash(float duration, ContentManager content)
         {
             Texture2D texture = content.Load<Texture2D>("Graphics/x_ui_logo");
-            _banner = new xImageBanner(texture, 110, 5, 5, new Vector2(640, 360), 4f);
+            _banner = new xImageBanner(texture, 110, 5, 5, new Vector2(640, 360), duration);
             _banner.EntryCompleted += onBannerEntryCompleted;
             _banner.ExitCompleted += onBannerExitCompleted;
             _banner.TranslationCompleted += onBannerTranslationCompleted;
