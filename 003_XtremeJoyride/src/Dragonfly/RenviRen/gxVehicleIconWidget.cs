@@ -145,6 +145,7 @@ namespace RenviRen
             gxVehicleData data = gxProfile.Instance.GetVehicleData(type);
             gxWheelRimData rimData = data.WheelRimData;
             _vehicleData = data;
+            _decalType = data.DecalType;
 
             // Get the necessary sprite names.
             string vehicleSheet = GetVehicleSprite(type);
@@ -243,7 +244,7 @@ namespace RenviRen
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Center;
             _decalSprite.Layer = 0.7f;
-            _decalSprite.Color = data.DecalType > -1 ? data.RealDecalColor : Color.Transparent;
+            _decalSprite.Color = decalType > -1 ? data.RealDecalColor : Color.Transparent;
             _decalSprite.Scale = _spriteScale;
             _decalSprite.Position = _chassisSprite.Position;
         }
@@ -258,12 +259,14 @@ namespace RenviRen
 
             // Update member data.
             _vehicleData = data;
+            _decalType = data.DecalType;
 
             // Save some values.
             Vector2 oldPosition = _chassisSprite.Position;
 
             // Get the necessary sprite names.
             string vehicleSheet = GetVehicleSprite(type);
+            string decalSheet = GetDecalSprite(type, data.DecalType);
             string rimSheet = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
 
             // Chassis sprite.
@@ -275,15 +278,16 @@ namespace RenviRen
             _chassisSprite.Position = oldPosition;
 
             // Decal sprite.
-            _decalSprite = xSprite.CreateFromSpritesheet(vehicleSheet, "ss_objects", assets);
+            _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Center;
-            _decalSprite.Layer = 0.8f;
-            _decalSprite.Color = data.DecalColor;
+            _decalSprite.Layer = 0.7f;
+            _decalSprite.Color = data.DecalType > -1 ? data.RealDecalColor : Color.Transparent;
+            _decalSprite.Position = oldPosition;
 
             // Calculate sprite scale.
             // Default car width in header card is 130 pixels.
-            _spriteScale = 130.0f / _chassisSprite.SourceRectangle.Width;
+            _spriteScale = 130.0f / _chassisSprite.SourceRectangle.Width * _bgSprite.Scale;
             _chassisSprite.Scale = _spriteScale;
             _decalSprite.Scale = _spriteScale;
 

@@ -152,8 +152,9 @@ namespace RenviRen
         {
             Type = type;
 
+            Vector2 oldPosition = _icon.Position;
             _icon = new gxVehicleIconWidget(type, assets);
-            _icon.Position = new Vector2(40.0f, 0.0f);
+            _icon.Position = oldPosition;
 
             _details[1].Text = _icon.Name;
 

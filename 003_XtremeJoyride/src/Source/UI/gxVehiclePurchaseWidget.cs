@@ -78,6 +78,7 @@ namespace RenviRen
             _ratings.Add(new gxRatingWidget(_icon.Specs.Control, screen.SharedAssets));
             _ratings.Add(new gxRatingWidget(_icon.Specs.Strength, screen.SharedAssets));
             
+            _ratings[0].NumStarsSupplementary = data.SpeedUpgrade;
             _ratings[1].NumStarsSupplementary = data.ControlUpgrade;
             _ratings[2].NumStarsSupplementary = data.StrengthUpgrade;
         }

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Dragonfly;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using RenviRen;
+using Xunit;
+
+namespace XtremeJoyride.Tests.Screens
+{
+    // The widgets of the customize screen, the rating stars and the run's health icons, built as the game builds them.
+    [Collection("xCore")]
+    public class WidgetsTests : IDisposable
+    {
+        // the other tests find the game on its main menu
+        public void Dispose()
+        {
+            TestGame.Run(() => xCore.Screens.GotoNow("main"));
+            TestGame.Frames(2);
+        }
+
+        private static T field<T>(object owner, string name)
+        {
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
+            {
+                type = type.BaseType;
+            }
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        // the customize screen for the truck, whose assets hold every sprite the widgets use
+        private static xScreen customize()
+        {
+            TestGame.Run(() => { gxCustomizeScreen.VehicleType = 0; xCore.Screens.GotoNow("customize"); });
+            TestGame.FramesUntil(() => !xCore.Screens.FocusedScreen.IsForceActivated);
+            return TestGame.Run(() => xCore.Screens.FocusedScreen);
+        }
+
+        [Fact]
+        public void AnIconSwitchedToAnotherVehicleLooksAsOneBuiltForIt()
+        {
+            xAssetManager assets = customize().SharedAssets;
+            TestGame.Run(() =>
+            {
+                gxVehicleData rally = gxProfile.Instance.GetVehicleData(1);
+                int decal = rally.DecalType;
+                rally.DecalType = 2;
+                try
+                {
+                    gxVehicleIconWidget switched = new gxVehicleIconWidget(0, 0.5f, assets);
+                    switched.Position = new Vector2(100, 200);
+                    switched.SetVehicle(1, assets);
+                    gxVehicleIconWidget built = new gxVehicleIconWidget(1, 0.5f, assets);
+                    built.Position = new Vector2(100, 200);
+
+                    foreach (string name in new[] { "_chassisSprite", "_decalSprite" })
+                    {
+                        xSprite sprite = field<xSprite>(switched, name), expected = field<xSprite>(built, name);
+                        Assert.Equal(expected.SourceRectangle, sprite.SourceRectangle);
+                        Assert.Equal(expected.Layer, sprite.Layer);
+                        Assert.Equal(expected.Color, sprite.Color);
+                        Assert.Equal(expected.Scale, sprite.Scale);
+                        Assert.Equal(expected.Position, sprite.Position);
+                    }
+                    Assert.Equal(field<xSprite[]>(built, "_wheelSprites")[0].Scale, field<xSprite[]>(switched, "_wheelSprites")[0].Scale);
+                }
+                finally
+                {
+                    rally.DecalType = decal;
+                }
+            });
+        }
+
+        [Fact]
+        public void AnIconsDecalTakesTheDecalColorOnlyWhileItShowsADecal()
+        {
+            xAssetManager assets = customize().SharedAssets;
+            TestGame.Run(() =>
+            {
+                gxVehicleData truck = gxProfile.Instance.GetVehicleData(0);
+                int decal = truck.DecalType;
+                truck.DecalType = -1;
+                try
+                {
+                    gxVehicleIconWidget icon = new gxVehicleIconWidget(0, assets);
+                    icon.DecalColor = Color.Gold;
+                    Assert.Equal(Color.Transparent, icon.DecalColor);
+
+                    // the decal shown is the one asked for, whatever the profile held before
+                    icon.SetDecal(1, assets);
+                    Assert.Equal(truck.RealDecalColor, icon.DecalColor);
+                    truck.DecalType = 1;
+                    icon.SetDecal(-1, assets);
+                    Assert.Equal(Color.Transparent, icon.DecalColor);
+                }
+                finally
+                {
+                    truck.DecalType = decal;
+                }
+            });
+        }
+    }
+}
