@@ -101,5 +101,53 @@ namespace XtremeJoyride.Tests.Screens
                 }
             });
         }
+
+        [Fact]
+        public void RefreshedRimsAndDecalsKeepTheirOwnLocksAndTheBareCarStaysBare()
+        {
+            xScreen screen = customize();
+            TestGame.Run(() =>
+            {
+                bool[] packs = gxProfile.Instance.Data.Inventory.IsRimPackUnlocked;
+                bool[] decals = gxProfile.Instance.GetVehicleData(0).IsDecalUnlocked;
+                bool[] kept = { packs[0], packs[1], decals[1] };
+                packs[0] = true;
+                packs[1] = false;
+                decals[1] = false;
+                try
+                {
+                    // the truck is owned; the rims are four a pack, the decal tiles start with the bare car
+                    List<gxRimSelectWidget> rims = field<List<gxRimSelectWidget>>(screen, "_rims");
+                    List<gxDecalSelectWidget> tiles = field<List<gxDecalSelectWidget>>(screen, "_decals");
+                    rims.ForEach(rim => rim.Refresh());
+                    tiles.ForEach(tile => tile.Refresh());
+
+                    Assert.True(rims[0].IsUnlocked);
+                    Assert.False(rims[4].IsUnlocked);
+                    Assert.False(tiles[2].IsUnlocked);
+                    Assert.Equal(Color.Transparent, tiles[0].DecalColor);
+                }
+                finally
+                {
+                    packs[0] = kept[0];
+                    packs[1] = kept[1];
+                    decals[1] = kept[2];
+                }
+            });
+        }
+
+        [Fact]
+        public void TheColorSliderShowsAYellowGreenInItsSecondQuarter()
+        {
+            xScreen screen = customize();
+            gxColorSliderWidget slider = TestGame.Run(() => field<gxColorSliderWidget>(screen, "_colorSlider"));
+            TestGame.Run(() =>
+            {
+                // halfway from yellow to green: three eighths along the slider
+                slider.Color = new Color(128, 255, 0);
+                float handle = field<xNullSprite>(slider, "_slider").Position.X - field<xSpriteTouchButton>(slider, "_button").Position.X;
+                Assert.InRange(handle / 460f, 0.36f, 0.39f);
+            });
+        }
     }
 }

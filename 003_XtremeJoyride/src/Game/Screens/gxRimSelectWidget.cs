@@ -317,7 +317,7 @@ namespace RenviRen {
 			_wheelSprites[1].Color = vehData.WheelRimColor;
 			_wheelSprites[2].Color = vehData.WheelBaseColor;
 			_wheelSprites[3].Color = vehData.WheelBaseColor;
-			IsUnlocked = !vehData.IsUnlocked;
+			IsUnlocked = gxProfile.Instance.IsRimPackUnlocked(PackType);
 		}
 
 		public void Select() {

@@ -126,6 +126,11 @@ namespace RenviRen
             _bgSprite.Draw(sb);
             _textButtons[0].Draw(sb);
             _textButtons[1].Draw(sb);
+
+            for (int i = 0; i < 3; i++)
+            {
+                _colorTexts[i].Draw(sb);
+            }
         }
 
         private void onColorModeButtonReleased(Object sender, EventArgs e)
@@ -220,14 +225,14 @@ namespace RenviRen
             }
             else
             {
-                if (_colorValue.R > 0 && _colorValue.G > 0)
+                if (_colorValue.R == 255 && _colorValue.G > 0)
                 {
                     colorValue = 1f - ((255 - _colorValue.G) / 255f);
                     colorValue = colorValue * .25f;
                 }
                 else if (_colorValue.R > 0 && _colorValue.G > 0)
                 {
-                    colorValue = 1f - ((255 - _colorValue.B) / 255f);
+                    colorValue = (255 - _colorValue.R) / 255f;
                     colorValue = .25f + colorValue * .25f;
                 }
                 else if (_colorValue.G > 0 && _colorValue.B > 0)

@@ -154,6 +154,11 @@ namespace RenviRen
                 gxProfile.Instance.SaveProfile();
                 SetVehicle(VehicleType);
 
+                if (gxSoundManager.Instance.IsSoundFxEnabled)
+                {
+                    _purchaseSoundEffect.Play();
+                }
+
                 if (UpgradePurchased != null)
                 {
                     UpgradePurchased(this, null);

@@ -160,13 +160,13 @@ namespace RenviRen
             gxVehicleData vehicleData = gxProfile.Instance.GetVehicleData(VehicleType);
 
             _chassisSprite.Color = vehicleData.ChassisColor;
-            _decalSprite.Color = vehicleData.DecalColor;
+            _decalSprite.Color = DecalType <= -1 ? Color.Transparent : vehicleData.RealDecalColor;
             _wheelSprites[0].Color = vehicleData.WheelRimColor;
             _wheelSprites[1].Color = vehicleData.WheelRimColor;
             _wheelSprites[2].Color = vehicleData.WheelBaseColor;
             _wheelSprites[3].Color = vehicleData.WheelBaseColor;
 
-            IsUnlocked = vehicleData.IsUnlocked;
+            IsUnlocked = DecalType == -1 || vehicleData.IsDecalUnlocked[DecalType];
         }
 
         public void Select() { if (IsUnlocked) IsSelected = true; }
