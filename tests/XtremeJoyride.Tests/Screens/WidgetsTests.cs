@@ -149,5 +149,28 @@ namespace XtremeJoyride.Tests.Screens
                 Assert.InRange(handle / 460f, 0.36f, 0.39f);
             });
         }
+
+        [Fact]
+        public void RightAlignedRatingStarsEndOnTheirPositionAndKeepTheirOpacity()
+        {
+            xAssetManager assets = customize().SharedAssets;
+            TestGame.Run(() =>
+            {
+                SpriteBatch sb = new SpriteBatch(TestGame.Game.GraphicsDevice);
+                foreach (gxRatingWidget rating in new[] { new gxRatingWidget(2, assets), new gxRatingWidget(2, 3, assets) })
+                {
+                    rating.Alignment = xHorizontalAlignment.Right;
+                    rating.Position = new Vector2(400, 100);
+                    rating.Opacity = 100;
+                    sb.Begin();
+                    rating.Draw(sb);
+                    sb.End();
+
+                    // the border of the last star is drawn last
+                    Assert.Equal(new Vector2(400, 100), field<xSprite[]>(rating, "_starSprites")[1].Position);
+                    Assert.Equal(100, rating.Opacity);
+                }
+            });
+        }
     }
 }

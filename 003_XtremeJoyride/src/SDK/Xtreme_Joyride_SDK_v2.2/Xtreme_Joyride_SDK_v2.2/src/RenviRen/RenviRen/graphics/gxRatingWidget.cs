@@ -121,8 +121,7 @@ namespace RenviRen
             _starSprites[1].Color = Color.White;
             _starSprites[1].Layer = 0.4f;
 
-            float starSize = _starSprites[0].SourceRectangle.Width;
-            float totalWidth = (starSize + _starSpacing) * (_numStarsAvailable - 1);
+            float totalWidth = _starSpacing * (_numStarsAvailable - 1);
             _width = totalWidth;
         }
 
@@ -137,6 +136,7 @@ namespace RenviRen
         {
             _numStarsAchieved = numStarsAchieved;
             _numStarsAvailable = numStarsAvailable;
+            _width = _starSpacing * (_numStarsAvailable - 1);
         }
 
         #endregion
@@ -158,8 +158,8 @@ namespace RenviRen
                     {
                         _starSprites[0].Position.X = _starPosition.X + i * _starSpacing;
                     }
-                    _starSprites[0].Color = (i >= _numStarsAchieved) ?
-                        Color.OrangeRed : _starColor;
+                    _starSprites[0].Color = new Color((i >= _numStarsAchieved) ?
+                        Color.OrangeRed : _starColor, Opacity);
                     _starSprites[0].Draw(sb);
                 }
                 if (_orientation == xOrientation.Lateral)
@@ -182,7 +182,7 @@ namespace RenviRen
             }
             else if (_alignment == xHorizontalAlignment.Center)
             {
-                if (_orientation == xOrientation.Vertical)
+                if (_orientation != xOrientation.Lateral)
                 {
                     _starPosition.X = _position.X - _width / 2;
                     _starPosition.Y = _position.Y;
@@ -195,7 +195,7 @@ namespace RenviRen
             }
             else
             {
-                if (_orientation == xOrientation.Vertical)
+                if (_orientation != xOrientation.Lateral)
                 {
                     _starPosition.X = _position.X - _width;
                     _starPosition.Y = _position.Y;
