@@ -172,5 +172,46 @@ namespace XtremeJoyride.Tests.Screens
                 }
             });
         }
+
+        [Fact]
+        public void TheRunShowsEveryHealthIconDimsTheLostOnesAndBeatsTheLastOne()
+        {
+            TestGame.Frames(2);
+            TestGame.Run(() => gxGameScreen.StartInstant(gxGameModes.Classic));
+            TestGame.FramesUntil(() => gxLevelManager.Instance.Vehicle.IsWheelOnGround && gxLevelManager.Instance.Vehicle.Speed > 1.0f);
+            gxController controller = TestGame.Run(() => (gxController)gxLevelManager.Instance.Controller);
+            xSprite[] icons = TestGame.Run(() => field<xSprite[]>(controller, "_healthSprites"));
+
+            // drawn alone on a clear target, each icon covers its own place
+            TestGame.Run(() =>
+            {
+                GraphicsDevice device = TestGame.Game.GraphicsDevice;
+                RenderTarget2D target = new RenderTarget2D(device, 800, 480);
+                SpriteBatch sb = new SpriteBatch(device);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                sb.Begin();
+                typeof(gxController).GetMethod("drawHealthSprites", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { sb });
+                sb.End();
+                device.SetRenderTarget(null);
+
+                Color[] pixel = new Color[1];
+                foreach (xSprite icon in icons)
+                {
+                    target.GetData(0, new Rectangle((int)icon.Position.X, (int)icon.Position.Y, 1, 1), pixel, 0, 1);
+                    Assert.NotEqual(0, pixel[0].A);
+                }
+            });
+
+            // hit until one health is left, each hit's animation played out
+            for (int i = 1; i < icons.Length; i++)
+            {
+                TestGame.Run(() => controller.TriggerHealthLoss());
+                TestGame.Frames(120);
+            }
+            Assert.Equal(Color.Black * 0.3f, TestGame.Run(() => icons[1].Color));
+            TestGame.FramesUntil(() => icons[0].Scale > 1f, 2f, "the last icon does not beat");
+            Assert.Equal(1f, TestGame.Run(() => icons[1].Scale));
+        }
     }
 }

@@ -402,7 +402,7 @@ namespace RenviRen
 
 		protected void drawHealthSprites( SpriteBatch sb )
 		{
-			for ( int i = 1; i < _maxHealth; i++ )
+			for ( int i = 0; i < _maxHealth; i++ )
 			{
 				_healthSprites[i].Draw( sb );
 			}
@@ -462,8 +462,11 @@ namespace RenviRen
 				_healthSprites[i].Color = Color.Black * 0.3f;
 			}
 
-			_healthSprites[1].Scale = _healthSprites[0].Scale;
-			_healthSprites[1].Color = _healthSprites[0].Color;
+			if ( _activeHealth > 1 )
+			{
+				_healthSprites[1].Scale = _healthSprites[0].Scale;
+				_healthSprites[1].Color = _healthSprites[0].Color;
+			}
 		}
 
 		protected void onGameover( object sender, EventArgs e )
@@ -618,11 +621,11 @@ namespace RenviRen
 
 					if ( _heartbeatMode == 0 )
 					{
-						_healthSprites[1].Scale = 1f + 0.2f * (float)Math.Abs( Math.Sin( MathHelper.TwoPi * _heartbeatTimer.Progress ) );
+						_healthSprites[0].Scale = 1f + 0.2f * (float)Math.Abs( Math.Sin( MathHelper.TwoPi * _heartbeatTimer.Progress ) );
 					}
 					else
 					{
-						_healthSprites[1].Scale = 1f;
+						_healthSprites[0].Scale = 1f;
 					}
 				}
 			}
