@@ -149,6 +149,29 @@ namespace XtremeJoyride.Tests.Gameplay
         }
 
         [Fact]
+        public void InCruiseTheFirstHillStaysUnderACarStillFarBackOnIt()
+        {
+            start(gxGameModes.Cruise);
+            gxTerrainSegment[] terrain = TestGame.Run(() => (gxTerrainSegment[])member(gameMode, "_terrain"));
+            gxAiManager traffic = TestGame.Run(() => (gxAiManager)member(gameMode, "_aiManager"));
+            gxTerrainSegment first = terrain[0];
+            float end = first.TrailingEdge.X;
+            TestGame.FramesUntil(() => vehicle.Position.X > end - 2300.0f, 60);
+
+            // traffic within reach of the player: one car just past the first hill's end, one more than 50 m before it
+            gxAiVehicle lagging = TestGame.Run(() =>
+            {
+                xAssetManager assets = (xAssetManager)member(gameMode, "_assets");
+                traffic.Deploy(new Vector2(end + 100, terrain[1].GetNearestVertex(end / 100 + 1).Y * 100 - 100), 0, assets);
+                return traffic.Deploy(new Vector2(end - 5240, first.GetNearestVertex(end / 100 - 52.4f).Y * 100 - 100), 0, assets);
+            });
+            TestGame.Frames(2);
+
+            Assert.Contains(lagging, TestGame.Run(() => traffic.ActiveVehicles));
+            Assert.Same(first, terrain[0]);
+        }
+
+        [Fact]
         public void TheLevelModeLoadsTest0AndDrivesOnItsGround()
         {
             start(gxGameModes.Level);

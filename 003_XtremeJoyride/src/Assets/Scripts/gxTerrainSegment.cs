@@ -113,6 +113,16 @@ namespace RenviRen
 				this._body.CollisionCategories = Category.Cat2;
 				this._body.CollidesWith = Category.All;
 			}
+			else
+			{
+				for (int i = 0; i < vertexCount; i++)
+				{
+					if (points[i].Y > _baseline)
+						_baseline = points[i].Y;
+
+					Pts[i] = points[i];
+				}
+			}
 
 			CreateGraphics(vertexCount);
 		}
@@ -161,7 +171,8 @@ namespace RenviRen
 		
 		public void Destroy()
 		{
-			_body.Dispose();
+			if (_body != null)
+				_body.Dispose();
 		}
 		
 		public Vector2 GetNearestVertex(float x)
@@ -255,8 +266,8 @@ namespace RenviRen
 				}
 				else {
 					switch (wavetype) {
-						case 0: //set equal to prev
-							_sliceVerts[j].X = _sliceVerts[j - 1].X;
+						case 0: //level with prev
+							_sliceVerts[j].X = _sliceVerts[j - 1].X + minSize_x;
 							_sliceVerts[j].Y = _sliceVerts[j - 1].Y;
 							break;
 						case 1: //Positive slope
@@ -562,7 +573,7 @@ namespace RenviRen
 			int intensity = 0;
 			var buffer = new List<Vector2[]>();
 
-			var lastSegmentVertex = Vector2.Zero;
+			var lastSegmentVertex = terrainStart;
 			var lastSegmentSliceVertex = Vector2.Zero;
 
 			float currentDistance = 0;

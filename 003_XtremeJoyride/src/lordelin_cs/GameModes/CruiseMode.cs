@@ -168,7 +168,7 @@ namespace RenviRen
                 }
                 else //Vehicle is greater than terrain 1
                 {
-                    if (_terrain[1] != null && System.Math.Abs(_backVehicleX - _terrain[0].TrailingEdge.X) > _bufferDistance) //The vehicle has passed terrain 1
+                    if (_terrain[1] != null && _backVehicleX - _terrain[0].TrailingEdge.X > _bufferDistance) //The vehicle has passed terrain 1
                     {
                         #region Cleanup old Terrain
                         _terrain[0].Destroy();

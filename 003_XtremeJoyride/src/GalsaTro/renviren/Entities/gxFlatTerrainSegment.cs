@@ -100,6 +100,16 @@ namespace RenviRen
                 _body.CollisionCategories = (index == 0) ? CC_TERRAIN_LOWER : CC_TERRAIN_UPPER;
                 _body.CollidesWith = CC_TERRAIN_COLLIDE;
             }
+            else
+            {
+                for (int i = 0; i < vertexCount; i++)
+                {
+                    if (points[i].Y > _baseline)
+                        _baseline = points[i].Y;
+
+                    Pts[i] = points[i];
+                }
+            }
 
             CreateGraphics(vertexCount);
         }
@@ -141,7 +151,8 @@ namespace RenviRen
 
         public void Destroy()
         {
-            _body.Dispose();
+            if (_body != null)
+                _body.Dispose();
         }
 
         public Vector2 GetNearestVertex(float x)
