@@ -40,6 +40,7 @@ namespace RenviRen
 
 		public void Draw(SpriteBatch sb) {
 			ChassisSprite.Draw(sb);
+			DecalSprite.Draw(sb);
 			WheelBaseSprite.Position = WheelSprites[0].Position;
 			WheelBaseSprite.Draw(sb);
 			WheelSprites[0].Draw(sb);

@@ -226,6 +226,7 @@ namespace RenviRen
 
             for (int i = 0; i < size; i++)
             {
+                levelData.SandPhysicsEdges[i].Scale(_levelScale);
                 _sandPhysicsEdges.Add(new gxPhysicsEdge(levelData.SandPhysicsEdges[i], _world));
 
                 _sandPhysicsEdges[i].Friction = .99f;

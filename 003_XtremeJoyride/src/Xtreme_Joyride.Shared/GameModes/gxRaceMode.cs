@@ -216,7 +216,7 @@ namespace RenviRen
 
 			// only the big boost boon works across levels
 			int vLevel = (int)_vehicle.MainBody.xMiscFloat;
-			int bLevel = ((a.xMiscInt == 3) ? a.xMiscInt : b.xMiscInt);
+			int bLevel = (int)((a.xMiscInt == 3) ? a.xMiscFloat : b.xMiscFloat);
 
 			if (vLevel < bLevel) contact.Enabled = false;
 

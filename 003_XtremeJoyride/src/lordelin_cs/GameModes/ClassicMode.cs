@@ -146,7 +146,7 @@ namespace RenviRen
             _distSprite.Text = deltaX.ToString("#,###m",xCore.Culture);
 
             //Update Level
-            if (deltaX >= _distanceToNextLevel)
+            if (deltaX >= _distanceToNextLevel && TerrainIntensity < _thresholdDistances.Length)
             {
                 TerrainIntensity++;
 

@@ -824,6 +824,8 @@ namespace RenviRen
         void stopMotor()
         {
             IsMotorEnabled = false;
+            _springs[0].MotorEnabled = false;
+            _springs[1].MotorEnabled = false;
             _motorTimers[1].Restart();
         }
 
