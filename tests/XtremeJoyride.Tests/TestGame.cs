@@ -101,6 +101,17 @@ namespace XtremeJoyride.Tests
             Run(() => { action(); return true; });
         }
 
+        /// <summary>The value of a private field of the owner, declared by its type or by a base type.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
+            {
+                type = type.BaseType;
+            }
+            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
         /// <summary>Runs n frames (game steps) of the game.</summary>
         public static void Frames(int n)
         {

@@ -15,13 +15,18 @@ namespace XtremeJoyride.Tests.Dragonfly
     [Collection("xCore")]
     public class DragonflyInputTests : IDisposable
     {
-        private class TestScreen : xScreen
+        internal class TestScreen : xScreen
         {
             public TestScreen() : base("test") { }
             public override void Update() { }
             public override void Draw(SpriteBatch sb) { }
             public override void HandleInput() { }
             public override void Load() { }
+
+            public static RenderTarget2D[] RenderTargets
+            {
+                get { return _renderTargets; }
+            }
         }
 
         private readonly TestScreen _screen;

@@ -3,26 +3,13 @@ using Dragonfly;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
+using TestScreen = XtremeJoyride.Tests.Dragonfly.DragonflyInputTests.TestScreen;
 
 namespace XtremeJoyride.Tests.Dragonfly
 {
     [Collection("xCore")]
     public class DragonflyScreenTests
     {
-        private class TestScreen : xScreen
-        {
-            public TestScreen() : base("test") { }
-            public override void Update() { }
-            public override void Draw(SpriteBatch sb) { }
-            public override void HandleInput() { }
-            public override void Load() { }
-
-            public static RenderTarget2D[] RenderTargets
-            {
-                get { return _renderTargets; }
-            }
-        }
-
         private static readonly FieldInfo _graphicsInstance = typeof(xGraphics).GetField("_singleton", BindingFlags.Static | BindingFlags.NonPublic);
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Dragonfly;
 using Microsoft.Xna.Framework;
@@ -35,16 +34,6 @@ namespace XtremeJoyride.Tests.Screens
             show("main");
         }
 
-        private static T field<T>(object owner, string name)
-        {
-            Type type = owner.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-            {
-                type = type.BaseType;
-            }
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         // A new screen takes no input in its first tenth of a second; one left sooner keeps reading the touch
         // panel while hidden (xScreenManager), so each screen is given its tenth.
         private static void show(string id)
@@ -64,7 +53,7 @@ namespace XtremeJoyride.Tests.Screens
         {
             TestGame.Run(() =>
             {
-                Vector2 position = field<Rectangle>(button(), "_hitRect").Center.ToVector2();
+                Vector2 position = TestGame.Field<Rectangle>(button(), "_hitRect").Center.ToVector2();
                 xTouchButtonGroup buttons = xCore.Screens.FocusedScreen.ButtonGroup;
                 buttons.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }));
                 buttons.Update();
@@ -76,11 +65,11 @@ namespace XtremeJoyride.Tests.Screens
 
         private static object purchaseButton(string list, Func<gxPurchaseWidget, bool> which)
         {
-            foreach (gxPurchaseWidget widget in field<IList>(xCore.Screens.FocusedScreen, list))
+            foreach (gxPurchaseWidget widget in TestGame.Field<IList>(xCore.Screens.FocusedScreen, list))
             {
                 if (which(widget))
                 {
-                    return field<object>(widget, "_button");
+                    return TestGame.Field<object>(widget, "_button");
                 }
             }
             return null;
@@ -142,6 +131,17 @@ namespace XtremeJoyride.Tests.Screens
         }
 
         [Fact]
+        public void TheSupportEmailIsAddressedToSupport()
+        {
+            show("settings");
+            // "Send support email", the last button, its top in view at the screen's bottom
+            TestGame.Tap(400, 472);
+
+            // a mail app takes the recipients as a list
+            Assert.Contains("android.intent.extra.EMAIL=[support@game-support.example]", _printed.ToString());
+        }
+
+        [Fact]
         public void TheProfileWidgetAsksForANewNickname()
         {
             string nickname = TestGame.Run(() => gxProfile.Instance.Nickname);
@@ -149,8 +149,8 @@ namespace XtremeJoyride.Tests.Screens
             try
             {
                 answer("Choose a nickname", "Tester", () => TestGame.Tap(60, 25));
-                object widget = TestGame.Run(() => field<object>(xCore.Screens.FocusedScreen, "_profileWidget"));
-                TestGame.FramesUntil(() => field<xTextSprite>(widget, "_nickSprite").Text == "Hi, Tester");
+                object widget = TestGame.Run(() => TestGame.Field<object>(xCore.Screens.FocusedScreen, "_profileWidget"));
+                TestGame.FramesUntil(() => TestGame.Field<xTextSprite>(widget, "_nickSprite").Text == "Hi, Tester");
 
                 TestGame.Run(() => gxProfile.Instance.Load());
                 Assert.Equal("Tester", TestGame.Run(() => gxProfile.Instance.Nickname));
@@ -180,7 +180,7 @@ namespace XtremeJoyride.Tests.Screens
         {
             int before = cash;
             show("showroom");
-            Assert.Equal(19, TestGame.Run(() => field<IList>(xCore.Screens.FocusedScreen, "_vehicles").Count));
+            Assert.Equal(19, TestGame.Run(() => TestGame.Field<IList>(xCore.Screens.FocusedScreen, "_vehicles").Count));
             try
             {
                 // the hatchback, $50,000
@@ -271,15 +271,15 @@ namespace XtremeJoyride.Tests.Screens
             int active = TestGame.Run(() => gxProfile.Instance.Data.ActiveVehicle);
             TestGame.Run(() => { gxProfile.Instance.GetVehicleData(14).IsUnlocked = true; gxProfile.Instance.Data.ActiveVehicle = 0; });
             show("garage");
-            Func<object> start = () => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0];
+            Func<object> start = () => TestGame.Field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0];
             try
             {
                 // the tinker, second in the strip, owned by a profile from the full version: in trial it is not started,
                 // the upgrade is offered in Start's place
                 TestGame.Tap(350, 170);
-                object info = TestGame.Run(() => field<object>(xCore.Screens.FocusedScreen, "_vehicleInfo"));
-                Assert.Equal("tinker", TestGame.Run(() => field<IList>(info, "_details")[1] as xTextSprite).Text);
-                Assert.Equal("Not available in trial mode", TestGame.Run(() => field<IList>(info, "_details")[0] as xTextSprite).Text);
+                object info = TestGame.Run(() => TestGame.Field<object>(xCore.Screens.FocusedScreen, "_vehicleInfo"));
+                Assert.Equal("tinker", TestGame.Run(() => TestGame.Field<IList>(info, "_details")[1] as xTextSprite).Text);
+                Assert.Equal("Not available in trial mode", TestGame.Run(() => TestGame.Field<IList>(info, "_details")[0] as xTextSprite).Text);
                 Assert.False(TestGame.Run(() => ((xTouchButton)start()).IsEnabled));
                 press(start);
                 settle("upgrade");
@@ -314,14 +314,14 @@ namespace XtremeJoyride.Tests.Screens
         public void TheGaragesBackButtonLeadsToARushHourRun()
         {
             show("garage");
-            press(() => field<object>(xCore.Screens.FocusedScreen, "_backButton"));
+            press(() => TestGame.Field<object>(xCore.Screens.FocusedScreen, "_backButton"));
             settle("gameselect");
 
             // Rush Hour: its garage has no Touch/Tilt choice
             TestGame.Tap(400, 310);
             settle("garage");
-            Assert.Null(TestGame.Run(() => field<object[]>(xCore.Screens.FocusedScreen, "_controlButtons")[0]));
-            press(() => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0]);
+            Assert.Null(TestGame.Run(() => TestGame.Field<object[]>(xCore.Screens.FocusedScreen, "_controlButtons")[0]));
+            press(() => TestGame.Field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0]);
             settle("loading");
             TestGame.TapUntil(400, 240, "game");
             Assert.Equal(gxGameModes.Traffic, TestGame.Run(() => gxLevelManager.Mode));
@@ -334,7 +334,7 @@ namespace XtremeJoyride.Tests.Screens
             show("lostsave");
             try
             {
-                Func<object> gift = () => field<object>(xCore.Screens.FocusedScreen, "_giftButton");
+                Func<object> gift = () => TestGame.Field<object>(xCore.Screens.FocusedScreen, "_giftButton");
                 int before = cash;
 
                 answer("Are you sure?", "no", () => press(gift));
@@ -360,7 +360,7 @@ namespace XtremeJoyride.Tests.Screens
         public void TheUpgradeScreenOffersTheUpgradeInTrialAndACloudCopyOtherwise()
         {
             show("upgrade");
-            Func<object> upgrade = () => field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0];
+            Func<object> upgrade = () => TestGame.Field<IList>(xCore.Screens.FocusedScreen, "_buttons")[0];
 
             answer("Not available in trial", "no", () => press(upgrade));
 

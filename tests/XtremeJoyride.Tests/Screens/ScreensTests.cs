@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using Dragonfly;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -19,16 +18,6 @@ namespace XtremeJoyride.Tests.Screens
         {
             TestGame.Run(() => xCore.Screens.GotoNow("main"));
             TestGame.Frames(2);
-        }
-
-        private static T field<T>(object owner, string name)
-        {
-            Type type = owner.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-            {
-                type = type.BaseType;
-            }
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         private static void show(string id)
@@ -51,8 +40,8 @@ namespace XtremeJoyride.Tests.Screens
             TestGame.Run(() =>
             {
                 xScreen store = xCore.Screens.FocusedScreen;
-                object widget = field<IList>(store, "_cashs")[index];
-                Vector2 position = field<xSpriteTouchButton>(widget, "_button").Position;
+                object widget = TestGame.Field<IList>(store, "_cashs")[index];
+                Vector2 position = TestGame.Field<xSpriteTouchButton>(widget, "_button").Position;
 
                 store.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }));
                 store.ButtonGroup.Update();
@@ -115,13 +104,13 @@ namespace XtremeJoyride.Tests.Screens
             show("customize");
 
             // the bare car's tile; Load reads back what the profile file holds
-            tap(TestGame.Run(() => field<IList>(xCore.Screens.FocusedScreen, "_decals")[0] as gxDecalSelectWidget).Position);
+            tap(TestGame.Run(() => TestGame.Field<IList>(xCore.Screens.FocusedScreen, "_decals")[0] as gxDecalSelectWidget).Position);
             TestGame.Run(() => gxProfile.Instance.Load());
             Assert.Equal(-1, TestGame.Run(() => gxProfile.Instance.GetVehicleData(0).DecalType));
 
             // the body color: a finger on the color slider
-            gxColorSliderWidget slider = TestGame.Run(() => field<gxColorSliderWidget>(xCore.Screens.FocusedScreen, "_colorSlider"));
-            tap(TestGame.Run(() => field<xSpriteTouchButton>(slider, "_button").Position) + new Vector2(10, 0));
+            gxColorSliderWidget slider = TestGame.Run(() => TestGame.Field<gxColorSliderWidget>(xCore.Screens.FocusedScreen, "_colorSlider"));
+            tap(TestGame.Run(() => TestGame.Field<xSpriteTouchButton>(slider, "_button").Position) + new Vector2(10, 0));
             Color chosen = TestGame.Run(() => slider.Color);
             Assert.NotEqual(Color.Blue, chosen);
 

@@ -20,16 +20,6 @@ namespace XtremeJoyride.Tests.Screens
             TestGame.Frames(2);
         }
 
-        private static T field<T>(object owner, string name)
-        {
-            Type type = owner.GetType();
-            while (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) == null)
-            {
-                type = type.BaseType;
-            }
-            return (T)type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         // the customize screen for the truck, whose assets hold every sprite the widgets use
         private static xScreen customize()
         {
@@ -57,14 +47,14 @@ namespace XtremeJoyride.Tests.Screens
 
                     foreach (string name in new[] { "_chassisSprite", "_decalSprite" })
                     {
-                        xSprite sprite = field<xSprite>(switched, name), expected = field<xSprite>(built, name);
+                        xSprite sprite = TestGame.Field<xSprite>(switched, name), expected = TestGame.Field<xSprite>(built, name);
                         Assert.Equal(expected.SourceRectangle, sprite.SourceRectangle);
                         Assert.Equal(expected.Layer, sprite.Layer);
                         Assert.Equal(expected.Color, sprite.Color);
                         Assert.Equal(expected.Scale, sprite.Scale);
                         Assert.Equal(expected.Position, sprite.Position);
                     }
-                    Assert.Equal(field<xSprite[]>(built, "_wheelSprites")[0].Scale, field<xSprite[]>(switched, "_wheelSprites")[0].Scale);
+                    Assert.Equal(TestGame.Field<xSprite[]>(built, "_wheelSprites")[0].Scale, TestGame.Field<xSprite[]>(switched, "_wheelSprites")[0].Scale);
                 }
                 finally
                 {
@@ -117,8 +107,8 @@ namespace XtremeJoyride.Tests.Screens
                 try
                 {
                     // the truck is owned; the rims are four a pack, the decal tiles start with the bare car
-                    List<gxRimSelectWidget> rims = field<List<gxRimSelectWidget>>(screen, "_rims");
-                    List<gxDecalSelectWidget> tiles = field<List<gxDecalSelectWidget>>(screen, "_decals");
+                    List<gxRimSelectWidget> rims = TestGame.Field<List<gxRimSelectWidget>>(screen, "_rims");
+                    List<gxDecalSelectWidget> tiles = TestGame.Field<List<gxDecalSelectWidget>>(screen, "_decals");
                     rims.ForEach(rim => rim.Refresh());
                     tiles.ForEach(tile => tile.Refresh());
 
@@ -140,12 +130,12 @@ namespace XtremeJoyride.Tests.Screens
         public void TheColorSliderShowsAYellowGreenInItsSecondQuarter()
         {
             xScreen screen = customize();
-            gxColorSliderWidget slider = TestGame.Run(() => field<gxColorSliderWidget>(screen, "_colorSlider"));
+            gxColorSliderWidget slider = TestGame.Run(() => TestGame.Field<gxColorSliderWidget>(screen, "_colorSlider"));
             TestGame.Run(() =>
             {
                 // halfway from yellow to green: three eighths along the slider
                 slider.Color = new Color(128, 255, 0);
-                float handle = field<xNullSprite>(slider, "_slider").Position.X - field<xSpriteTouchButton>(slider, "_button").Position.X;
+                float handle = TestGame.Field<xNullSprite>(slider, "_slider").Position.X - TestGame.Field<xSpriteTouchButton>(slider, "_button").Position.X;
                 Assert.InRange(handle / 460f, 0.36f, 0.39f);
             });
         }
@@ -167,7 +157,7 @@ namespace XtremeJoyride.Tests.Screens
                     sb.End();
 
                     // the border of the last star is drawn last
-                    Assert.Equal(new Vector2(400, 100), field<xSprite[]>(rating, "_starSprites")[1].Position);
+                    Assert.Equal(new Vector2(400, 100), TestGame.Field<xSprite[]>(rating, "_starSprites")[1].Position);
                     Assert.Equal(100, rating.Opacity);
                 }
             });
@@ -180,7 +170,7 @@ namespace XtremeJoyride.Tests.Screens
             TestGame.Run(() => gxGameScreen.StartInstant(gxGameModes.Classic));
             TestGame.FramesUntil(() => gxLevelManager.Instance.Vehicle.IsWheelOnGround && gxLevelManager.Instance.Vehicle.Speed > 1.0f);
             gxController controller = TestGame.Run(() => (gxController)gxLevelManager.Instance.Controller);
-            xSprite[] icons = TestGame.Run(() => field<xSprite[]>(controller, "_healthSprites"));
+            xSprite[] icons = TestGame.Run(() => TestGame.Field<xSprite[]>(controller, "_healthSprites"));
 
             // drawn alone on a clear target, each icon covers its own place
             TestGame.Run(() =>
