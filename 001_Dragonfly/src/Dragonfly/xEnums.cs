@@ -1,28 +1,17 @@
-// Dragonfly's files name the button state eButtonState, the game's name it xButtonState: one enum.
-global using eButtonState = Dragonfly.xButtonState;
-
 namespace Dragonfly
 {
-	// Aliases share the value of Dragonfly's own name, which is the one the sprites' alignment code handles.
 	public enum xHorizontalAlignment
 	{
 		Left,
-		Middle,
-		Right,
-		Center = Middle,
-		CENTER = Middle,
-		LEFT = Left
+		Center,
+		Right
 	}
 
 	public enum xVerticalAlignment
 	{
 		Top,
-		Center,
-		Bottom,
-		Middle = Center,
-		CENTER = Center,
-		MIDDLE = Center,
-		BOTTOM = Bottom
+		Middle,
+		Bottom
 	}
 
 	public enum xScreenState
@@ -31,9 +20,7 @@ namespace Dragonfly
 		Active,
 		Paused,
 		Remove,
-		Preview,
-		ACTIVE = Active,
-		Idle = Active
+		Preview
 	}
 
 	public enum xVisibility
@@ -62,7 +49,7 @@ namespace Dragonfly
 		Exiting
 	}
 
-	// One value per xAssetManager.Add method; the game's other names are all loaded as spritesheets.
+	// One value per xAssetManager.Add method.
 	public enum xAssetType
 	{
 		Spritesheet,
@@ -70,10 +57,7 @@ namespace Dragonfly
 		Font,
 		Song,
 		SoundFx,
-		Texture,
-		Local = Spritesheet,
-		SPRITESHEET = Spritesheet,
-		Texture2D = Spritesheet
+		Texture
 	}
 
 	public enum xOrientation

@@ -77,8 +77,8 @@ namespace Dragonfly
     {
       SpriteFont font = xCore.CoreAssets.GetFont("x_arial_12");
       _captionText = new xTextSprite(font);
-      _captionText.HorizontalAlignment = xHorizontalAlignment.Middle;
-      _captionText.VerticalAlignment = xVerticalAlignment.Center;
+      _captionText.HorizontalAlignment = xHorizontalAlignment.Center;
+      _captionText.VerticalAlignment = xVerticalAlignment.Middle;
       _captionText.Color = Color.Black;
       _captionText.Text = caption;
 

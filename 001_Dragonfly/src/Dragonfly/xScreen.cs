@@ -127,8 +127,8 @@ namespace Dragonfly
         }
         else
         {
-            _transitionSprite.HorizontalAlignment = xHorizontalAlignment.Middle;
-            _transitionSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _transitionSprite.HorizontalAlignment = xHorizontalAlignment.Center;
+            _transitionSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _transitionSprite.Position.X = xCore.Settings.BackBufferWidth / 2.0f;
             _transitionSprite.Position.Y = xCore.Settings.BackBufferHeight / 2.0f;
         }

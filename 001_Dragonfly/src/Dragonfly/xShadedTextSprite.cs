@@ -117,12 +117,12 @@ namespace Dragonfly
 			_background.Width = (int)(_dimensions.X + Padding.X * 2f);
 			_background.Height = (int)(_dimensions.Y + Padding.Y * 2f);
 
-			if(_textHorizontalAlignment == xHorizontalAlignment.Middle)
+			if(_textHorizontalAlignment == xHorizontalAlignment.Center)
 				Origin.X = _dimensions.X * 0.5f;
 			else
 				Origin.X = _textHorizontalAlignment == xHorizontalAlignment.Left ? 0f : _dimensions.X;
 
-			if(_textVerticalAlignment == xVerticalAlignment.Center)
+			if(_textVerticalAlignment == xVerticalAlignment.Middle)
 				Origin.Y = _dimensions.Y * 0.5f;
 			else
 				Origin.Y = _textVerticalAlignment == xVerticalAlignment.Top ? 0f : _dimensions.Y;

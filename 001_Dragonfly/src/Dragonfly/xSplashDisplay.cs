@@ -33,8 +33,8 @@ namespace Dragonfly
     {
       _spritesheet = spritesheet;
       _sprite = xSprite.CreateFromSpritesheet( "x_ui_splash", spritesheet );
-      _sprite.HorizontalAlignment = xHorizontalAlignment.Middle;
-      _sprite.VerticalAlignment = xVerticalAlignment.Center;
+      _sprite.HorizontalAlignment = xHorizontalAlignment.Center;
+      _sprite.VerticalAlignment = xVerticalAlignment.Middle;
       _sprite.Position = new Vector2(( xCore.GraphicsDevice.Viewport.Width / 2f), (xCore.GraphicsDevice.Viewport.Height / 2f) );
 
       _timer = new xTimer(0.5f);
@@ -47,8 +47,8 @@ namespace Dragonfly
     public xSplashDisplay( Texture2D texture )
     {
         _sprite = new xSprite( texture );
-        _sprite.HorizontalAlignment = xHorizontalAlignment.Middle;
-        _sprite.VerticalAlignment = xVerticalAlignment.Center;
+        _sprite.HorizontalAlignment = xHorizontalAlignment.Center;
+        _sprite.VerticalAlignment = xVerticalAlignment.Middle;
         _sprite.Position = new Vector2( ( xCore.GraphicsDevice.Viewport.Width / 2f ), ( xCore.GraphicsDevice.Viewport.Height / 2f ) );
 
         _timer = new xTimer( 0.5f );

@@ -54,8 +54,8 @@ namespace Dragonfly
             Texture = texture;
             InitializeFromTexture();
 
-            HorizontalAlignment = xHorizontalAlignment.Middle;
-            VerticalAlignment = xVerticalAlignment.Center;
+            HorizontalAlignment = xHorizontalAlignment.Center;
+            VerticalAlignment = xVerticalAlignment.Middle;
         }
 
         public xSprite(string textureName, xAssetManager assets)
@@ -63,8 +63,8 @@ namespace Dragonfly
             Texture = assets.GetTex(textureName);
             Name = textureName;
             InitializeFromTexture();
-            HorizontalAlignment = xHorizontalAlignment.Middle;
-            VerticalAlignment = xVerticalAlignment.Center;
+            HorizontalAlignment = xHorizontalAlignment.Center;
+            VerticalAlignment = xVerticalAlignment.Middle;
         }
 
         public xSprite(Texture2D texture, float scale) : 
@@ -126,7 +126,7 @@ namespace Dragonfly
                 case xHorizontalAlignment.Left: 
                     Origin.X = 0; break;
 
-                case xHorizontalAlignment.Middle:
+                case xHorizontalAlignment.Center:
                     Origin.X = SourceRectangle.Width * (.5f); break;
 
                 case xHorizontalAlignment.Right: 
@@ -140,7 +140,7 @@ namespace Dragonfly
                 case xVerticalAlignment.Top:
                     Origin.Y = 0; break;
 
-                case xVerticalAlignment.Center: 
+                case xVerticalAlignment.Middle: 
                     Origin.Y = SourceRectangle.Height * (.5f); break;
 
                 case xVerticalAlignment.Bottom: 
@@ -225,8 +225,8 @@ namespace Dragonfly
                 Name = spriteName,
                 Texture = spritesheet.Texture,
                 SourceRectangle = spritesheet.SourceRects[spriteName],
-                HorizontalAlignment = xHorizontalAlignment.Middle,
-                VerticalAlignment = xVerticalAlignment.Center
+                HorizontalAlignment = xHorizontalAlignment.Center,
+                VerticalAlignment = xVerticalAlignment.Middle
             };
             sprite.RefreshOrigin();
 

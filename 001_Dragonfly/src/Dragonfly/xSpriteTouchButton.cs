@@ -126,9 +126,9 @@ namespace Dragonfly
 			if (CurrentState != PreviousState)
 			{
 				if (IsPressScaleEnabled && IsGlobalPressScaleEnabled)
-					_normalSprite.Scale = (CurrentState == eButtonState.Pressed) ? 0.85f : 1.0f;
+					_normalSprite.Scale = (CurrentState == xButtonState.Pressed) ? 0.85f : 1.0f;
 				if (IsPressColorEnabled && IsGlobalPressColorEnabled)
-					_normalSprite.Color = (CurrentState == eButtonState.Pressed) ? PressedColor : EnabledColor;
+					_normalSprite.Color = (CurrentState == xButtonState.Pressed) ? PressedColor : EnabledColor;
 				if (_pressedSprite != null)
 				{
 					_pressedSprite.Color = _normalSprite.Color;
@@ -149,7 +149,7 @@ namespace Dragonfly
 			{
 				if (_pressedSprite == null)
 					_normalSprite.Draw(sb);
-				else if (CurrentState == eButtonState.Pressed)
+				else if (CurrentState == xButtonState.Pressed)
 					_pressedSprite.Draw(sb);
 				else _normalSprite.Draw(sb);
 			}
@@ -334,9 +334,9 @@ namespace Dragonfly
 			if (CurrentState != PreviousState)
 			{
 				if (IsPressColorEnabled && IsGlobalPressColorEnabled)
-					_textSprite.Color = (CurrentState == eButtonState.Pressed) ? PressedColor : EnabledColor;
+					_textSprite.Color = (CurrentState == xButtonState.Pressed) ? PressedColor : EnabledColor;
 				if (IsPressScaleEnabled && IsGlobalPressScaleEnabled)
-					_textSprite.Scale = (CurrentState == eButtonState.Pressed) ? 0.7f : 1.0f;
+					_textSprite.Scale = (CurrentState == xButtonState.Pressed) ? 0.7f : 1.0f;
 			}
 			base.Update();
 		}

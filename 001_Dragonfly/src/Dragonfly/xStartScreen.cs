@@ -31,8 +31,8 @@ namespace Dragonfly
       _delayTimer.Completed += onDelayTimerCompleted;
 
       _message = new xTextSprite(xCore.CoreAssets.GetFont("x_arial_12b"));
-      _message.HorizontalAlignment = xHorizontalAlignment.Middle;
-      _message.VerticalAlignment = xVerticalAlignment.Center;
+      _message.HorizontalAlignment = xHorizontalAlignment.Center;
+      _message.VerticalAlignment = xVerticalAlignment.Middle;
       _message.Position = new Vector2(640, 400);
       _message.Scale = 0.8f;
       _message.Color = Color.Black;

@@ -110,12 +110,12 @@ namespace Dragonfly
         {
 			_dimensions = _font.MeasureString(_text);
 
-			if(_horizontalAlignment == xHorizontalAlignment.Middle)
+			if(_horizontalAlignment == xHorizontalAlignment.Center)
 				Origin.X = _dimensions.X * 0.5f;
 			else 
 				Origin.X = _horizontalAlignment == xHorizontalAlignment.Left ? 0f : _dimensions.X;
 
-			if(_verticalAlignment == xVerticalAlignment.Center)
+			if(_verticalAlignment == xVerticalAlignment.Middle)
 				Origin.Y = _dimensions.Y * 0.5f;
 			else
 				Origin.Y = _verticalAlignment == xVerticalAlignment.Top ? 0f : _dimensions.Y;

@@ -37,14 +37,14 @@ namespace Dragonfly
 
             _icon = xSprite.CreateFromSpritesheet(iconTexName, spritesheet);
             _icon.HorizontalAlignment = xHorizontalAlignment.Left;       
-            _icon.VerticalAlignment = xVerticalAlignment.Center;        
+            _icon.VerticalAlignment = xVerticalAlignment.Middle;        
             _icon.Color = Color.Black;        
             _icon.Layer = 0.04f;
             _icon.Position.X = Padding.X;        
             
             _text = new xTextSprite(font);        
             _text.HorizontalAlignment = xHorizontalAlignment.Left;        
-            _text.VerticalAlignment = xVerticalAlignment.Center;       
+            _text.VerticalAlignment = xVerticalAlignment.Middle;       
             _text.Color = Color.Black;        
             _text.Scale = fontScale;       
             _text.Layer = 0.04f;        
@@ -64,7 +64,7 @@ namespace Dragonfly
 
             _text = new xTextSprite(font);
             _text.HorizontalAlignment = xHorizontalAlignment.Left;
-            _text.VerticalAlignment = xVerticalAlignment.Center;
+            _text.VerticalAlignment = xVerticalAlignment.Middle;
             _text.Color = Color.Black;
             _text.Scale = fontScale;
             _text.Layer = 0.04f;

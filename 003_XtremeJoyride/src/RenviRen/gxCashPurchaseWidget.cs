@@ -65,11 +65,11 @@ namespace RenviRen
                 _details[i].IsTextWrapEnabled = true;
             }
 
-            _details[0].VerticalAlignment = xVerticalAlignment.Center;
+            _details[0].VerticalAlignment = xVerticalAlignment.Middle;
             _details[0].Color = new Color(50, 50, 50);
             _details[0].IsTextWrapEnabled = false;
             _details[2].HorizontalAlignment = xHorizontalAlignment.Right;
-            _details[2].VerticalAlignment = xVerticalAlignment.Center;
+            _details[2].VerticalAlignment = xVerticalAlignment.Middle;
             _details[2].Color = new Color(50, 50, 50);
             _details[3].Text = _notes[index];
 

@@ -64,7 +64,7 @@ namespace RenviRen
                 type = (i == 0 ? "ui_needle_speed_2" : "ui_needle_aux_2");
                 _needleSprites[i] = xSprite.CreateFromSpritesheet(type, huds, screen.LocalAssets);
                 _needleSprites[i].HorizontalAlignment = (i == 0 ? xHorizontalAlignment.Left : xHorizontalAlignment.Center);
-                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _needleSprites[i].Layer = 0.8f;
                 _needleSprites[i].Color = Color.Black;
             }

@@ -63,7 +63,7 @@ namespace RenviRen
                 type = i == 0 ? "ui_needle_speed_3" : "ui_needle_aux_3";
                 _needleSprites[i] = xSprite.CreateFromSpritesheet(type, huds, screen.LocalAssets);
                 _needleSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
-                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _needleSprites[i].Layer = 0.8f;
                 _needleSprites[i].Color = Color.Black;
             }

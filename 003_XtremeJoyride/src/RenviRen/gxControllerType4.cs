@@ -30,7 +30,7 @@ namespace RenviRen
 
             _hudSprite = xSprite.CreateFromSpritesheet(sheetName, huds, screen.LocalAssets);
             _hudSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _hudSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _hudSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _hudSprite.Layer = 0.85f;
             _hudSprite.Position = data.HudSpritePosition;
 
@@ -43,7 +43,7 @@ namespace RenviRen
                 type = (i == 0 ? "ui_needle_speed_4" : "ui_needle_aux_4");
                 _needleSprites[i] = xSprite.CreateFromSpritesheet(type, huds, screen.LocalAssets);
                 _needleSprites[i].HorizontalAlignment = (i == 0 ? xHorizontalAlignment.Left : xHorizontalAlignment.Center);
-                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _needleSprites[i].Layer = 0.8f;
                 _needleSprites[i].Color = Color.Black;
             }

@@ -67,7 +67,7 @@ namespace RenviRen
             {
                 _speedoSprites[i] = xSprite.CreateFromSpritesheet("ui_needle_" + i, huds, screen.LocalAssets);
                 _speedoSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _speedoSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _speedoSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _speedoSprites[i].Layer = 0.8f;
                 _speedoSprites[i].Position.X = data.SpeedNeedlePosition.X;
                 _speedoSprites[i].Position.Y = data.SpeedNeedlePosition.Y - (i * 6);
@@ -84,7 +84,7 @@ namespace RenviRen
             {
                 _needleSprites[i] = xSprite.CreateFromSpritesheet("ui_needle_aux_5", huds, screen.LocalAssets);
                 _needleSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
-                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _needleSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _needleSprites[i].Layer = 0.8f;
                 _needleSprites[i].Color = Color.Black;
             }

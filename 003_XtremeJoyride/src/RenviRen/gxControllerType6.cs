@@ -37,7 +37,7 @@ namespace RenviRen
             for (Int32 i = 0; i < 3; ++i)
             {
                 this._needleSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
-                this._needleSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                this._needleSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 this._needleSprites[i].Layer = 0.8f;
                 this._needleSprites[i].Color = Color.Black;
             }

@@ -235,14 +235,14 @@ namespace RenviRen
             {
                 _partButtons.Add(new xTextTouchButton("mainfont_24", gxAssets.Common, this));
                 _partButtons[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _partButtons[i].VerticalAlignment = xVerticalAlignment.Center;
+                _partButtons[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _partButtons[i].Text = _partNames[i];
                 _partButtons[i].Released += new EventHandler(onPartButtonReleased);
             }
 
             _shopButton = new xTextTouchButton("mainfont_48", gxAssets.Common, this);
             _shopButton.HorizontalAlignment = xHorizontalAlignment.Center;
-            _shopButton.VerticalAlignment = xVerticalAlignment.Center;
+            _shopButton.VerticalAlignment = xVerticalAlignment.Middle;
             _shopButton.Enable(Color.DarkGreen);
             _shopButton.Text = "Shop";
             _shopButton.Position = new Vector2(150, height - 80);

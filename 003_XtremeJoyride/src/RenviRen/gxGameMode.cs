@@ -106,7 +106,7 @@ namespace RenviRen
                 else { _levelSprites[i] = new xAnimatedTextSprite("mainfont_36", gxAssets.Common, xBezier2D.EaseIn, _jumpCashMultiplier); }
 
                 _levelSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
-                _levelSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _levelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _levelSprites[i].Color = (i == 0) ? Color.Black : Color.Gray;
                 _levelSprites[i].Layer = 0.8f;
                 _levelSprites[i].Scale = 1.0f;
@@ -127,7 +127,7 @@ namespace RenviRen
                 }
 
                 _jumpSprites[i].HorizontalAlignment = xHorizontalAlignment.Right;
-                _jumpSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _jumpSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _jumpSprites[i].Color = (i == 0) ? Color.Black : Color.Gray;
                 _jumpSprites[i].Layer = 0.8f;
                 _jumpSprites[i].Scale = 1.0f;

@@ -43,8 +43,8 @@ namespace RenviRen
             _assetManager = new xAssetManager(_contentManager);
 
             //setup asset manifest
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Local);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Spritesheet);
 
             //other setup
             this.IsInputEnabledWhilePaused = true;

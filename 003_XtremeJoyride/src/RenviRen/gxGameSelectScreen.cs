@@ -92,7 +92,7 @@ namespace RenviRen
 
             for (int i = 0; i < _buttons.Count; i++)
             {
-                _buttons[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+                _buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
                 _buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _buttons[i].Enable(Color.White);
 
@@ -100,7 +100,7 @@ namespace RenviRen
 
                 //init text sprites
                 _textSprites.Add(new xTextSprite("mainfont_24", gxAssets.Common));
-                _textSprites[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+                _textSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
                 _textSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _textSprites[i].Color = Color.Yellow;
                 _textSprites[i].Layer = 0.9f;

@@ -32,7 +32,7 @@ namespace RenviRen
 			string hudSpritesheetName = gxController.GetHUDSpriteName();
 
 			_gameoverSprite = xSprite.CreateFromSpritesheet("misc_gameover", hudSpritesheetName, screen.LocalAssets);
-			_gameoverSprite.HorizontalAlignment = xHorizontalAlignment.Middle;
+			_gameoverSprite.HorizontalAlignment = xHorizontalAlignment.Center;
 			_gameoverSprite.VerticalAlignment = xVerticalAlignment.Middle;
 			_gameoverSprite.Layer = 0.25f;
 			_gameoverSprite.Color = new Color(255, 255, 255);
@@ -48,7 +48,7 @@ namespace RenviRen
 
 			for(int i = 0; i < _textSprites.Count; i++)
 			{
-				_textSprites[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+				_textSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
 				_textSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_textSprites[i].Layer = 0.25f;
 				_textSprites[i].Scale = 1f;
@@ -127,7 +127,7 @@ namespace RenviRen
 			
 			for(int i = 0; i < _buttons.Count; i++)
 			{
-				_buttons[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+				_buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
 				_buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_buttons[i].Position = xEntity.TransformForResolution(new Vector2() { X = (i != 0) ? 580 : 220, Y = 420 });
 				_buttons[i].Disable();

@@ -30,9 +30,9 @@ namespace RenviRen
         public gxGarageScreen()
             : base("garage")
         {
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_objects", "SSXML", xAssetType.Local);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_objects", "SSXML", xAssetType.Spritesheet);
 
             xCore.TouchInput.FreeDragGestureAvailable += onFreeDragGestureAvailable;
         }
@@ -163,7 +163,7 @@ namespace RenviRen
             int bbh = xCore.Settings.BackBufferHeight;
 
             _buttons.Add(new xSpriteTouchButton("button_start", ss, this));
-            _buttons[0].HorizontalAlignment = xHorizontalAlignment.Middle;
+            _buttons[0].HorizontalAlignment = xHorizontalAlignment.Center;
             _buttons[0].VerticalAlignment = xVerticalAlignment.Middle;
             _buttons[0].Enable(Color.White);
             _buttons[0].DisabledColor = Color.Transparent;
@@ -172,7 +172,7 @@ namespace RenviRen
 
             // in trial, in the start button's place for a car of the full version
             _buttons.Add(new xSpriteTouchButton("button_upgrade", ss, this));
-            _buttons[1].HorizontalAlignment = xHorizontalAlignment.Middle;
+            _buttons[1].HorizontalAlignment = xHorizontalAlignment.Center;
             _buttons[1].VerticalAlignment = xVerticalAlignment.Middle;
             _buttons[1].DisabledColor = Color.Transparent;
             _buttons[1].Position = _buttons[0].Position;

@@ -44,14 +44,14 @@ namespace RenviRen
 			_needleSprite.Position = position;
 			
 			_indSprite = new xNullSprite();
-			_indSprite.HorizontalAlignment = xHorizontalAlignment.Middle;
+			_indSprite.HorizontalAlignment = xHorizontalAlignment.Center;
 			_indSprite.VerticalAlignment = xVerticalAlignment.Middle;
 			_indSprite.Width = 30;
 			_indSprite.Height = 30;
 			_indSprite.Position = position;
 
 			_label = new xTextSprite("mainfont_24", gxAssets.Common);
-			_label.HorizontalAlignment = xHorizontalAlignment.Middle;
+			_label.HorizontalAlignment = xHorizontalAlignment.Center;
 			_label.VerticalAlignment = xVerticalAlignment.Bottom;
 			_label.Color = new Color(50, 50, 50);
 			_label.Text = label;

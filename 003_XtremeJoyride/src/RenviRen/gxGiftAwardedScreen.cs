@@ -25,10 +25,10 @@ namespace RenviRen
         public gxGiftAwardedScreen() 
             : base("gift")
         {
-            _assetManifest.Add("ss_other", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Local);
-            _assetManifest.Add("ss_objects", "SSXML", xAssetType.Local);
+            _assetManifest.Add("ss_other", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_objects", "SSXML", xAssetType.Spritesheet);
         }
 
         public override void Update()
@@ -89,13 +89,13 @@ namespace RenviRen
 
             //create main assets
             _sprites.Add(xSprite.CreateFromSpritesheet("misc_gift_title", "ss_other", _sharedAssetManager));
-            _sprites[0].HorizontalAlignment = xHorizontalAlignment.Middle;
+            _sprites[0].HorizontalAlignment = xHorizontalAlignment.Center;
             _sprites[0].VerticalAlignment = xVerticalAlignment.Middle;
             _sprites[0].Layer = 0.9f;
             _sprites[0].Position = new Vector2(400, 60);
 
             _sprites.Add(xSprite.CreateFromSpritesheet("misc_gift_cash", "ss_other", _sharedAssetManager));
-            _sprites[1].HorizontalAlignment = xHorizontalAlignment.Middle;
+            _sprites[1].HorizontalAlignment = xHorizontalAlignment.Center;
             _sprites[1].VerticalAlignment = xVerticalAlignment.Top;
             _sprites[1].Layer = 0.9f;
             _sprites[1].Position = new Vector2(400, 360);

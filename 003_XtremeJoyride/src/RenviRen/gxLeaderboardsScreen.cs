@@ -29,7 +29,7 @@ namespace RenviRen
             _assetManifest.Add("ss_objects", "SSXML", xAssetType.Spritesheet);
             _assetManifest.Add("ss_other", "SSXML", xAssetType.Spritesheet);
 
-            _assetManifest.Add("ss_flags", "SSXML", xAssetType.Texture2D);
+            _assetManifest.Add("ss_flags", "SSXML", xAssetType.Spritesheet);
 
             xCore.TouchInput.FreeDragGestureAvailable += onFreeDragGestureAvailable;
         }

@@ -78,14 +78,14 @@ namespace RenviRen
 				_data[i].Color = new Color(255, 255, 255);
 				_data[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_data[i].HorizontalAlignment = xHorizontalAlignment.Left;
-				_data[i][0].HorizontalAlignment = xHorizontalAlignment.Middle;
-				_data[i][2].HorizontalAlignment = xHorizontalAlignment.Middle;
+				_data[i][0].HorizontalAlignment = xHorizontalAlignment.Center;
+				_data[i][2].HorizontalAlignment = xHorizontalAlignment.Center;
 				_data[i][0].Text = "#" + (i + 1).ToString("#,###", xCore.Culture);
 				_data[i][1].Text = "-----";
 				_data[i][2].Text = "----";
 
 				_flags.Add(xSprite.CreateFromSpritesheet("default", "ss_flags", screen.SharedAssets));
-				_flags[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+				_flags[i].HorizontalAlignment = xHorizontalAlignment.Center;
 				_flags[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_flags[i].Layer = 0.5f;
 				_flags[i].Scale = 0f;
@@ -102,8 +102,8 @@ namespace RenviRen
 
 			_header = new xTextList("mainfont_36", gxAssets.Common, 3);
 			_header.HorizontalAlignment = xHorizontalAlignment.Left;
-			_header[0].HorizontalAlignment = xHorizontalAlignment.Middle;
-			_header[2].HorizontalAlignment = xHorizontalAlignment.Middle;
+			_header[0].HorizontalAlignment = xHorizontalAlignment.Center;
+			_header[2].HorizontalAlignment = xHorizontalAlignment.Center;
 			_header.VerticalAlignment = xVerticalAlignment.Bottom;
 			_header.Scale = 1f;
 			_header.Color = new Color(50, 50, 50);
@@ -309,7 +309,7 @@ namespace RenviRen
 				_flags[index].Scale = 0;
 			}
 
-			_flags[index].HorizontalAlignment = xHorizontalAlignment.Middle;
+			_flags[index].HorizontalAlignment = xHorizontalAlignment.Center;
 			_flags[index].VerticalAlignment = xVerticalAlignment.Middle;
 			_flags[index].Layer = 0.5f;
 			_flags[index].Position = pos;

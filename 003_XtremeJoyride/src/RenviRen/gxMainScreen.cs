@@ -42,7 +42,7 @@ namespace RenviRen
 
         public gxMainScreen() : base("main")
         {
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.SPRITESHEET);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
 
             _contentManager = new ContentManager(xCore.Game.Services, "Content");
             _assetManager = new xAssetManager(_contentManager);
@@ -244,8 +244,8 @@ namespace RenviRen
             for (int i = 0; i < _title.Length; i++)
             {
                 _title[i] = new xTextSprite("mainfont_24", gxAssets.Common);
-                _title[i].HorizontalAlignment = xHorizontalAlignment.CENTER;
-                _title[i].VerticalAlignment = xVerticalAlignment.BOTTOM;
+                _title[i].HorizontalAlignment = xHorizontalAlignment.Center;
+                _title[i].VerticalAlignment = xVerticalAlignment.Bottom;
                 _title[i].Color = Color.Black;
                 _title[i].Layer = 0.400f;
             }
@@ -270,8 +270,8 @@ namespace RenviRen
             for (int i = 0; i < _buttons.Count; i++)
             {
                 _buttons[i].ConvertToTouch();
-                _buttons[i].HorizontalAlignment = xHorizontalAlignment.CENTER;
-                _buttons[i].VerticalAlignment = xVerticalAlignment.CENTER;
+                _buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
+                _buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
             }
 
             _profileWidget = new gxProfileWidget(this);

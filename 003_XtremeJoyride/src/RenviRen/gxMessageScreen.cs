@@ -31,7 +31,7 @@ namespace RenviRen
 
         public gxMessageScreen() : base("message")
         {
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.SPRITESHEET);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
         }
 
         //-----------------------------------------------------------------
@@ -104,8 +104,8 @@ namespace RenviRen
             for (int i = 0; i < 2; i++)
             {
                 _bgSprites[i] = new xNullSprite();
-                _bgSprites[i].HorizontalAlignment = xHorizontalAlignment.CENTER;
-                _bgSprites[i].VerticalAlignment = xVerticalAlignment.CENTER;
+                _bgSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
+                _bgSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _bgSprites[i].Color = i == 0 ? Color.White : Color.Black;
                 _bgSprites[i].Width = i == 0 ? _msgWidth + _border : _msgWidth;
                 _bgSprites[i].Height = i == 0 ? _msgHeight + _border : _msgHeight;
@@ -116,8 +116,8 @@ namespace RenviRen
             xSpritesheet ss = _sharedAssetManager.GetSpritesheet("ss_common");
 
             _closeButton = new xSpriteTouchButton("button_window_close", ss, this);
-            _closeButton.HorizontalAlignment = xHorizontalAlignment.CENTER;
-            _closeButton.VerticalAlignment = xVerticalAlignment.CENTER;
+            _closeButton.HorizontalAlignment = xHorizontalAlignment.Center;
+            _closeButton.VerticalAlignment = xVerticalAlignment.Middle;
             _closeButton.Enable(Color.White);
             _closeButton.Position = new Vector2(_bgSprites[0].Position.X + 350, _bgSprites[0].Position.Y - 200);
             _closeButton.Released += new EventHandler(onCloseButtonReleased);
@@ -157,8 +157,8 @@ namespace RenviRen
 
                 xSprite sprite = new xSprite(texture);
                 sprite.InitializeFromTexture();
-                sprite.HorizontalAlignment = xHorizontalAlignment.CENTER;
-                sprite.VerticalAlignment = xVerticalAlignment.CENTER;
+                sprite.HorizontalAlignment = xHorizontalAlignment.Center;
+                sprite.VerticalAlignment = xVerticalAlignment.Middle;
                 sprite.Layer = 0.500f;
                 sprite.Scale = scale;
                 sprite.Color = Color.White;

@@ -24,8 +24,8 @@ namespace RenviRen
 
         public gxMoreCashScreen() : base("morecash")
         {
-            _assetManifest.Add("ss_common", "SSXML", xAssetType.SPRITESHEET);
-            _assetManifest.Add("ss_shop", "SSXML", xAssetType.SPRITESHEET);
+            _assetManifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
+            _assetManifest.Add("ss_shop", "SSXML", xAssetType.Spritesheet);
            
             xCore.TouchInput.FreeDragGestureAvailable += new EventHandler<xGestureEventArgs>(onFreeDragGestureAvailable);
         }
@@ -91,7 +91,7 @@ namespace RenviRen
 
         private void onFreeDragGestureAvailable(object sender, xGestureEventArgs e)
         {
-            if (State == xScreenState.ACTIVE)
+            if (State == xScreenState.Active)
             {
                 float incrY = e.Gesture.Delta.Y;
 
@@ -133,8 +133,8 @@ namespace RenviRen
             float x = (xCore.Settings.BackBufferWidth - 760) / 2f;
 
             _data.Add(new xTextSprite("mainfont_64", gxAssets.Common));
-            _data[0].HorizontalAlignment = xHorizontalAlignment.LEFT;
-            _data[0].VerticalAlignment = xVerticalAlignment.MIDDLE;
+            _data[0].HorizontalAlignment = xHorizontalAlignment.Left;
+            _data[0].VerticalAlignment = xVerticalAlignment.Middle;
             _data[0].Color = Color.Black;
             _data[0].Layer = 0.5f;
             _data[0].Text = "Cash Store";

@@ -28,7 +28,7 @@ namespace RenviRen
 			for(int i = 0; i < 2; i++)
 			{
 				_nitroSprites[i] = xSprite.CreateFromSpritesheet(nitroSpriteNames[i], "ss_huds", assets);
-				_nitroSprites[i].HorizontalAlignment = xHorizontalAlignment.Middle;
+				_nitroSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
 				_nitroSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
 				_nitroSprites[i].Layer = 0.4f;
 				_nitroSprites[i].Scale = 0.55f;

@@ -51,7 +51,7 @@ namespace RenviRen
             string spritesheetName = gxController.GetHUDSpriteName();
             _titleSprite = xSprite.CreateFromSpritesheet("misc_paused", spritesheetName, screen.LocalAssets);
             _titleSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _titleSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _titleSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _titleSprite.Layer = 0.25f;
             _titleSprite.Color = Color.White;
             _titleSprite.Position = xEntity.TransformForResolution(new Vector2(400, 100));
@@ -69,7 +69,7 @@ namespace RenviRen
             for (int i = 0; i < _buttons.Count; ++i)
             {
                 _buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _buttons[i].VerticalAlignment = xVerticalAlignment.Center;
+                _buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _buttons[i].Position = xEntity.TransformForResolution(new Vector2 { X = (i == 0)? 250 : 550, Y = 420 });
                 _buttons[i].Disable();
             }
@@ -83,7 +83,7 @@ namespace RenviRen
             for (int i = 0; i < _textSprites.Count; ++i)
             {
                 _textSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _textSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _textSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _textSprites[i].Layer = 0.25f;
                 _textSprites[i].Scale = 0.8f;
                 _textSprites[i].Color = Color.White;

@@ -71,7 +71,7 @@ namespace RenviRen
             }
 
             _button.HorizontalAlignment = xHorizontalAlignment.Center;
-            _button.VerticalAlignment = xVerticalAlignment.Center;
+            _button.VerticalAlignment = xVerticalAlignment.Middle;
             _button.Released += new EventHandler(onButtonReleased);
 
             _screen = screen;

@@ -110,14 +110,14 @@ namespace RenviRen
         {
             _starSprites[0] = xSprite.CreateFromSpritesheet("ui_star_back", "ss_common", assets);
             _starSprites[0].HorizontalAlignment = xHorizontalAlignment.Center;
-            _starSprites[0].VerticalAlignment = xVerticalAlignment.Center;
+            _starSprites[0].VerticalAlignment = xVerticalAlignment.Middle;
             _starSprites[0].Color = Color.Gold;
             _starSprites[0].Scale = 0.95f;
             _starSprites[0].Layer = 0.5f;
 
             _starSprites[1] = xSprite.CreateFromSpritesheet("ui_star_border", "ss_common", assets);
             _starSprites[1].HorizontalAlignment = xHorizontalAlignment.Center;
-            _starSprites[1].VerticalAlignment = xVerticalAlignment.Center;
+            _starSprites[1].VerticalAlignment = xVerticalAlignment.Middle;
             _starSprites[1].Color = Color.White;
             _starSprites[1].Layer = 0.4f;
 

@@ -70,7 +70,7 @@ namespace RenviRen
 
         private void onFreeDragGestureAvailable(object sender, xGestureEventArgs e)
         {
-            if (this.State == xScreenState.Idle)
+            if (this.State == xScreenState.Active)
             {
                 if (_textSprites.Count < 1)
                 {
@@ -180,13 +180,13 @@ namespace RenviRen
             {
                 _buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
                 _buttons[i].ConvertToTap();
-                _buttons[i].VerticalAlignment = xVerticalAlignment.Center;
+                _buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _buttons[i].Enable(new Color(220, 220, 220));
                 _buttons[i].Position = new Vector2(backBufferWidth * 0.5f, 130 + i * 90);
 
                 _textSprites.Add(new xTextSprite("mainfont_24", gxAssets.Common));
                 _textSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _textSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _textSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _textSprites[i].Color = Color.Yellow;
                 _textSprites[i].Layer = 0.9f;
                 _textSprites[i].Scale = 0.8f;

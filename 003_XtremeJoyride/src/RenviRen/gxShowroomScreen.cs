@@ -98,7 +98,7 @@ namespace RenviRen
 
         private void onFreeDragGestureAvailable(object sender, xGestureEventArgs e)
         {
-            if (this.State == xScreenState.Idle)
+            if (this.State == xScreenState.Active)
             {
                 float dy = e.Gesture.Delta.Y*1.25f;
                 float lastBottom = xCore.Settings.BackBufferHeight - 320;

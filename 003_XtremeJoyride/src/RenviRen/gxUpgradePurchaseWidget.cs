@@ -82,12 +82,12 @@ namespace RenviRen {
 			_details[2].Text = _price.ToString("$#,###", xCore.Culture);
 			_details[3].Text = "Buy to unlock this upgrade for the " + gxVehicleIconWidget.GetDisplayName(gxCustomizeScreen.VehicleType);
 
-			_details[0].VerticalAlignment = xVerticalAlignment.Center;
+			_details[0].VerticalAlignment = xVerticalAlignment.Middle;
 			_details[0].Color = new Microsoft.Xna.Framework.Color(50, 50, 50);
 			_details[0].IsTextWrapEnabled = false;
 
 			_details[2].HorizontalAlignment = xHorizontalAlignment.Right;
-			_details[2].VerticalAlignment = xVerticalAlignment.Center;
+			_details[2].VerticalAlignment = xVerticalAlignment.Middle;
 			_details[2].Color = new Microsoft.Xna.Framework.Color(50, 50, 50);
 
 			_details[3].Scale = 0.8f;

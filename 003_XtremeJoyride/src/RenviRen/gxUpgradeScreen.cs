@@ -119,7 +119,7 @@ namespace RenviRen
 
             _titleSprite = xSprite.CreateFromSpritesheet("misc_upgrade", "ss_other", _sharedAssetManager);
             _titleSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _titleSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _titleSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _titleSprite.Layer = 0.25f;
             _titleSprite.Color = Color.White;
             _titleSprite.Position = xEntity.TransformForResolution(new Vector2(400, 60));
@@ -139,7 +139,7 @@ namespace RenviRen
             for (int i = 0; i < _buttons.Count; ++i)
             {
                 _buttons[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _buttons[i].VerticalAlignment = xVerticalAlignment.Center;
+                _buttons[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _buttons[i].Enable(Color.White);
             }
 
@@ -154,7 +154,7 @@ namespace RenviRen
             {               
                 _sprites.Add(xSprite.CreateFromSpritesheet("misc_upgrade_text_" + i, "ss_other", _sharedAssetManager));
                 _sprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _sprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _sprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _sprites[i].Layer = 0.8f;
                 _sprites[i].Color = Color.White;
                 _sprites[i].Position = xEntity.TransformForResolution(new Vector2(400, 140 + i * 50));

@@ -137,7 +137,7 @@ namespace RenviRen
             // Background sprite.
             _bgSprite = xSprite.CreateFromSpritesheet("icon_background", "ss_shop", assets);
             _bgSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _bgSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _bgSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _bgSprite.Layer = 0.9f;
             _bgSprite.Scale = scale;
 
@@ -155,14 +155,14 @@ namespace RenviRen
             // Chassis sprite.
             _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSheet, "ss_objects", assets);
             _chassisSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _chassisSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _chassisSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _chassisSprite.Layer = 0.8f;
             _chassisSprite.Color = data.ChassisColor;
 
             // Decal sprite.
             _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _decalSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
             _decalSprite.Color = data.DecalType > -1 ? data.RealDecalColor : Color.Transparent;
             // Calculate sprite scale.
@@ -184,7 +184,7 @@ namespace RenviRen
                     _wheelSprites[i] = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
 
                 _wheelSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _wheelSprites[i].Layer = i >= 2 ? 0.4f : 0.5f;
                 _wheelSprites[i].Scale = wheelWidthMultiplier * _spriteScale;
                 _wheelSprites[i].Color = i >= 2 ? data.WheelBaseColor : data.WheelRimColor;
@@ -193,14 +193,14 @@ namespace RenviRen
             // Initialize locked state.
             _lockedSprite = xSprite.CreateFromSpritesheet("icon_locked", "ss_shop", assets);
             _lockedSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _lockedSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _lockedSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _lockedSprite.Layer = 0.35f;
             _lockedSprite.Scale = scale;
 
             // Initialize frame state.
             _frameSprite = xSprite.CreateFromSpritesheet("icon_frame", "ss_shop", assets);
             _frameSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _frameSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _frameSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _frameSprite.Layer = 0.5f;
             _frameSprite.Scale = scale;
         }
@@ -242,7 +242,7 @@ namespace RenviRen
             // Decal sprite.
             _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _decalSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
             _decalSprite.Color = decalType > -1 ? data.RealDecalColor : Color.Transparent;
             _decalSprite.Scale = _spriteScale;
@@ -272,7 +272,7 @@ namespace RenviRen
             // Chassis sprite.
             _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSheet, "ss_objects", assets);
             _chassisSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _chassisSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _chassisSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _chassisSprite.Layer = 0.8f;
             _chassisSprite.Color = data.ChassisColor;
             _chassisSprite.Position = oldPosition;
@@ -280,7 +280,7 @@ namespace RenviRen
             // Decal sprite.
             _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
-            _decalSprite.VerticalAlignment = xVerticalAlignment.Center;
+            _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
             _decalSprite.Color = data.DecalType > -1 ? data.RealDecalColor : Color.Transparent;
             _decalSprite.Position = oldPosition;
@@ -305,7 +305,7 @@ namespace RenviRen
                     _wheelSprites[i] = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
 
                 _wheelSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _wheelSprites[i].Layer = i >= 2 ? 0.4f : 0.5f;
                 _wheelSprites[i].Scale = wheelWidthMultiplier * _spriteScale;
                 _wheelSprites[i].Color = i >= 2 ? data.WheelBaseColor : data.WheelRimColor;
@@ -355,7 +355,7 @@ namespace RenviRen
             {
                 _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSheet, "ss_objects", assets);
                 _wheelSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
-                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Center;
+                _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _wheelSprites[i].Layer = 0.5f;
                 _wheelSprites[i].Color = color;
                 _wheelSprites[i].Scale = _wheelSprites[2].Scale;

@@ -99,7 +99,7 @@ namespace RenviRen
             for (int i = 0; i < _details.Count; i++)
             {
                 _details[i].HorizontalAlignment = xHorizontalAlignment.Left;
-                _details[i].VerticalAlignment = i == 0 ? xVerticalAlignment.Top : xVerticalAlignment.Center;
+                _details[i].VerticalAlignment = i == 0 ? xVerticalAlignment.Top : xVerticalAlignment.Middle;
                 _details[i].Color = i >= 2 ? Color.White : new Color(50, 50, 50);
                 _details[i].Scale = 0.8f;
                 _details[i].Layer = 0.8f;

@@ -33,9 +33,9 @@ namespace XtremeJoyride.Tests.Dragonfly
             RecordingContentManager content = new RecordingContentManager();
             xAssetManager assets = new xAssetManager(content);
             xAssetManifest manifest = new xAssetManifest();
-            manifest.Add("ss_common", "SSXML", xAssetType.Local);
-            manifest.Add("ss_shop", "SSXML", xAssetType.SPRITESHEET);
-            manifest.Add("ss_flags", "SSXML", xAssetType.Texture2D);
+            manifest.Add("ss_common", "SSXML", xAssetType.Spritesheet);
+            manifest.Add("ss_shop", "SSXML", xAssetType.Spritesheet);
+            manifest.Add("ss_flags", "SSXML", xAssetType.Spritesheet);
 
             manifest.Load(assets);
 
