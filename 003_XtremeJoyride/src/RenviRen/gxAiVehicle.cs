@@ -15,7 +15,7 @@ using FarseerPhysics.Factories;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Common;
 using FarseerPhysics.Common.Decomposition;
-using FarseerPhysics.DebugView;
+using FarseerPhysics.DebugViews;
 using Dragonfly.GamerServicesComponent;
 using FarseerPhysics.Dynamics.Joints;
 using RenviRen.Localization;

@@ -13,7 +13,6 @@ using FarseerPhysics.Collision.Shapes;
 
 using Dragonfly;
 
-using PelraZo;
 using RenviRenContentData;
 
 namespace RenviRen

@@ -1,4 +1,2 @@
-// Namespaces that gxLevelMode (PelraZo) and gxAiVehicle (RenviRen.Localization) import and use nothing from.
-namespace PelraZo { }
-
+// A namespace that gxAiVehicle imports and uses nothing from.
 namespace RenviRen.Localization { }

@@ -6,11 +6,3 @@ namespace FarseerPhysics.DebugViews
     {
     }
 }
-
-// gxAiVehicle imports this namespace and uses nothing from it.
-namespace FarseerPhysics.DebugView
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
