@@ -56,8 +56,8 @@ namespace RenviRenContentData
 
         public string LevelFileName
         {
-            get { return _levelName; }
-            set { _levelName = value; }
+            get { return _levelFileName; }
+            set { _levelFileName = value; }
         }
 
         public Vector4 LevelBoundary
@@ -86,7 +86,7 @@ namespace RenviRenContentData
         private List<gxPath> _greenPhysicsEdges        = new List<gxPath>();
         private List<gxPath> _sandPhysicsEdges         = new List<gxPath>();
         private string _landTextureName               = "null";
-        private string _levelName                      = "null";
+        private string _levelFileName                = "null";
 
         public gxLevelDescription()
         {
