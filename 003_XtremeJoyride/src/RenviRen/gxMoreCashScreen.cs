@@ -16,7 +16,7 @@ namespace RenviRen
 
         private List<xSpriteTouchButton> _buttons = new List<xSpriteTouchButton>();
         private List<xTextSprite> _data = new List<xTextSprite>();
-        private List<gxCashPurchaseWidget> _cashs = new List<gxCashPurchaseWidget>();
+        private List<gxCashPurchaseWidget> _cashPurchases = new List<gxCashPurchaseWidget>();
 
         //-----------------------------------------------------------------
         // Methods
@@ -51,9 +51,9 @@ namespace RenviRen
                 _data[i].Draw(sb);
             }
 
-            for (int i = 0; i < _cashs.Count; i++)
+            for (int i = 0; i < _cashPurchases.Count; i++)
             {
-                _cashs[i].Draw(sb);
+                _cashPurchases[i].Draw(sb);
             }
 
             for (int i = 0; i < _buttons.Count; i++)
@@ -96,12 +96,12 @@ namespace RenviRen
                 float incrY = e.Gesture.Delta.Y;
 
                 float limitY = xCore.Settings.BackBufferHeight - 320;
-                if (incrY < 0 && _cashs[_cashs.Count - 1].Position.Y < limitY)
+                if (incrY < 0 && _cashPurchases[_cashPurchases.Count - 1].Position.Y < limitY)
                 {
                     return;
                 }
 
-                if (incrY > 0 && _cashs[0].Position.Y > 120)
+                if (incrY > 0 && _cashPurchases[0].Position.Y > 120)
                 {
                     return;
                 }
@@ -111,12 +111,12 @@ namespace RenviRen
                     _data[i].Position.Y += incrY;
                 }
 
-                for (int i = 0; i < _cashs.Count; i++)
+                for (int i = 0; i < _cashPurchases.Count; i++)
                 {
-                    _cashs[i].Position = new Vector2()
+                    _cashPurchases[i].Position = new Vector2()
                     {
-                        X = _cashs[i].Position.X,
-                        Y = _cashs[i].Position.Y + incrY
+                        X = _cashPurchases[i].Position.X,
+                        Y = _cashPurchases[i].Position.Y + incrY
                     };
                 }
             }
@@ -148,9 +148,9 @@ namespace RenviRen
 
             for (int i = 0; i < 5; i++)
             {
-                _cashs.Add(new gxCashPurchaseWidget(i, this));
-                _cashs[i].SetDetails(skus != null && i < skus.Count ? skus[i] : null);
-                _cashs[i].Position = new Vector2()
+                _cashPurchases.Add(new gxCashPurchaseWidget(i, this));
+                _cashPurchases[i].SetDetails(skus != null && i < skus.Count ? skus[i] : null);
+                _cashPurchases[i].Position = new Vector2()
                 {
                     X = x,
                     Y = 120 + i * 300,
@@ -166,7 +166,7 @@ namespace RenviRen
             base.Unload();
 
             _data.Clear();
-            _cashs.Clear();
+            _cashPurchases.Clear();
             _buttons.Clear();
         }
 

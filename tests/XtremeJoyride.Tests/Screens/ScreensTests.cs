@@ -40,7 +40,7 @@ namespace XtremeJoyride.Tests.Screens
             TestGame.Run(() =>
             {
                 xScreen store = xCore.Screens.FocusedScreen;
-                object widget = TestGame.Field<IList>(store, "_cashs")[index];
+                object widget = TestGame.Field<IList>(store, "_cashPurchases")[index];
                 Vector2 position = TestGame.Field<xSpriteTouchButton>(widget, "_button").Position;
 
                 store.ButtonGroup.UpdateTouchButtons(new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Pressed, position) }));
