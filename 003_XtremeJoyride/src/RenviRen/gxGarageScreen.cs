@@ -24,7 +24,7 @@ namespace RenviRen
 
         private List<xTextSprite> _data = new List<xTextSprite>();
 
-        private Vector2 _v1;
+        private Vector2 _dragDelta;
 
         //constructor
         public gxGarageScreen()
@@ -114,13 +114,11 @@ namespace RenviRen
         {
             if (State == xScreenState.Active)
             {
-                Vector2 p2 = e.Gesture.Delta;
-
-                if (Math.Abs(p2.X * 2) > Math.Abs(e.Gesture.Delta.Y))
+                if (Math.Abs(e.Gesture.Delta.X * 2) > Math.Abs(e.Gesture.Delta.Y))
                 {
-                    _v1 = e.Gesture.Delta;
+                    _dragDelta = e.Gesture.Delta;
 
-                    _vehicleSlider.Slide(_v1.X);
+                    _vehicleSlider.Slide(_dragDelta.X);
                 }
             }
         }
