@@ -165,7 +165,7 @@ namespace RenviRen
 
             #region Vehicle Data/Purchase Widgets
             // vehicle data
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < gxVehicle.NumVehicleTypes; ++i)
             {
                 bool initiallyLocked = !gxVehicleIconWidget.GetIsUnlockedForTrial(i);
                 _vehicles.Add(new gxVehiclePurchaseWidget(i, this, initiallyLocked));
@@ -178,7 +178,7 @@ namespace RenviRen
             float width = xCore.Settings.BackBufferWidth;
             float startLeft = (width - 760) / 2;
 
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < gxVehicle.NumVehicleTypes; ++i)
             {
                 // 120 = vertical margin between top of screen and top of widget
                 // 300 = vertical spacing between each widget
@@ -207,7 +207,7 @@ namespace RenviRen
                 background.Shade.FadeOut();
             }
 
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < gxVehicle.NumVehicleTypes; ++i)
             {
                 int type = _vehicles[i].Type;
 
