@@ -196,8 +196,8 @@ namespace RenviRen
             }
             else
             {
-                gxSingleRunHighscoreData singRun = (gxSingleRunHighscoreData)_cache[Type].Data;
-                _leaderboards.SetSingleRunData(singRun, Type);
+                gxSingleRunHighscoreData singleRun = (gxSingleRunHighscoreData)_cache[Type].Data;
+                _leaderboards.SetSingleRunData(singleRun, Type);
             }
             _textSprites[1].Text = string.Empty;
         }
