@@ -204,7 +204,6 @@ namespace RenviRen
             // load the shared assets/spritesheets
             _assetManifest.Load(_sharedAssetManager);
 
-            int width = xCore.Settings.BackBufferWidth;
             int height = xCore.Settings.BackBufferHeight;
 
             #region UI
@@ -255,8 +254,6 @@ namespace RenviRen
 
             _colorSlider = new gxColorSliderWidget(this);
             _colorSlider.ColorChanged += new EventHandler(onColorChanged);
-
-            gxVehicleData data = gxProfile.Instance.GetVehicleData(VehicleType);
 
             // decal -1 is the bare car
             for (int i = 0; i < gxDecalSelectWidget.NumDecals; ++i)

@@ -84,7 +84,6 @@ namespace RenviRen
             _assetManifest.Load(_sharedAssetManager);
 
             int bbw = xCore.Settings.BackBufferWidth;
-            int bbh = xCore.Settings.BackBufferHeight;
 
             //create buttons
             _buttons.Add(new xTextTouchButton("mainfont_48", gxAssets.Common, this));

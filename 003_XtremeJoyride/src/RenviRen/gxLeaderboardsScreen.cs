@@ -89,7 +89,6 @@ namespace RenviRen
             if (State == xScreenState.Active)
             {
                 float delta = e.Gesture.Delta.Y;
-                float buffer = xCore.Settings.BackBufferHeight - 320;
 
                 if (delta < 0 && _leaderboards.Position < -500 || delta > 0 && _leaderboards.Position > 120)
                 {

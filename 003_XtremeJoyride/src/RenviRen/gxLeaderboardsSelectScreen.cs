@@ -86,7 +86,6 @@ namespace RenviRen
             _assetManifest.Load(_sharedAssetManager);
 
             int width = xCore.Settings.BackBufferWidth;
-            int height = xCore.Settings.BackBufferHeight;
 
             _buttons.Add(new xTextTouchButton("mainfont_36", gxAssets.Common, this));
             _buttons.Add(new xTextTouchButton("mainfont_36", gxAssets.Common, this));

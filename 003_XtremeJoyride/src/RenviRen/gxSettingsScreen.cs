@@ -174,7 +174,6 @@ namespace RenviRen
             }
 
             int backBufferWidth = xCore.Settings.BackBufferWidth;
-            int backBufferHeight = xCore.Settings.BackBufferHeight;
 
             for (int i = 0; i < _buttons.Count; ++i)
             {

@@ -185,8 +185,6 @@ namespace RenviRen
                 _vehicles[i].Position = new Vector2(startLeft, 120 + i * 300);
             }
             #endregion
-
-            xSpritesheet spritesheet = _sharedAssetManager.GetSpritesheet("ss_common");
         }
 
         public override void Unload()
