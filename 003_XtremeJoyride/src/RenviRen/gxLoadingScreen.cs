@@ -114,7 +114,7 @@ namespace RenviRen
             {
                 if (!_isLoadingComplete)
                 {
-                    (xCore.Screens["game"] as gxGameScreen).Load();
+                    xCore.Screens["game"].Load();
                 }
             };
 
