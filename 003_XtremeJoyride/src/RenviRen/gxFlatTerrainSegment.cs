@@ -65,29 +65,29 @@ namespace RenviRen
                 _body.Restitution = 0.1f;
                 _body.xMiscInt = 3; // world object category
                 _body.xMiscFloat = _index;
-                EdgeShape eshape = new EdgeShape(points[0], points[1]);
-                eshape.HasVertex0 = true;
-                eshape.HasVertex3 = true;
-                eshape.Vertex0 = v0;
-                eshape.Vertex3 = points[2];
-                Fixture fixture = _body.CreateFixture(eshape);
+                EdgeShape shape = new EdgeShape(points[0], points[1]);
+                shape.HasVertex0 = true;
+                shape.HasVertex3 = true;
+                shape.Vertex0 = v0;
+                shape.Vertex3 = points[2];
+                Fixture fixture = _body.CreateFixture(shape);
                 fixture.xMiscInt = 3;
 
                 for (int i = 0; i < vertexCount; i++)
                 {
                     if (i > 0 && i < vertexCount - 1)
                     {
-                        eshape = new EdgeShape(points[i], points[i + 1]);
-                        eshape.HasVertex0 = true;
-                        eshape.Vertex0 = points[i - 1];
+                        shape = new EdgeShape(points[i], points[i + 1]);
+                        shape.HasVertex0 = true;
+                        shape.Vertex0 = points[i - 1];
 
                         if (i < vertexCount - 2)
                         {
-                            eshape.HasVertex3 = true;
-                            eshape.Vertex3 = points[i + 2];
+                            shape.HasVertex3 = true;
+                            shape.Vertex3 = points[i + 2];
                         }
 
-                        fixture = _body.CreateFixture(eshape);
+                        fixture = _body.CreateFixture(shape);
                         fixture.xMiscInt = 3;
                     }
 

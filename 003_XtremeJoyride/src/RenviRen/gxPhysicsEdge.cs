@@ -50,37 +50,37 @@ namespace RenviRen
                 pts[i].Y = pts[i].Y / 100;
             }
 
-            EdgeShape eshape = null;
+            EdgeShape shape = null;
             Fixture fixture = null;
 
             for (int i = 0; i < pts.Length - 1; i++)
             {
-                eshape = new EdgeShape(pts[i], pts[i + 1]);
+                shape = new EdgeShape(pts[i], pts[i + 1]);
 
                 if (i != 0)
                 {
-                    eshape.HasVertex0 = true;
-                    eshape.Vertex0 = pts[i - 1];
+                    shape.HasVertex0 = true;
+                    shape.Vertex0 = pts[i - 1];
                 }
 
                 if (i != pts.Length - 2)
                 {
-                    eshape.HasVertex3 = true;
-                    eshape.Vertex3 = pts[i + 2];
+                    shape.HasVertex3 = true;
+                    shape.Vertex3 = pts[i + 2];
                 }
 
-                fixture = _body.CreateFixture(eshape);
+                fixture = _body.CreateFixture(shape);
                 fixture.xMiscInt = 3;
             }
         }
 
         public gxPhysicsEdge(Vector2 p0, Vector2 p1, World world)
         {
-            EdgeShape eshape = new EdgeShape(p0, p1);
+            EdgeShape shape = new EdgeShape(p0, p1);
             _body = new Body(world);
             _body.Friction = .8f;
             _body.Restitution = .4f;
-            _body.CreateFixture(eshape);            
+            _body.CreateFixture(shape);            
         }
     }
 }
