@@ -12,9 +12,9 @@ namespace RenviRen
 {
     public class gxFlatTerrainSegment
     {
-        public const Category CC_TERRAIN_LOWER = (Category)2;
-        public const Category CC_TERRAIN_UPPER = (Category)524288;
-        public const Category CC_TERRAIN_COLLIDE = (Category)2147483647;
+        public const Category CC_TERRAIN_LOWER = Category.Cat2;
+        public const Category CC_TERRAIN_UPPER = Category.Cat20;
+        public const Category CC_TERRAIN_COLLIDE = Category.All;
         
         private Body _body;
         private float _baseline = 0;
