@@ -63,7 +63,7 @@ namespace RenviRen
                 _body = new Body(world);
                 _body.Friction = 1.75f;
                 _body.Restitution = 0.1f;
-                _body.xMiscInt = 3; // world object category
+                _body.xMiscInt = (int)gxCollisionType.TERRAIN_MAIN; // world object category
                 _body.xMiscFloat = _index;
                 EdgeShape shape = new EdgeShape(points[0], points[1]);
                 shape.HasVertex0 = true;
@@ -71,7 +71,7 @@ namespace RenviRen
                 shape.Vertex0 = v0;
                 shape.Vertex3 = points[2];
                 Fixture fixture = _body.CreateFixture(shape);
-                fixture.xMiscInt = 3;
+                fixture.xMiscInt = (int)gxCollisionType.TERRAIN_MAIN;
 
                 for (int i = 0; i < vertexCount; i++)
                 {
@@ -88,7 +88,7 @@ namespace RenviRen
                         }
 
                         fixture = _body.CreateFixture(shape);
-                        fixture.xMiscInt = 3;
+                        fixture.xMiscInt = (int)gxCollisionType.TERRAIN_MAIN;
                     }
 
                     if (points[i].Y > _baseline)

@@ -70,7 +70,7 @@ namespace RenviRen
                 }
 
                 fixture = _body.CreateFixture(shape);
-                fixture.xMiscInt = 3;
+                fixture.xMiscInt = (int)gxCollisionType.TERRAIN_MAIN;
             }
         }
 

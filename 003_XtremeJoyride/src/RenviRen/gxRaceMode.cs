@@ -202,11 +202,11 @@ namespace RenviRen
 			Body b = contact.FixtureB.Body;
 
 			// only care about boost pad contacts
-			if (a.xMiscInt != 3 && b.xMiscInt != 3) return;
+			if (a.xMiscInt != (int)gxCollisionType.TERRAIN_MAIN && b.xMiscInt != (int)gxCollisionType.TERRAIN_MAIN) return;
 
 			// if that boost is inactive, get out
-			if ((a.xMiscInt == 3 && a.xMiscFloat < 1f) ||
-				(b.xMiscInt == 3 && b.xMiscFloat < 1f))
+			if ((a.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN && a.xMiscFloat < 1f) ||
+				(b.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN && b.xMiscFloat < 1f))
 			{
 				return;
 			}
@@ -216,7 +216,7 @@ namespace RenviRen
 
 			// only the big boost boon works across levels
 			int vLevel = (int)_vehicle.MainBody.xMiscFloat;
-			int bLevel = (int)((a.xMiscInt == 3) ? a.xMiscFloat : b.xMiscFloat);
+			int bLevel = (int)((a.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN) ? a.xMiscFloat : b.xMiscFloat);
 
 			if (vLevel < bLevel) contact.Enabled = false;
 

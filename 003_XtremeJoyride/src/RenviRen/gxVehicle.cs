@@ -722,7 +722,7 @@ namespace RenviRen
 
         protected bool onChassisCollision(Fixture f1, Fixture f2, Contact c)
         {
-            if (f2.xMiscInt == 3 || f2.xMiscInt == 1)
+            if (f2.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN || f2.xMiscInt == 1)
             {
                 _v1 = f1.Body.LinearVelocity - f2.Body.LinearVelocity;
 
@@ -732,7 +732,7 @@ namespace RenviRen
                     {
                         doDamage();
                     }
-                    else if (f2.xMiscInt == 3)
+                    else if (f2.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN)
                     {
                         if (!_isWheelOnGround[0] && !_isWheelOnGround[1])
                             doDamage();
@@ -763,7 +763,7 @@ namespace RenviRen
 
         protected void onChassisSeparation(Fixture f1, Fixture f2)
         {
-            if (f2.xMiscInt == 3)
+            if (f2.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN)
             {
                 _isChassisOnGround = false;
             }
@@ -771,7 +771,7 @@ namespace RenviRen
 
         protected bool onWheelCollision(Fixture f1, Fixture f2, Contact c)
         {
-            if (f2.xMiscInt == 3)
+            if (f2.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN)
             {
                 if (IsOnGround == false)
                 {
@@ -790,7 +790,7 @@ namespace RenviRen
 
         protected void onWheelSeparation(Fixture f1, Fixture f2)
         {
-            if (f2.xMiscInt == 3)
+            if (f2.xMiscInt == (int)gxCollisionType.TERRAIN_MAIN)
             {
                 _isWheelCurrentlyOnGround[f1.xMiscInt] = false;
 
