@@ -266,7 +266,7 @@ namespace RenviRen
             var wheelSpriteName = "obj_wheel_" + gxVehicleIconWidget.GetFileNameSuffix(vehicleType);
             var rimSpriteName = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
             var wheelSpriteSourceRect = spritesheet.SourceRects[wheelSpriteName];
-            float wheelLayer = (Type != 2 ? 0.8f : _chassisSprite.Layer - 0.1f);
+            float wheelLayer = (Type != (int)gxVehicleTypes.Buggy ? 0.8f : _chassisSprite.Layer - 0.1f);
 
             // Create the base sprite first so the wheels can use it's dimensions
             _wheelBaseSprite = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
@@ -1174,43 +1174,43 @@ namespace RenviRen
         {
             switch (type)
             {
-                case 0:
+                case (int)gxVehicleTypes.Truck:
                     return new gxTruck(world, position, assets);
-                case 1:
+                case (int)gxVehicleTypes.Hatchback:
                     return new gxHatchback(world, position, assets);
-                case 2:
+                case (int)gxVehicleTypes.Buggy:
                     return new gxBuggy(world, position, assets);
-                case 3:
+                case (int)gxVehicleTypes.Stinger:
                     return new gxStinger(world, position, assets);
-                case 4:
+                case (int)gxVehicleTypes.Sunflower:
                     return new gxSunflower(world, position, assets);
-                case 5:
+                case (int)gxVehicleTypes.Rugged:
                     return new gxRugged(world, position, assets);
-                case 6:
+                case (int)gxVehicleTypes.Elegant:
                     return new gxElegant(world, position, assets);
-                case 7:
+                case (int)gxVehicleTypes.Cheetah:
                     return new gxCheetah(world, position, assets);
-                case 8:
+                case (int)gxVehicleTypes.Bullet:
                     return new gxBullet(world, position, assets);
-                case 9:
+                case (int)gxVehicleTypes.Charger:
                     return new gxCharger(world, position, assets);
-                case 10:
+                case (int)gxVehicleTypes.Cruiser:
                     return new gxCruiser(world, position, assets);
-                case 11:
+                case (int)gxVehicleTypes.Meadow:
                     return new gxMeadow(world, position, assets);
-                case 12:
+                case (int)gxVehicleTypes.Micro:
                     return new gxMicro(world, position, assets);
-                case 13:
+                case (int)gxVehicleTypes.Minibus:
                     return new gxMinibus(world, position, assets);
-                case 14:
+                case (int)gxVehicleTypes.Nano:
                     return new gxNano(world, position, assets);
-                case 15:
+                case (int)gxVehicleTypes.Regal:
                     return new gxRegal(world, position, assets);
-                case 16:
+                case (int)gxVehicleTypes.Storm:
                     return new gxStorm(world, position, assets);
-                case 17:
+                case (int)gxVehicleTypes.Veteran:
                     return new gxVeteran(world, position, assets);
-                case 18:
+                case (int)gxVehicleTypes.Lightning:
                     return new gxLightning(world, position, assets);
             }
 
