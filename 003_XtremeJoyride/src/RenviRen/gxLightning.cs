@@ -32,7 +32,7 @@ namespace RenviRen
             _chassisOffset = new Microsoft.Xna.Framework.Vector2(-9, 0);
 
             // Init
-            init(world, position, (int)gxVehicleTypes.Rocket, assets);
+            init(world, position, (int)gxVehicleTypes.Lightning, assets);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace RenviRen
         public gxMicro(FarseerPhysics.Dynamics.World world, Microsoft.Xna.Framework.Vector2 position, Dragonfly.xAssetManager assets)
         {
 
-            int vehicleType = (int)gxVehicleTypes.Maximus;
+            int vehicleType = (int)gxVehicleTypes.Micro;
             gxVehicleBaseSpecs specs = gxVehicleIconWidget.GetSpecs(vehicleType);
 
 
@@ -28,7 +28,7 @@ namespace RenviRen
             _chassisOffset = new Microsoft.Xna.Framework.Vector2(-2, 0);
 
             // Init
-            init(world, position, (int)gxVehicleTypes.Maximus, assets);
+            init(world, position, (int)gxVehicleTypes.Micro, assets);
         }
 
     }
