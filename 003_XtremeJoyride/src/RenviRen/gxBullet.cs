@@ -7,7 +7,7 @@ namespace RenviRen
             _linDamping = 0.005f;
             _angDamping = 10;
 
-            _rearTorque = _nomParticleSpeed;
+            _rearTorque = 0.3f;
             _frontTorque = 14;
 
             _rearSpringFreq = 3.5f;

@@ -185,12 +185,12 @@ namespace RenviRen
             _brakeForce = 25.0f + 10.0f * (specs.Control - 1);
             _nitroForce = 0.025f + 0.025f * specs.Speed;
             _maxDamageSpeed = 3.5f + 1.5f * (specs.Strength - 1);
-            _rearSpringFreq += 0.5f * (specs.Speed - 1) + _wheelAirTimeout * specs.Power;
-            _frontSpringFreq += 0.5f * (specs.Speed - 1) + _wheelAirTimeout * specs.Power;
+            _rearSpringFreq += 0.5f * (specs.Speed - 1) + 0.25f * specs.Power;
+            _frontSpringFreq += 0.5f * (specs.Speed - 1) + 0.25f * specs.Power;
             _springDamping = 0.95f;
             _maxSpeed = 80.0f + 20.0f * (specs.Speed + monsterData.SpeedUpgrade - 1);
             _accelerations[0] = 20.0f - 1.0f * (specs.Speed - 1) - 2.0f * (specs.Power - 1);
-            _accelerations[1] = _accelerations[0] * _wheelAirTimeout;
+            _accelerations[1] = _accelerations[0] * 0.25f;
             _maxNitroBurstDuration = 3.5f + 2.5f * monsterData.NitroUpgrade;
             _fuelConsumption = 0.00003f + 0.00001f * (specs.Speed - 1);
 
@@ -322,7 +322,7 @@ namespace RenviRen
                 _v1 = _wheelBodies[i].Position;
             }
 
-            _minWheelieHeight = (_frontWheelBase + _rearWheelBase) * _wheelAirTimeout;
+            _minWheelieHeight = (_frontWheelBase + _rearWheelBase) * 0.25f;
 
             // timers
             _stopTimer = new xTimer(2.0f);
