@@ -102,8 +102,8 @@ namespace RenviRen
 
             for (int i = 0; i < _levelSprites.Length; i++)
             {
-                if (i == 0) { _levelSprites[i] = new xAnimatedTextSprite("mainfont_48", gxAssets.Common, xBezier2D.EaseIn, _jumpCashMultiplier); }
-                else { _levelSprites[i] = new xAnimatedTextSprite("mainfont_36", gxAssets.Common, xBezier2D.EaseIn, _jumpCashMultiplier); }
+                if (i == 0) { _levelSprites[i] = new xAnimatedTextSprite("mainfont_48", gxAssets.Common, xBezier2D.EaseIn, 0.25f); }
+                else { _levelSprites[i] = new xAnimatedTextSprite("mainfont_36", gxAssets.Common, xBezier2D.EaseIn, 0.25f); }
 
                 _levelSprites[i].HorizontalAlignment = xHorizontalAlignment.Left;
                 _levelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
@@ -118,12 +118,12 @@ namespace RenviRen
             {
                 if (i == 0)
                 {
-                    _jumpSprites[i] = new xAnimatedTextSprite("mainfont_48", gxAssets.Common, xBezier2D.EaseIn, _jumpCashMultiplier);
+                    _jumpSprites[i] = new xAnimatedTextSprite("mainfont_48", gxAssets.Common, xBezier2D.EaseIn, 0.25f);
                     _jumpSprites[i].Entered += onJumpSpriteAnimationCompleted;
                 }
                 else
                 {
-                    _jumpSprites[i] = new xAnimatedTextSprite("mainfont_36", gxAssets.Common, xBezier2D.EaseIn, _jumpCashMultiplier);
+                    _jumpSprites[i] = new xAnimatedTextSprite("mainfont_36", gxAssets.Common, xBezier2D.EaseIn, 0.25f);
                 }
 
                 _jumpSprites[i].HorizontalAlignment = xHorizontalAlignment.Right;

@@ -215,7 +215,7 @@ namespace RenviRen
                 _greenPhysicsEdges.Add(new gxPhysicsEdge(levelData.GreenPhysicsEdges[i], _world));
 
                 _greenPhysicsEdges[i].Friction = 0.9f;
-                _greenPhysicsEdges[i].Restitution = _jumpCashMultiplier;
+                _greenPhysicsEdges[i].Restitution = 0.25f;
             }
         }
         void loadSandPhysicsEdges(gxLevelDescription levelData)
