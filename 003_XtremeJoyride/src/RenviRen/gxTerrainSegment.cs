@@ -408,7 +408,7 @@ namespace RenviRen
 
 		public static gxTerrainSegment CreateCruiseStyle(World world, int intensity, Vector2 leadingEdge, Vector2 v0, bool isStart) {
 			// initialize dimension constants to whatever intensity level we're at
-			float minSize_x = _basePadding - 0.2f * intensity;
+			float minSize_x = 15 - 0.2f * intensity;
 			float variableSize_x = 5 + 0.5f * intensity;
 			float minSize_x2 = 12.5f - 0.5f * intensity;
 			float variableSize_x2 = 0 + 0.5f * intensity;
