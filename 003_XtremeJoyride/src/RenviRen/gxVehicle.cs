@@ -206,7 +206,7 @@ namespace RenviRen
 
             _gravForce *= 10.0f;
 
-            float rearMaxTorque = 10.0f + 4.0f * (specs.Speed - 1);
+            float rearWheelFriction = 10.0f + 4.0f * (specs.Speed - 1);
 
             // physics data
             _wheelHeight = gxVehicleIconWidget.GetWheelHeight(vehicleType);
@@ -233,11 +233,11 @@ namespace RenviRen
             Vertices chassisVerts = GetChassisVerts(vehicleType);
 
             const float scale = 0.01f;
-            var v2 = new Vector2(scale);
-            chassisVerts.Scale(ref v2);
+            var scaleVector = new Vector2(scale);
+            chassisVerts.Scale(ref scaleVector);
 
-            var v1 = -chassisVerts.GetCentroid() + _chassisOffset / 100.0f;
-            chassisVerts.Translate(ref v1);
+            var offset = -chassisVerts.GetCentroid() + _chassisOffset / 100.0f;
+            chassisVerts.Translate(ref offset);
 
             // create the chassis
             _chassisBody = BodyFactory.CreateBreakableBody(world, chassisVerts, _density);
@@ -304,7 +304,7 @@ namespace RenviRen
                 var wFixture = _wheelBodies[i].CreateFixture(
                 new CircleShape(radius, dens));
 
-                wFixture.Friction = (i != 0 ? 3f : rearMaxTorque);
+                wFixture.Friction = (i != 0 ? 3f : rearWheelFriction);
                 wFixture.xMiscInt = i;
 
                 _wheelBodies[i].OnCollision += onWheelCollision;
@@ -1012,12 +1012,12 @@ namespace RenviRen
                 float chassisAngle = _chassisSprite.Rotation - MathHelper.PiOver2;
                 _v1.X = _jumpImpulse * (float)Math.Cos(chassisAngle);
                 _v1.Y = _jumpImpulse * (float)Math.Sin(chassisAngle);
-                var v2 = _wheelBodies[0].Position;
-                var v3 = _wheelBodies[1].Position;
+                var rearWheelPosition = _wheelBodies[0].Position;
+                var frontWheelPosition = _wheelBodies[1].Position;
 
                 // apply the thrust impulses
-                _chassisBody.MainBody.ApplyLinearImpulse(ref _v1, ref v2);
-                _chassisBody.MainBody.ApplyLinearImpulse(ref _v1, ref v3);
+                _chassisBody.MainBody.ApplyLinearImpulse(ref _v1, ref rearWheelPosition);
+                _chassisBody.MainBody.ApplyLinearImpulse(ref _v1, ref frontWheelPosition);
 
                 NitroFuel -= 0.2f;
 
