@@ -152,8 +152,8 @@ namespace RenviRen
 
                 if (TerrainIntensity < _levelTitles.Length)
                 {
-                    ((xTextSprite)_levelSprites[0]).Text = "Level " + (TerrainIntensity + 1);
-                    ((xTextSprite)_levelSprites[1]).Text = _levelTitles[TerrainIntensity];
+                    _levelSprites[0].Text = "Level " + (TerrainIntensity + 1);
+                    _levelSprites[1].Text = _levelTitles[TerrainIntensity];
 
                     startLevelSpriteEnterAnimation();
                 }
