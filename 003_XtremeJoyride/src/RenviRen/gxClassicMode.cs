@@ -102,8 +102,8 @@ namespace RenviRen
             _miscSprites[4].Text = "and earned";
             _miscSprites[5].Text = "checking rank...";
 
-            var h2 = xCore.Settings.BackBufferHeight;
-            _cityscape = new gxLandscape(gxLandscapeType.Desert, h2 + 5,140,assets);
+            var height = xCore.Settings.BackBufferHeight;
+            _cityscape = new gxLandscape(gxLandscapeType.Desert, height + 5,140,assets);
         }
 
         public override void Update()

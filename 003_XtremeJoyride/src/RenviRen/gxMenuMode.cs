@@ -69,8 +69,8 @@ namespace RenviRen
 			_vehicle = _aiManager.ActiveVehicles[0].Vehicle;
 
 			// setup cityscape image
-			int width = xCore.Settings.BackBufferHeight;
-		_cityscape = new gxLandscape(gxLandscapeType.Desert, width + 5, 80, assets);
+			int height = xCore.Settings.BackBufferHeight;
+		_cityscape = new gxLandscape(gxLandscapeType.Desert, height + 5, 80, assets);
 		}
 
 
