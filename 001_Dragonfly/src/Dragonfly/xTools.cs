@@ -27,7 +27,7 @@ namespace Dragonfly
       return item;
     }
 
-    public static void RemoveEventSubsribers(ref EventHandler eventHandler)
+    public static void RemoveEventSubscribers(ref EventHandler eventHandler)
     {
       if (eventHandler != null) { Delegate[] subscribers = eventHandler.GetInvocationList(); foreach (Delegate d in subscribers) { eventHandler -= (EventHandler)d; } }
     }

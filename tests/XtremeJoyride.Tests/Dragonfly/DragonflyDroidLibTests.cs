@@ -50,7 +50,7 @@ namespace XtremeJoyride.Tests.Dragonfly
             EventHandler handler = delegate { };
             handler += delegate { };
 
-            xTools.RemoveEventSubsribers(ref handler);
+            xTools.RemoveEventSubscribers(ref handler);
 
             Assert.Null(handler);
         }
