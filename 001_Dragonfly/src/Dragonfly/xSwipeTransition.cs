@@ -10,7 +10,7 @@ namespace Dragonfly {
         public xSwipeTransition() {
             _enterDuration = 0.5f;
             _exitDuration = 0.5f;
-            _timer.CalculateProgressedSquared = true;
+            _timer.CalculateProgressSquared = true;
         }
 
         public override void Update() {

@@ -11,7 +11,7 @@ namespace Dragonfly
 
     public bool IsActive;
     public bool ClearOnStop = true;
-    public bool CalculateProgressedSquared;
+    public bool CalculateProgressSquared;
 
     public event EventHandler Completed;
 
@@ -30,7 +30,7 @@ namespace Dragonfly
       {
         Elapsed += xCore.ElapsedGameTime;
         Progress = Elapsed / Duration;
-        if (CalculateProgressedSquared) { ProgressSquared = (float)Math.Pow(Progress, 2); }
+        if (CalculateProgressSquared) { ProgressSquared = (float)Math.Pow(Progress, 2); }
 
         if (Elapsed > Duration) 
         { 
