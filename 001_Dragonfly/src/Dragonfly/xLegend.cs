@@ -14,16 +14,16 @@ namespace Dragonfly
     protected int _hPadding;
     protected int _vPadding;
 
-    protected Vector2 _v1;
+    protected Vector2 _itemPosition;
 
     protected List<xMenuItem> _items = new List<xMenuItem>();
-    protected int _selectedItem = -1;
+    protected int _selectedIndex = -1;
 
     public xMenuItem SelectedItem
     {
       get
       {
-        if (_selectedItem > -1 && _selectedItem < _items.Count) { return _items[_selectedItem]; }
+        if (_selectedIndex > -1 && _selectedIndex < _items.Count) { return _items[_selectedIndex]; }
         return null;
       }
     }
@@ -73,14 +73,14 @@ namespace Dragonfly
     }
     protected virtual void refreshItemPositions()
     {
-      _v1 = _position;
+      _itemPosition = _position;
       if (_orientation == xOrientation.Horizontal)
       {
         for (int i = 0; i < _items.Count; i++)
         {
-          _v1.X += (_items[i].Dimensions.X * 0.5f) + _hPadding;
-          _items[i].Position = _v1;
-          _v1.X += _items[i].Dimensions.X * 0.5f;
+          _itemPosition.X += (_items[i].Dimensions.X * 0.5f) + _hPadding;
+          _items[i].Position = _itemPosition;
+          _itemPosition.X += _items[i].Dimensions.X * 0.5f;
         }
       }
       else
@@ -88,9 +88,9 @@ namespace Dragonfly
         int w = 0; for (int i = 0; i < _items.Count; i++) { if (_items[i].CaptionWidth > w) { w = (int)_items[i].CaptionWidth; } }
         for (int i = 0; i < _items.Count; i++)
         {
-          _v1.Y += (_items[i].Dimensions.Y * 0.5f) + _vPadding;
-          _items[i].Position = _v1;
-          _v1.Y += _items[i].Dimensions.Y * 0.5f;
+          _itemPosition.Y += (_items[i].Dimensions.Y * 0.5f) + _vPadding;
+          _items[i].Position = _itemPosition;
+          _itemPosition.Y += _items[i].Dimensions.Y * 0.5f;
 
           _items[i].SetFixedWidth(w);
         }
