@@ -52,9 +52,9 @@ namespace Dragonfly
         /// </summary>
         protected Vector2 _targetPosition;
         /// <summary>
-        /// The _v1.
+        /// The step.
         /// </summary>
-        protected Vector2 _v1;
+        protected Vector2 _step;
         /// <summary>
         /// Initializes a new instance of the <see cref="xBanner"/> class.
         /// </summary>
@@ -148,16 +148,16 @@ namespace Dragonfly
             //
             if (_isMoving)
             {
-                _v1 = _targetPosition - _lineSprites[2].Position;
+                _step = _targetPosition - _lineSprites[2].Position;
 
-                if (_v1.Length() > 0.5f)
+                if (_step.Length() > 0.5f)
                 {
-                    _v1.Normalize();
-					_v1.X *= 0.25f;
-					_v1.Y *= 0.25f;
+                    _step.Normalize();
+					_step.X *= 0.25f;
+					_step.Y *= 0.25f;
                     for (int i = 0; i < 4; ++i)
                     {
-                        _lineSprites[i].Position += _v1;
+                        _lineSprites[i].Position += _step;
                     }
                 }
                 else

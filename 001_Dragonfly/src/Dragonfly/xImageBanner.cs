@@ -43,14 +43,14 @@ namespace Dragonfly
 
             if (_isMoving)
             {
-                _v1 = _targetPosition - _lineSprites[2].Position;
+                _step = _targetPosition - _lineSprites[2].Position;
 
-                if (_v1.Length() > 0.5f)
+                if (_step.Length() > 0.5f)
                 {
-                    _v1.Normalize();
-					_v1.X *= 0.25f;
-					_v1.Y *= 0.25f;
-                    _imageSprite.Position += _v1;
+                    _step.Normalize();
+					_step.X *= 0.25f;
+					_step.Y *= 0.25f;
+                    _imageSprite.Position += _step;
                 }
             }
 
