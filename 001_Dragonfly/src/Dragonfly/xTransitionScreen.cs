@@ -45,12 +45,12 @@ namespace Dragonfly {
 		public override void HandleInput() {}
 
 		private void onTransitionCompleted(object sender, EventArgs e) {
-			bool enter = true;
+			bool isExiting = true;
 			if (_enteringScreen != null) {
 				_enteringScreen.IsTransitioning = false;
 				_enteringScreen.Activate();
 				_enteringScreen.ConsumeInput();
-				enter = false;
+				isExiting = false;
 			}
 
 			if (_exitingScreen != null) {
@@ -59,7 +59,7 @@ namespace Dragonfly {
 			}
 
 			if (TransitionCompleted != null) {
-				if (enter) {
+				if (isExiting) {
 					TransitionCompleted(this, new xScreenTransitionEventArgs(xTransitionDirection.Exiting));
 				} else {
 					TransitionCompleted(this, new xScreenTransitionEventArgs(xTransitionDirection.Entering));
