@@ -134,10 +134,8 @@ namespace Dragonfly
 		/// <returns>bool</returns>
 		public bool IsButtonTriggered(Buttons button)
 		{
-			bool triggerThreshold = true;
-
 			return (_previousGamePadStates[(int)_activeController].IsButtonDown(button) == false &&
-				_currentGamePadStates[(int)_activeController].IsButtonDown(button) == triggerThreshold);
+				_currentGamePadStates[(int)_activeController].IsButtonDown(button) == true);
 		}
 
 		/// <summary>
@@ -146,10 +144,8 @@ namespace Dragonfly
 		/// <returns>bool</returns>
 		public bool IsButtonTriggered(Buttons button, PlayerIndex controller)
 		{
-			bool triggerThreshold = true;
-
 			return (_previousGamePadStates[(int)controller].IsButtonDown(button) == false &&
-				_currentGamePadStates[(int)controller].IsButtonDown(button) == triggerThreshold);
+				_currentGamePadStates[(int)controller].IsButtonDown(button) == true);
 		}
 
 		/// <summary>
