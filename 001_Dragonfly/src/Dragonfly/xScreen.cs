@@ -309,7 +309,6 @@ namespace Dragonfly
 
         protected virtual void loadBackButton(string buttonName, string spritesheetName)
         {
-            int width = xCore.Settings.BackBufferWidth;
             int height = xCore.Settings.BackBufferHeight;
 
             xSpritesheet spritesheet = _sharedAssetManager.GetSpritesheet(spritesheetName);
@@ -318,7 +317,7 @@ namespace Dragonfly
             _backButton.ConvertToTouch();
             _backButton.HorizontalAlignment = xHorizontalAlignment.Left;
             _backButton.VerticalAlignment = xVerticalAlignment.Bottom;
-            _backButton.Position = new Vector2(10.0f, (float)(height - 10));
+            _backButton.Position = new Vector2(10.0f, height - 10);
             _backButton.Released += onBackButtonReleased;
         }
 
