@@ -29,8 +29,7 @@ namespace Dragonfly
         {
             _name = name;
 
-            var regions = atlas.Regions;
-            foreach (var r in regions)
+            foreach (var r in atlas.Regions)
             {
                 _sourceRects.Add(r.Key.Replace(".png", string.Empty), r.Value.Bounds);
             }
