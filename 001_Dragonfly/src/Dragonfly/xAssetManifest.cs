@@ -23,7 +23,6 @@ namespace Dragonfly {
 		public void Load( xAssetManager assets ) {
 			string name;
 			string path;
-			ContentManager cm = assets.Content;
 
 			foreach( KeyValuePair<string, xAssetType> asset in _manifest ) {
 				int lastIndex = asset.Key.LastIndexOf( '/' );
