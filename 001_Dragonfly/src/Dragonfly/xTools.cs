@@ -22,9 +22,7 @@ namespace Dragonfly
     {
       XmlSerializer serializer = new XmlSerializer(typeof(T));
 
-      T item = (T)serializer.Deserialize(stream);
-
-      return item;
+      return (T)serializer.Deserialize(stream);
     }
 
     public static void RemoveEventSubscribers(ref EventHandler eventHandler)
