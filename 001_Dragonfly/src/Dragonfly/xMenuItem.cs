@@ -118,20 +118,20 @@ namespace Dragonfly
       _timer.Update();
       if (_isEntering)
       {
-        int val = (int)_innerCurve.Eval(_timer.Progress);
+        int width = (int)_innerCurve.Eval(_timer.Progress);
         for (int i = 0; i < 2; i++)
         {
-          _lineSprites[i].Width = val;
+          _lineSprites[i].Width = width;
           if (i == 1)
           { _lineSprites[i].Origin.X = _lineSprites[i].Width; }
         }
       }
       else if (_isExiting)
       {
-        int val = (int)_innerCurve.Eval(1 - _timer.Progress);
+        int width = (int)_innerCurve.Eval(1 - _timer.Progress);
         for (int i = 0; i < 2; i++)
         {
-          _lineSprites[i].Width = val;
+          _lineSprites[i].Width = width;
           if (i == 1)
           { _lineSprites[i].Origin.X = _lineSprites[i].Width; }
         }
