@@ -28,7 +28,7 @@ namespace Dragonfly.Droid {
 		
 		public partial class String {
 			
-			// aapt resource value: 0x7f040000
+			// aapt resource value: 0x7f020000
 			public static int library_name = 2130837504;
 			
 			static String() {
