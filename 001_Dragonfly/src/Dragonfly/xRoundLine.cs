@@ -7,7 +7,7 @@ namespace Dragonfly
     {
         private Vector2 _p0 = Vector2.Zero;
         private Vector2 _p1;
-        private float _lenght;
+        private float _length;
         private float _rotation;
 
         public Vector2 P0
@@ -19,7 +19,7 @@ namespace Dragonfly
             set
             {
                 _p0 = value;
-                calculateLenghtAndAngle();
+                calculateLengthAndAngle();
             }
         }
 
@@ -32,13 +32,13 @@ namespace Dragonfly
             set
             {
                 _p1 = value;
-                calculateLenghtAndAngle();
+                calculateLengthAndAngle();
             }
         }
 
-        public float Lenght
+        public float Length
         {
-            get { return _lenght; }
+            get { return _length; }
         }
 
         public float Rotation
@@ -50,7 +50,7 @@ namespace Dragonfly
         {
             _p0 = p0;
             _p1 = p1;
-            calculateLenghtAndAngle();
+            calculateLengthAndAngle();
         }
 
         public xRoundLine(float x0, float y0, float x1, float y1)
@@ -60,13 +60,13 @@ namespace Dragonfly
 
             _p1.X = x1;
             _p1.Y = y1;
-            calculateLenghtAndAngle();
+            calculateLengthAndAngle();
         }
 
-        private void calculateLenghtAndAngle()
+        private void calculateLengthAndAngle()
         {
             Vector2 d = (_p0 - _p1);
-            _lenght = d.Length();
+            _length = d.Length();
             _rotation = (float)Math.Atan2(d.Y, d.X);
         }
     }
