@@ -256,32 +256,32 @@ namespace Dragonfly
             Vector2 d1, d2; //directions of the lines connecting the vertices
             float dev; //summed length of the two edges meeting at a vertex
 
-            int num_of_vertices = 2;
+            int index = 2;
 
-            for (; num_of_vertices < vertices.Count; num_of_vertices++)
+            for (; index < vertices.Count; index++)
             {
                 dev = 0;
 
                 //Sum the lengths of the two edges meeting at the middle vertex.
-                dev += (vertices[num_of_vertices] - vertices[num_of_vertices - 1]).Length();
-                dev += (vertices[num_of_vertices - 1] - vertices[num_of_vertices - 2]).Length();
+                dev += (vertices[index] - vertices[index - 1]).Length();
+                dev += (vertices[index - 1] - vertices[index - 2]).Length();
 
                 //If both edges together are short enough the middle vertex is removed.
                 if (dev <= threshold)
                 {
-                    vertices.RemoveAt(num_of_vertices - 1);
+                    vertices.RemoveAt(index - 1);
                     continue;
                 }
 
                 //If the directions of the two edges differ by less than 0.1
                 //the middle vertex lies on a nearly straight line and is removed.
-                d1 = vertices[num_of_vertices] - vertices[num_of_vertices - 1];
-                d2 = vertices[num_of_vertices - 1] - vertices[num_of_vertices - 2];
+                d1 = vertices[index] - vertices[index - 1];
+                d2 = vertices[index - 1] - vertices[index - 2];
                 d1.Normalize(); d2.Normalize();
 
                 if ((d1 - d2).Length() < .1f)
                 {
-                    vertices.RemoveAt(num_of_vertices - 1);
+                    vertices.RemoveAt(index - 1);
                     continue;
                 }
             }
