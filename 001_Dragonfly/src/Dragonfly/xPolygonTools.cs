@@ -195,8 +195,8 @@ namespace Dragonfly
             return result;
         }
 
-        private static Vector2 _d;
-        private static Vector2 _p;
+        private static Vector2 _delta;
+        private static Vector2 _normal;
         private static Vector2 _p0;
         private static Vector2 _p1;
         private static Vector2 _p2;
@@ -210,30 +210,30 @@ namespace Dragonfly
         /// <param name="thickness">The thickness of the thick line.</param>
         public static void CreateThickLine(ref Vector2 startPoint, ref Vector2 endPoint, float thickness, ref Vector2[] result, ref int numVertices)
         {
-            _d.X = endPoint.X - startPoint.X;
-            _d.Y = endPoint.Y - startPoint.Y;
-            _d.Normalize();
+            _delta.X = endPoint.X - startPoint.X;
+            _delta.Y = endPoint.Y - startPoint.Y;
+            _delta.Normalize();
 
-            startPoint.X -= _d.X * thickness * 0.5f;
-            startPoint.Y -= _d.Y * thickness * 0.5f;
+            startPoint.X -= _delta.X * thickness * 0.5f;
+            startPoint.Y -= _delta.Y * thickness * 0.5f;
 
-            endPoint.X += _d.X * thickness * 0.5f;
-            endPoint.Y += _d.Y * thickness * 0.5f;
+            endPoint.X += _delta.X * thickness * 0.5f;
+            endPoint.Y += _delta.Y * thickness * 0.5f;
 
-            _p.X = _d.Y * -thickness;
-            _p.Y = _d.X * thickness;
+            _normal.X = _delta.Y * -thickness;
+            _normal.Y = _delta.X * thickness;
 
-            _p0.X = startPoint.X + _p.X;
-            _p0.Y = startPoint.Y + _p.Y;
+            _p0.X = startPoint.X + _normal.X;
+            _p0.Y = startPoint.Y + _normal.Y;
 
-            _p1.X = startPoint.X - _p.X;
-            _p1.Y = startPoint.Y - _p.Y;
+            _p1.X = startPoint.X - _normal.X;
+            _p1.Y = startPoint.Y - _normal.Y;
 
-            _p2.X = endPoint.X + _p.X;
-            _p2.Y = endPoint.Y + _p.Y;
+            _p2.X = endPoint.X + _normal.X;
+            _p2.Y = endPoint.Y + _normal.Y;
 
-            _p3.X = endPoint.X - _p.X;
-            _p3.Y = endPoint.Y - _p.Y;
+            _p3.X = endPoint.X - _normal.X;
+            _p3.Y = endPoint.Y - _normal.Y;
 
             result[0] = _p0;
             result[1] = _p2;
