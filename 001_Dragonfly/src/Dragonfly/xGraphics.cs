@@ -77,7 +77,6 @@ namespace Dragonfly
         private xGraphics()
         {
             GraphicsDevice g = xCore.GraphicsDevice;
-            PresentationParameters pp = g.PresentationParameters;
 
             // determine what graphics profile we are using to see what our max vertices will be
             _maxVertices = MaxSupportedVertices;
@@ -101,7 +100,6 @@ namespace Dragonfly
             int tmpSolidVertsCount, int tmpLineVertsCount)
         {
             GraphicsDevice g = xCore.GraphicsDevice;
-            PresentationParameters pp = g.PresentationParameters;
 
             // determine what graphics profile we are using to see what our max vertices will be
             _maxVertices = MaxSupportedVertices;
