@@ -307,13 +307,13 @@ namespace Dragonfly
         /// </summary>
         public void AddTempSolidPolygon(Vector2[] vertices, Color fillColor, float depth)
         {
-            int vertexSize = vertices.Length;
+            int numVertices = vertices.Length;
             int internalBufferSize = _tmpSolidVertsFill.Length;
 
-            if (vertexSize < 3)
+            if (numVertices < 3)
                 return;
 
-            for (int i = 1; i < vertexSize - 1; i++)
+            for (int i = 1; i < numVertices - 1; i++)
             {
                 if (_tmpSolidFillCount * 3 + 2 >= internalBufferSize)
                     break;
@@ -336,9 +336,9 @@ namespace Dragonfly
         /// </summary>
         public void AddTempSolidPolygon(Vector3[] vertices, Color fillColor)
         {
-            int vertexSize = vertices.Length;
+            int numVertices = vertices.Length;
 
-            if (vertexSize == 3 && (_tmpSolidFillCount * 3 + 2 < _tmpSolidVertsFill.Length))
+            if (numVertices == 3 && (_tmpSolidFillCount * 3 + 2 < _tmpSolidVertsFill.Length))
             {
                 _tmpSolidVertsFill[_tmpSolidFillCount * 3].Position = vertices[0];
                 _tmpSolidVertsFill[_tmpSolidFillCount * 3].Color = fillColor;
