@@ -536,30 +536,30 @@ namespace Dragonfly
             if (numVertices < 3)
                 return;
 
-            int _fillCount = startIndex;
+            int startFillCount = startIndex;
 
             for (int i = 1; i < numVertices - 1; i++)
             {
-                if (_fillCount * 3 + 2 >= _texVertsFill.Length)
+                if (startFillCount * 3 + 2 >= _texVertsFill.Length)
                     break;
 
-                _texVertsFill[_fillCount * 3].Position = new Vector3(vertices[0], -depth);
-                _texVertsFill[_fillCount * 3].Color = fillColor;
-                _texVertsFill[_fillCount * 3].TextureCoordinate = vertices[0] * texScale;
+                _texVertsFill[startFillCount * 3].Position = new Vector3(vertices[0], -depth);
+                _texVertsFill[startFillCount * 3].Color = fillColor;
+                _texVertsFill[startFillCount * 3].TextureCoordinate = vertices[0] * texScale;
 
-                _texVertsFill[_fillCount * 3 + 1].Position = new Vector3(vertices[i], -depth);
-                _texVertsFill[_fillCount * 3 + 1].Color = fillColor;
-                _texVertsFill[_fillCount * 3 + 1].TextureCoordinate = vertices[i] * texScale;
+                _texVertsFill[startFillCount * 3 + 1].Position = new Vector3(vertices[i], -depth);
+                _texVertsFill[startFillCount * 3 + 1].Color = fillColor;
+                _texVertsFill[startFillCount * 3 + 1].TextureCoordinate = vertices[i] * texScale;
 
-                _texVertsFill[_fillCount * 3 + 2].Position = new Vector3(vertices[i + 1], -depth);
-                _texVertsFill[_fillCount * 3 + 2].Color = fillColor;
-                _texVertsFill[_fillCount * 3 + 2].TextureCoordinate = vertices[i + 1] * texScale;
+                _texVertsFill[startFillCount * 3 + 2].Position = new Vector3(vertices[i + 1], -depth);
+                _texVertsFill[startFillCount * 3 + 2].Color = fillColor;
+                _texVertsFill[startFillCount * 3 + 2].TextureCoordinate = vertices[i + 1] * texScale;
 
-                _fillCount++;
+                startFillCount++;
             }
 
-            if (_texFillCount < _fillCount)
-                _texFillCount = _fillCount;
+            if (_texFillCount < startFillCount)
+                _texFillCount = startFillCount;
         }
 
         /// <summary>
