@@ -162,7 +162,7 @@ namespace Dragonfly
             if (_blendMode == BlendAdd)
                 _backgroundSprite.Color = (Color.Black * 0) * _tintAmount;
             else
-                _backgroundSprite.Color.A = (byte)0;
+                _backgroundSprite.Color.A = 0;
 
             _state = FadedOut;
 

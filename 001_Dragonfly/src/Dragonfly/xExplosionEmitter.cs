@@ -105,7 +105,7 @@ namespace Dragonfly
 				_particle.Speed = ParticleSpeed + ParticleSpeedRange * (float)_rand.NextDouble();
 				_particle.Heading = ParticleHeading + ParticleHeadingRange * ((float)_rand.NextDouble() - 0.5f);
 				_particle.Duration = ParticleLifetime + ParticleLifetimeRange * (float)_rand.NextDouble();
-				_particle.Color.A = (byte)255;
+				_particle.Color.A = 255;
 				_particle.Elapsed = 0f;
 				_particle.ScaleRange = (FinalScale - InitialScale) / _particle.Duration;
 				_particle.Position = Position;
