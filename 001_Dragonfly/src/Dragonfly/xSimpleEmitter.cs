@@ -28,7 +28,7 @@ namespace Dragonfly
         private float _lifeRatio;
         private float _emitTime;
         private float _emitDelay;
-        private Vector2 _v1;
+        private Vector2 _drawPosition;
 
         public xSimpleEmitter(Texture2D tex, int poolSize, Color color)
             :
@@ -116,9 +116,9 @@ namespace Dragonfly
                 for (int i = 0; i < n; ++i)
                 {
                     _particle = _active[i];
-                    _v1.X = Position.X + _particle.Position.X;
-					_v1.Y = Position.Y + _particle.Position.Y;
-					sb.Draw(Texture, _v1, SourceRectangle, _particle.Color, _particle.Rotation, Origin, _particle.Scale, Effects, Layer);
+                    _drawPosition.X = Position.X + _particle.Position.X;
+					_drawPosition.Y = Position.Y + _particle.Position.Y;
+					sb.Draw(Texture, _drawPosition, SourceRectangle, _particle.Color, _particle.Rotation, Origin, _particle.Scale, Effects, Layer);
                 }
             }
             else
