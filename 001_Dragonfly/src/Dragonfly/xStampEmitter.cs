@@ -19,8 +19,8 @@ namespace Dragonfly
 
         private float _lifeRatio;
         private Vector2 _lastEmitPosition;
-        private static Vector2 _v1;
-        private static float _f1;
+        private static Vector2 _displacement;
+        private static float _emitDistance;
 
         public xStampEmitter(Texture2D tex, int poolSize, Color color)
             :
@@ -85,12 +85,12 @@ namespace Dragonfly
             }
 
             // calculate the distance
-            _v1.X = Position.X - _lastEmitPosition.X;
-            _v1.Y = Position.Y - _lastEmitPosition.Y;
+            _displacement.X = Position.X - _lastEmitPosition.X;
+            _displacement.Y = Position.Y - _lastEmitPosition.Y;
             //
-            _f1 = ParticleDistance + ParticleDistanceRange * (float)_rand.NextDouble();
+            _emitDistance = ParticleDistance + ParticleDistanceRange * (float)_rand.NextDouble();
 
-            if (_v1.Length() < _f1)
+            if (_displacement.Length() < _emitDistance)
             {
                 return;
             }
