@@ -119,9 +119,9 @@ namespace Dragonfly
 		/// </summary>
 		private Vector2 _upperLimit;
 		/// <summary>
-		/// The v1.
+		/// The target offset.
 		/// </summary>
-		private Vector2 _v1;
+		private Vector2 _targetOffset;
 		/// <summary>
 		/// The v3d.
 		/// </summary>
@@ -136,10 +136,10 @@ namespace Dragonfly
 
 		public void Update()
 		{
-			_v1.X = Position.X - TargetPosition.X;
-			_v1.Y = Position.Y - TargetPosition.Y;
+			_targetOffset.X = Position.X - TargetPosition.X;
+			_targetOffset.Y = Position.Y - TargetPosition.Y;
 
-			if (_v1.Length() > LinearSpeed)
+			if (_targetOffset.Length() > LinearSpeed)
 			{
 				Vector2.SmoothStep(ref Position, ref TargetPosition, LinearSpeed, out Position);
 
