@@ -123,9 +123,9 @@ namespace Dragonfly
 		/// </summary>
 		private Vector2 _targetOffset;
 		/// <summary>
-		/// The v3d.
+		/// The translation.
 		/// </summary>
-		private Vector3 _v3d;
+		private Vector3 _translation;
 		public event EventHandler ReachedTargetPosition;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="xCamera2D"/> class.
@@ -222,14 +222,14 @@ namespace Dragonfly
 			}
 
 			// camera transform
-			_v3d.X = -Position.X;
-			_v3d.Y = -Position.Y;
-			Matrix.CreateTranslation(ref _v3d, out _translationMatrix);
+			_translation.X = -Position.X;
+			_translation.Y = -Position.Y;
+			Matrix.CreateTranslation(ref _translation, out _translationMatrix);
 			Matrix.CreateRotationZ(Rotation, out _rotationMatrix);
 			Matrix.CreateScale(Zoom, out _scaleMatrix);
-			_v3d.X = Viewport.X * 0.5f;
-			_v3d.Y = Viewport.Y * 0.5f;
-			Matrix.CreateTranslation(ref _v3d, out _viewportMatrix);
+			_translation.X = Viewport.X * 0.5f;
+			_translation.Y = Viewport.Y * 0.5f;
+			Matrix.CreateTranslation(ref _translation, out _viewportMatrix);
 			Transform = _translationMatrix * _rotationMatrix * _scaleMatrix * _viewportMatrix;
 
             if (IsScaleMatrixEnabled)
@@ -253,14 +253,14 @@ namespace Dragonfly
 		public void UpdateMatrices()
 		{
 			// camera transform
-			_v3d.X = -this.Position.X;
-			_v3d.Y = -this.Position.Y;
-			Matrix.CreateTranslation(ref _v3d, out _translationMatrix);
+			_translation.X = -this.Position.X;
+			_translation.Y = -this.Position.Y;
+			Matrix.CreateTranslation(ref _translation, out _translationMatrix);
 			Matrix.CreateRotationZ(Rotation, out _rotationMatrix);
 			Matrix.CreateScale(Zoom, out _scaleMatrix);
-			_v3d.X = Viewport.X * 0.5f;
-			_v3d.Y = Viewport.Y * 0.5f;
-			Matrix.CreateTranslation(ref _v3d, out _viewportMatrix);
+			_translation.X = Viewport.X * 0.5f;
+			_translation.Y = Viewport.Y * 0.5f;
+			Matrix.CreateTranslation(ref _translation, out _viewportMatrix);
 			Transform = _translationMatrix * _rotationMatrix * _scaleMatrix * _viewportMatrix;
 
             if (IsScaleMatrixEnabled)
