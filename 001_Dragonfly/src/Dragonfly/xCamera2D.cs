@@ -166,30 +166,30 @@ namespace Dragonfly
 			// rotation
 			if (Rotation != TargetRotation)
 			{
-				float omega = TargetRotation - Rotation;
+				float delta = TargetRotation - Rotation;
 
-				if (Math.Abs(omega) > RotateSpeed)
+				if (Math.Abs(delta) > RotateSpeed)
 				{
-					Rotation += Math.Sign(omega) * RotateSpeed;
+					Rotation += Math.Sign(delta) * RotateSpeed;
 				}
 				else
 				{
-					Rotation += omega;
+					Rotation += delta;
 				}
 			}
 
 			// zooming
 			if (Zoom != TargetZoom)
 			{
-				float omega = TargetZoom - Zoom;
+				float delta = TargetZoom - Zoom;
 
-				if (Math.Abs(omega) > ZoomSpeed)
+				if (Math.Abs(delta) > ZoomSpeed)
 				{
-					Zoom += Math.Sign(omega) * ZoomSpeed;
+					Zoom += Math.Sign(delta) * ZoomSpeed;
 				}
 				else
 				{
-					Zoom += omega;
+					Zoom += delta;
 				}
 
 				if (Zoom < MinimumZoom || Zoom > MaximumZoom)
