@@ -105,28 +105,28 @@ namespace Dragonfly
                     // start building mesh
                     if (i > 0)
                     {
-                        var nmo = _active[i - 1];    // node minus one
+                        var previousNode = _active[i - 1];
                         // find the direction vector
-                        _d1.X = node.Position.X - nmo.Position.X;
-                        _d1.Y = node.Position.Y - nmo.Position.Y;
+                        _d1.X = node.Position.X - previousNode.Position.X;
+                        _d1.Y = node.Position.Y - previousNode.Position.Y;
                         _d1.Normalize();
                         node.Radial = _d1;
                         // scale by the node width
                         _d1.X = node.Radial.X * node.Width;
                         _d1.Y = node.Radial.Y * node.Width;
                         // scale the previous node direction by its width
-                        _d2.X = nmo.Radial.X * nmo.Width;
-                        _d2.Y = nmo.Radial.Y * nmo.Width;
+                        _d2.X = previousNode.Radial.X * previousNode.Width;
+                        _d2.Y = previousNode.Radial.Y * previousNode.Width;
                         // build the ribbon face
                         _verts[0].X = node.Position.X + _d1.Y * -1.0f;
                         _verts[0].Y = node.Position.Y + _d1.X;
                         _verts[3].X = node.Position.X + _d1.Y;
                         _verts[3].Y = node.Position.Y + _d1.X * -1.0f;
                         //
-                        _verts[1].X = nmo.Position.X + _d2.Y * -1.0f;
-                        _verts[1].Y = nmo.Position.Y + _d2.X;
-                        _verts[2].X = nmo.Position.X + _d2.Y;
-                        _verts[2].Y = nmo.Position.Y + _d2.X * -1.0f;
+                        _verts[1].X = previousNode.Position.X + _d2.Y * -1.0f;
+                        _verts[1].Y = previousNode.Position.Y + _d2.X;
+                        _verts[2].X = previousNode.Position.X + _d2.Y;
+                        _verts[2].Y = previousNode.Position.Y + _d2.X * -1.0f;
                         //
                         xGraphics.Instance.AddTempSolidPolygon(_verts, node.Color, 0.1f);
                     }
