@@ -49,13 +49,13 @@ namespace Dragonfly
         /// </summary>
         private Vector2 _lastNodePosition;
         /// <summary>
-        /// The d1.
+        /// The direction.
         /// </summary>
-        private Vector2 _d1 = Vector2.Zero;
+        private Vector2 _direction = Vector2.Zero;
         /// <summary>
-        /// The d2.
+        /// The previous direction.
         /// </summary>
-        private Vector2 _d2 = Vector2.Zero;
+        private Vector2 _previousDirection = Vector2.Zero;
         /// <summary>
         /// The verts.
         /// </summary>
@@ -107,26 +107,26 @@ namespace Dragonfly
                     {
                         var previousNode = _active[i - 1];
                         // find the direction vector
-                        _d1.X = node.Position.X - previousNode.Position.X;
-                        _d1.Y = node.Position.Y - previousNode.Position.Y;
-                        _d1.Normalize();
-                        node.Radial = _d1;
+                        _direction.X = node.Position.X - previousNode.Position.X;
+                        _direction.Y = node.Position.Y - previousNode.Position.Y;
+                        _direction.Normalize();
+                        node.Radial = _direction;
                         // scale by the node width
-                        _d1.X = node.Radial.X * node.Width;
-                        _d1.Y = node.Radial.Y * node.Width;
+                        _direction.X = node.Radial.X * node.Width;
+                        _direction.Y = node.Radial.Y * node.Width;
                         // scale the previous node direction by its width
-                        _d2.X = previousNode.Radial.X * previousNode.Width;
-                        _d2.Y = previousNode.Radial.Y * previousNode.Width;
+                        _previousDirection.X = previousNode.Radial.X * previousNode.Width;
+                        _previousDirection.Y = previousNode.Radial.Y * previousNode.Width;
                         // build the ribbon face
-                        _verts[0].X = node.Position.X + _d1.Y * -1.0f;
-                        _verts[0].Y = node.Position.Y + _d1.X;
-                        _verts[3].X = node.Position.X + _d1.Y;
-                        _verts[3].Y = node.Position.Y + _d1.X * -1.0f;
+                        _verts[0].X = node.Position.X + _direction.Y * -1.0f;
+                        _verts[0].Y = node.Position.Y + _direction.X;
+                        _verts[3].X = node.Position.X + _direction.Y;
+                        _verts[3].Y = node.Position.Y + _direction.X * -1.0f;
                         //
-                        _verts[1].X = previousNode.Position.X + _d2.Y * -1.0f;
-                        _verts[1].Y = previousNode.Position.Y + _d2.X;
-                        _verts[2].X = previousNode.Position.X + _d2.Y;
-                        _verts[2].Y = previousNode.Position.Y + _d2.X * -1.0f;
+                        _verts[1].X = previousNode.Position.X + _previousDirection.Y * -1.0f;
+                        _verts[1].Y = previousNode.Position.Y + _previousDirection.X;
+                        _verts[2].X = previousNode.Position.X + _previousDirection.Y;
+                        _verts[2].Y = previousNode.Position.Y + _previousDirection.X * -1.0f;
                         //
                         xGraphics.Instance.AddTempSolidPolygon(_verts, node.Color, 0.1f);
                     }
