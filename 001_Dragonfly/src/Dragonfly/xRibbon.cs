@@ -38,7 +38,7 @@ namespace Dragonfly
         public void Update()
         {
             int i;
-            xRibbonNode node, tmpNode;
+            xRibbonNode node, previousNode;
 			Vector2 v0 = Vector2.Zero;
 			Vector2 v1 = Vector2.Zero;
 
@@ -49,25 +49,25 @@ namespace Dragonfly
                 node = _active[i];
                 if (i > 0)
                 {
-                    tmpNode = _active[i - 1];
+                    previousNode = _active[i - 1];
 
-					v0.X = node.Position.X - tmpNode.Position.X;
-					v0.Y = node.Position.Y - tmpNode.Position.Y;
+					v0.X = node.Position.X - previousNode.Position.X;
+					v0.Y = node.Position.Y - previousNode.Position.Y;
 					v0.Normalize();
                     node.Radial = v0;
 					
 					v0 = node.Radial;
-					v1 = tmpNode.Radial;
+					v1 = previousNode.Radial;
 					v0.X *= node.Width;
 					v0.Y *= node.Width;
-					v1.X *= tmpNode.Width;
-					v1.Y *= tmpNode.Width;
+					v1.X *= previousNode.Width;
+					v1.Y *= previousNode.Width;
 
-					_tmpVerts[1].X = tmpNode.Position.X + v1.Y * -1;
-					_tmpVerts[1].Y = tmpNode.Position.Y + v1.X;
+					_tmpVerts[1].X = previousNode.Position.X + v1.Y * -1;
+					_tmpVerts[1].Y = previousNode.Position.Y + v1.X;
 
-					_tmpVerts[2].X = tmpNode.Position.X + v1.Y;
-					_tmpVerts[2].Y = tmpNode.Position.Y + v1.X * -1;
+					_tmpVerts[2].X = previousNode.Position.X + v1.Y;
+					_tmpVerts[2].Y = previousNode.Position.Y + v1.X * -1;
 
 					_tmpVerts[0].X = node.Position.X + v0.Y * -1;
 					_tmpVerts[0].Y = node.Position.Y + v0.X;
