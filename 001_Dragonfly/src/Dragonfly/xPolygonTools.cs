@@ -254,20 +254,20 @@ namespace Dragonfly
                 vertices.Add(sourceVerts[i]);
 
             Vector2 d1, d2; //directions of the lines connecting the vertices
-            float dev; //summed length of the two edges meeting at a vertex
+            float edgeLength; //summed length of the two edges meeting at a vertex
 
             int index = 2;
 
             for (; index < vertices.Count; index++)
             {
-                dev = 0;
+                edgeLength = 0;
 
                 //Sum the lengths of the two edges meeting at the middle vertex.
-                dev += (vertices[index] - vertices[index - 1]).Length();
-                dev += (vertices[index - 1] - vertices[index - 2]).Length();
+                edgeLength += (vertices[index] - vertices[index - 1]).Length();
+                edgeLength += (vertices[index - 1] - vertices[index - 2]).Length();
 
                 //If both edges together are short enough the middle vertex is removed.
-                if (dev <= threshold)
+                if (edgeLength <= threshold)
                 {
                     vertices.RemoveAt(index - 1);
                     continue;
