@@ -235,9 +235,9 @@ namespace RenviRen
 			_maxRotateTorque = 0.8f + 0.4f * ( specs.Control - 1 );
 			_maxRotateTorque = _maxRotateTorque * _vehicle.MainBody.Mass / _referenceMass;
 
-			if ( _vehicle.Type == (int)gxVehicleTypes.Green ||
-					_vehicle.Type == (int)gxVehicleTypes.Orange ||
-					_vehicle.Type == (int)gxVehicleTypes.XXL01 )
+			if ( _vehicle.Type == (int)gxVehicleTypes.Buggy ||
+					_vehicle.Type == (int)gxVehicleTypes.Stinger ||
+					_vehicle.Type == (int)gxVehicleTypes.Rugged )
 			{
 				_maxRotateTorque *= 2f;
 			}
@@ -261,50 +261,50 @@ namespace RenviRen
 
 			switch ( vehicle.Type )
 			{
-				case ( (int)gxVehicleTypes.Red ):
-				case ( (int)gxVehicleTypes.Blue ):
-				case ( (int)gxVehicleTypes.Green ):
-				case ( (int)gxVehicleTypes.Orange ):
-				case ( (int)gxVehicleTypes.Yellow ):
-				case ( (int)gxVehicleTypes.XXL01 ):
-				case ( (int)gxVehicleTypes.XXL02 ):
+				case ( (int)gxVehicleTypes.Truck ):
+				case ( (int)gxVehicleTypes.Hatchback ):
+				case ( (int)gxVehicleTypes.Buggy ):
+				case ( (int)gxVehicleTypes.Stinger ):
+				case ( (int)gxVehicleTypes.Sunflower ):
+				case ( (int)gxVehicleTypes.Rugged ):
+				case ( (int)gxVehicleTypes.Elegant ):
 					{
 						assetName = folderName + "hud_0";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );
 						return new gxControllerType0( desc, vehicle, screen );
 					}
-				case ( (int)gxVehicleTypes.Rigsy ):
-				case ( (int)gxVehicleTypes.Jacksy ):
-				case ( (int)gxVehicleTypes.Slalomer ):
-				case ( (int)gxVehicleTypes.Walker ):
+				case ( (int)gxVehicleTypes.Cheetah ):
+				case ( (int)gxVehicleTypes.Bullet ):
+				case ( (int)gxVehicleTypes.Charger ):
+				case ( (int)gxVehicleTypes.Cruiser ):
 					{
 						assetName = folderName + "hud_1";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );
 						return new gxControllerType1( desc, vehicle, screen );
 					}
-				case ( (int)gxVehicleTypes.Checkersy ):
-				case ( (int)gxVehicleTypes.Moogy ):
+				case ( (int)gxVehicleTypes.Meadow ):
+				case ( (int)gxVehicleTypes.Micro ):
 					{
 						assetName = folderName + "hud_2";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );
 						return new gxControllerType2( desc, vehicle, screen );
 					}
-				case ( (int)gxVehicleTypes.Ducky ):
-				case ( (int)gxVehicleTypes.DuckyStar ):
+				case ( (int)gxVehicleTypes.Minibus ):
+				case ( (int)gxVehicleTypes.Nano ):
 					{
 						assetName = folderName + "hud_3";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );
 						return new gxControllerType3( desc, vehicle, screen );
 					}
-				case ( (int)gxVehicleTypes.Buzzy ):
-				case ( (int)gxVehicleTypes.BuzzyTheBee ):
+				case ( (int)gxVehicleTypes.Regal ):
+				case ( (int)gxVehicleTypes.Storm ):
 					{
 						assetName = folderName + "hud_4";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );
 						return new gxControllerType4( desc, vehicle, screen );
 					}
-				case ( (int)gxVehicleTypes.RedMachine ):
-				case ( (int)gxVehicleTypes.BlueMachine ):
+				case ( (int)gxVehicleTypes.Veteran ):
+				case ( (int)gxVehicleTypes.Lightning ):
 					{
 						assetName = folderName + "hud_5";
 						desc = screen.Content.Load<gxHudDescription>( "HUDs/" + assetName );

@@ -64,28 +64,7 @@ namespace RenviRen
 
         // Placeholder vehicles with no specs, wheels or chassis of their own.
         Spyder = Lightning + 1,
-        Tornado,
-
-        // The names gxController picks its HUD by, one for each vehicle above.
-        Red = Truck,
-        Blue,
-        Green,
-        Orange,
-        Yellow,
-        XXL01,
-        XXL02,
-        Rigsy,
-        Jacksy,
-        Slalomer,
-        Walker,
-        Checkersy,
-        Moogy,
-        Ducky,
-        DuckyStar,
-        Buzzy,
-        BuzzyTheBee,
-        RedMachine,
-        BlueMachine
+        Tornado
     }
 
     public enum gxLeaderboardsType
