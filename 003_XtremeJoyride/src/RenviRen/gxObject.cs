@@ -44,7 +44,7 @@ namespace RenviRen
 
         public Body Body { get { return _body; } }
 
-        public gxObjectType PhysicsObjectType { get { return (gxObjectType)_body.FixtureList[0].xMiscInt; } set { for (int i = 0; i < _body.FixtureList.Count; i++) { _body.FixtureList[i].xMiscInt = (int)value; } } }
+        public gxCollisionType PhysicsObjectType { get { return (gxCollisionType)_body.FixtureList[0].xMiscInt; } set { for (int i = 0; i < _body.FixtureList.Count; i++) { _body.FixtureList[i].xMiscInt = (int)value; } } }
 
         public gxObject(gxPolygon polygon, World world, Texture2D texture)
         {
