@@ -31,11 +31,6 @@ namespace RenviRen
         TERRAIN_MAIN = 3
     }
 
-    public enum gxObjectType
-    {
-        TERRAIN_MAIN = 3
-    }
-
     public enum gxVehicleTypes
     {
         Truck,
