@@ -108,12 +108,12 @@ namespace RenviRen
 			_dataSprites[1].Text = "$1,000,000";
 			_dataSprites[2].Text = "1,000";
 
-			Vector2 topASWAPZ = _labelSprites[2].Position;
-			Vector2 botASWAPZ = _dataSprites[2].Position;
+			Vector2 flipsLabelPosition = _labelSprites[2].Position;
+			Vector2 flipsDataPosition = _dataSprites[2].Position;
 			_labelSprites[2].Position = _labelSprites[3].Position;
 			_dataSprites[2].Position = _dataSprites[3].Position;
-			_labelSprites[3].Position = topASWAPZ;
-			_dataSprites[3].Position = botASWAPZ;
+			_labelSprites[3].Position = flipsLabelPosition;
+			_dataSprites[3].Position = flipsDataPosition;
 
 			_labelSprites[3].Color = Color.Gold;
 			_dataSprites[3].Color = _labelSprites[3].Color;
@@ -238,12 +238,12 @@ namespace RenviRen
 			_dataSprites[3].Text = (totalMultipliedCash != 0) ? totalMultipliedCash.ToString("$#,###", xCore.Culture) : "$0";
 			
 			// The longest string of these three, set the pos for the awards thingys.
-			float range = _dataSprites[0].Dimensions.X + 30;
-			float range1 = _dataSprites[1].Dimensions.X + 30;
-			float range2 = _dataSprites[2].Dimensions.X + 30;
+			float distanceWidth = _dataSprites[0].Dimensions.X + 30;
+			float cashWidth = _dataSprites[1].Dimensions.X + 30;
+			float flipsWidth = _dataSprites[2].Dimensions.X + 30;
 
-			int maxWidth = (int)Math.Max(range, range1);
-			maxWidth = (int)Math.Max(maxWidth, range2);
+			int maxWidth = (int)Math.Max(distanceWidth, cashWidth);
+			maxWidth = (int)Math.Max(maxWidth, flipsWidth);
 
 			if(gxProfile.Instance.IsBestDistance(_metrics))
 			{
