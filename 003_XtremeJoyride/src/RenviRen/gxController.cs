@@ -392,11 +392,11 @@ namespace RenviRen
 		{
 			if ( xCore.Game.Window.CurrentOrientation == DisplayOrientation.LandscapeLeft )
 			{
-				_accelerometerMod = (float)Math.Abs( _accelerometerMod ) * -1f;
+				_accelerometerMod = Math.Abs( _accelerometerMod ) * -1f;
 			}
 			else if ( xCore.Game.Window.CurrentOrientation == DisplayOrientation.LandscapeRight )
 			{
-				_accelerometerMod = (float)Math.Abs( _accelerometerMod );
+				_accelerometerMod = Math.Abs( _accelerometerMod );
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace RenviRen
 
 			if ( !_vehicle.IsWheelOnGround )
 			{
-				float value = (float)e.SensorReading.Acceleration.Y * _accelerometerMod;
+				float value = e.SensorReading.Acceleration.Y * _accelerometerMod;
 
 				if ( Math.Abs( value ) > 0.0025f )
 				{

@@ -97,7 +97,7 @@ namespace RenviRen
             // gauge sprites
             //---------------------------------------------------
 
-            Single adjusted_x_axis = (float) source_position.X;
+            Single adjusted_x_axis = source_position.X;
             Single x_axis_offsets = (adjusted_x_axis - data.NitroNeedlePosition.X) + 42; // gauge nudge amount
             Single x_axis_right = adjusted_x_axis + x_axis_offsets;
             Single x_axis_left = adjusted_x_axis - x_axis_offsets;

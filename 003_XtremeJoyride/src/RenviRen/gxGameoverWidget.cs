@@ -27,8 +27,8 @@ namespace RenviRen
 		{
 			xScreen screen = xCore.Screens["game"];
 			
-			int width = (int)xCore.Settings.BackBufferWidth;
-			int height = (int)xCore.Settings.BackBufferHeight;
+			int width = xCore.Settings.BackBufferWidth;
+			int height = xCore.Settings.BackBufferHeight;
 			string hudSpritesheetName = gxController.GetHUDSpriteName();
 
 			_gameoverSprite = xSprite.CreateFromSpritesheet("misc_gameover", hudSpritesheetName, screen.LocalAssets);
