@@ -40,7 +40,7 @@ namespace RenviRen
 
 			_shade = new xBackShade();
 			_shade.Layer = 0.29f;
-			_shade.BlendMode = 1;
+			_shade.BlendMode = xBlendMode.HighAlphaOnly;
 			_shade.TintAmount = 0.85f;
 			
 			// The first element is the reason text.
