@@ -70,7 +70,7 @@ namespace RenviRen
 		// Positioning
 		protected Vector2 _nitroSpritePosition = new Vector2( 300, 470 );
 
-		protected Vector2 _v1; // temp
+		protected Vector2 _touchDirection;
 
 		// vehicle
 		protected gxVehicle _vehicle;
@@ -523,9 +523,9 @@ namespace RenviRen
 				return;
 			}
 
-			_v1.X = _nitroButton.TouchPosition.X - _halfDims.X;
-			_v1.Y = _nitroButton.TouchPosition.Y - _halfDims.Y;
-			_v1.Normalize();
+			_touchDirection.X = _nitroButton.TouchPosition.X - _halfDims.X;
+			_touchDirection.Y = _nitroButton.TouchPosition.Y - _halfDims.Y;
+			_touchDirection.Normalize();
 
 			if ( gxLevelManager.Mode == gxGameModes.Traffic )
 			{
@@ -559,14 +559,14 @@ namespace RenviRen
 				return;
 			}
 
-			bool b1 =
+			bool isLeftPressed =
 					( _rotateButtons[0].CurrentState == xButtonState.Pressed );
-			bool b2 =
+			bool isRightPressed =
 					( _rotateButtons[1].CurrentState == xButtonState.Pressed );
 
-			if ( !b1 || !b2 )
+			if ( !isLeftPressed || !isRightPressed )
 			{
-				if ( b1 )
+				if ( isLeftPressed )
 				{
 					if ( _rotateButtons[0].PreviousState == xButtonState.Released )
 					{
@@ -576,7 +576,7 @@ namespace RenviRen
 					_vehicle.ApplyTorque( _touchMod * -_maxRotateTorque * _rotateMod[0] );
 				}
 
-				if ( b2 )
+				if ( isRightPressed )
 				{
 					if ( _rotateButtons[1].PreviousState == xButtonState.Released )
 					{
