@@ -22,9 +22,9 @@ namespace RenviRen
         int width = xCore.Settings.BackBufferWidth;
         int height = xCore.Settings.BackBufferHeight;
 
-        Vector2 offset1 = desc.GetSpeedNeedleDisplacement();
-        Vector2 offset2 = desc.GetGasNeedleDisplacement();
-        Vector2 offset3 = desc.GetNitroNeedleDisplacement();
+        Vector2 speedDisplacement = desc.GetSpeedNeedleDisplacement();
+        Vector2 gasDisplacement = desc.GetGasNeedleDisplacement();
+        Vector2 nosDisplacement = desc.GetNitroNeedleDisplacement();
 
         // full display
         Vector2 pos = new Vector2( width * 0.5f, height - 5 );
@@ -39,9 +39,9 @@ namespace RenviRen
         // to the middle of the full hud graphic
         Vector2 nPos = pos;
         nPos.Y = pos.Y - _hudSprite.SourceRectangle.Height * 0.5f;
-        desc.SpeedNeedlePosition = nPos + offset1;
-        desc.GasNeedlePosition = nPos + offset2;
-        desc.NitroNeedlePosition = nPos + offset3;
+        desc.SpeedNeedlePosition = nPos + speedDisplacement;
+        desc.GasNeedlePosition = nPos + gasDisplacement;
+        desc.NitroNeedlePosition = nPos + nosDisplacement;
 
         // needles (3)
         for ( int i = 0; i < 3; i++ )
