@@ -78,11 +78,11 @@ namespace RenviRen
             // gauge sprites
             //---------------------------------------------------
 
-            Single paths = data.NitroNeedlePosition.Y;
-            Single path_end = paths - 99;
+            Single path_start = data.NitroNeedlePosition.Y;
+            Single path_end = path_start - 99;
 
-            _gaugeStarts[0] = new Vector2(0, paths);
-            _gaugeStarts[1] = new Vector2(0, paths);
+            _gaugeStarts[0] = new Vector2(0, path_start);
+            _gaugeStarts[1] = new Vector2(0, path_start);
 
             _gaugePaths[0] = new Vector2(0, path_end) - _gaugeStarts[0];
             _gaugePaths[1] = new Vector2(0, path_end) - _gaugeStarts[1];

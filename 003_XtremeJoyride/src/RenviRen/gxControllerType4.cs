@@ -68,9 +68,9 @@ namespace RenviRen
             _gaugePaths[0].X = _gaugePaths[0].X - (adjusted_x_axis * 2.0f);
             _gaugePaths[1].X = _gaugePaths[1].X - (adjusted_x_axis * 2.0f);
 
-            Int32 paths = 117;
+            Int32 path_length = 117;
 
-            Single gauge_path_x = data.NitroNeedlePosition.X + paths;
+            Single gauge_path_x = data.NitroNeedlePosition.X + path_length;
             Single nitro_path_y = data.NitroNeedlePosition.Y;
             Single gas_path_y = data.GasNeedlePosition.Y;
 
