@@ -146,22 +146,22 @@ namespace RenviRen
     {
       get
       {
-        bool flag = false;
+        bool hasChanges = false;
         foreach (gxSingleMessageData singleMessageData in this._messageData.Messages)
         {
           if (singleMessageData.ShowAttempts >= 5)
           {
             singleMessageData.HasBeenShown = true;
-            flag = true;
+            hasChanges = true;
           }
           if (!singleMessageData.HasBeenShown)
           {
-            if (flag)
+            if (hasChanges)
               this.SaveMessages();
             return true;
           }
         }
-        if (flag)
+        if (hasChanges)
           this.SaveMessages();
         return false;
       }
@@ -446,23 +446,23 @@ namespace RenviRen
 
     public void UpdateMessages(gxWebMessagesData data)
     {
-      bool flag1 = false;
-      bool flag2 = false;
-      foreach (gxSingleMessageData singleMessageData1 in data.Messages)
+      bool isStored = false;
+      bool isAdded = false;
+      foreach (gxSingleMessageData receivedMessage in data.Messages)
       {
-        flag1 = false;
-        foreach (gxSingleMessageData singleMessageData2 in this._messageData.Messages)
+        isStored = false;
+        foreach (gxSingleMessageData storedMessage in this._messageData.Messages)
         {
-          if (singleMessageData1.MessageID == singleMessageData2.MessageID)
-            flag1 = true;
+          if (receivedMessage.MessageID == storedMessage.MessageID)
+            isStored = true;
         }
-        if (!flag1)
+        if (!isStored)
         {
-          this._messageData.Messages.Add(singleMessageData1);
-          flag2 = true;
+          this._messageData.Messages.Add(receivedMessage);
+          isAdded = true;
         }
       }
-      if (!flag2)
+      if (!isAdded)
         return;
       this.SaveMessages();
     }
