@@ -217,8 +217,8 @@ namespace RenviRen
       {
         if (metrics.Distance > this._profileData.Highscores[index].Distance)
         {
-          for (int index1 = this._profileData.Highscores.Length - 1; index1 > index; --index1)
-            this._profileData.Highscores[index1] = this._profileData.Highscores[index1 - 1];
+          for (int slot = this._profileData.Highscores.Length - 1; slot > index; --slot)
+            this._profileData.Highscores[slot] = this._profileData.Highscores[slot - 1];
           this._profileData.Highscores[index].Distance = metrics.Distance;
           this._profileData.Highscores[index].CashEarned = metrics.TotalCash;
           this._profileData.Highscores[index].JumpDistance = metrics.JumpDistance;
@@ -611,14 +611,14 @@ namespace RenviRen
     private void loadProfileFromFile()
     {
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-      string path1 = Path.Combine(folderPath, gxProfile._profileFilename);
-      if (!File.Exists(path1))
+      string path = Path.Combine(folderPath, gxProfile._profileFilename);
+      if (!File.Exists(path))
       {
         this.saveProfileToFile();
       }
       else
       {
-        string str = File.ReadAllText(path1, Encoding.UTF8);
+        string str = File.ReadAllText(path, Encoding.UTF8);
         if (string.IsNullOrEmpty(str))
           return;
         try
@@ -638,14 +638,14 @@ namespace RenviRen
     private void loadSettingsFromFile()
     {
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-      string path1 = Path.Combine(folderPath, gxProfile._settingsFilename);
-      if (!File.Exists(path1))
+      string path = Path.Combine(folderPath, gxProfile._settingsFilename);
+      if (!File.Exists(path))
       {
         this.saveSettingsToFile();
       }
       else
       {
-        string str = File.ReadAllText(path1, Encoding.UTF8);
+        string str = File.ReadAllText(path, Encoding.UTF8);
         if (string.IsNullOrEmpty(str))
           return;
         try
@@ -666,14 +666,14 @@ namespace RenviRen
     private void loadMessagesFromFile()
     {
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-      string path1 = Path.Combine(folderPath, gxProfile._messagesFilename);
-      if (!File.Exists(path1))
+      string path = Path.Combine(folderPath, gxProfile._messagesFilename);
+      if (!File.Exists(path))
       {
         this.saveMessagesToFile();
       }
       else
       {
-        string str = File.ReadAllText(path1, Encoding.UTF8);
+        string str = File.ReadAllText(path, Encoding.UTF8);
         if (string.IsNullOrEmpty(str))
           return;
         try
@@ -736,8 +736,8 @@ namespace RenviRen
       try
       {
         using HttpWebResponse response = (HttpWebResponse) ((HttpWebRequest) result.AsyncState).EndGetResponse(result);
-        gxRecordData gxRecordData = xJSON.Deserialize<gxRecordData>(response.GetResponseStream());
-        gxProfile.Instance.Data.CloudSaveID = gxRecordData.RecordID;
+        gxRecordData record = xJSON.Deserialize<gxRecordData>(response.GetResponseStream());
+        gxProfile.Instance.Data.CloudSaveID = record.RecordID;
         gxProfile.Instance.SaveProfile();
         if (this.SavedToCloud == null)
           return;
