@@ -176,7 +176,7 @@ namespace RenviRen
           if (!singleMessageData.HasBeenShown)
             return singleMessageData;
         }
-        return (gxSingleMessageData) null;
+        return null;
       }
     }
 
@@ -262,7 +262,7 @@ namespace RenviRen
       this.IsLoaded = true;
       if (this.Loaded == null)
         return;
-      this.Loaded((object) this, (EventArgs) null);
+      this.Loaded(this, null);
     }
 
     public void LoadMessages()
@@ -414,7 +414,7 @@ namespace RenviRen
     {
       if (Guide.IsVisible)
         return;
-      Guide.BeginShowKeyboardInput(PlayerIndex.One, "Choose a nickname", "Specify your epic nickname (max. 20 letters)", gxProfile.Instance.Nickname, new AsyncCallback(this.setNicknameCallback), (object) null);
+      Guide.BeginShowKeyboardInput(PlayerIndex.One, "Choose a nickname", "Specify your epic nickname (max. 20 letters)", gxProfile.Instance.Nickname, new AsyncCallback(this.setNicknameCallback), null);
     }
 
     public void RecordMetrics(int vehicleType, gxGameMetrics metrics)
@@ -485,7 +485,7 @@ namespace RenviRen
       gxCloudSaveData cloudSaveData = new gxCloudSaveData();
       cloudSaveData.Profile = this._profileData;
       cloudSaveData.Settings = this._settingsData;
-      string str = xJSON.Serialize((object) cloudSaveData);
+      string str = xJSON.Serialize(cloudSaveData);
       return Uri.EscapeDataString(str);
     }
 
@@ -522,7 +522,7 @@ namespace RenviRen
       this.SaveSettings();
       this.IsLoaded = true;
       if (this.Loaded != null)
-        this.Loaded((object) this, (EventArgs) null);
+        this.Loaded(this, null);
       gxAnalyticsManager.Instance.LogCloudRestore();
     }
 
@@ -580,13 +580,12 @@ namespace RenviRen
 
     private string readFromFile(string filename)
     {
-      string str = (string) null;
-      return str;
+      return null;
     }
 
     private void saveProfileToFile()
     {
-      string str = xJSON.Serialize((object) this._profileData);
+      string str = xJSON.Serialize(this._profileData);
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
       string path = Path.Combine(folderPath, gxProfile._profileFilename);
       File.WriteAllText(path, str, Encoding.UTF8);
@@ -594,7 +593,7 @@ namespace RenviRen
 
     private void saveSettingsToFile()
     {
-      string str = xJSON.Serialize((object) this._settingsData);
+      string str = xJSON.Serialize(this._settingsData);
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
       string path = Path.Combine(folderPath, gxProfile._settingsFilename);
       File.WriteAllText(path, str, Encoding.UTF8);
@@ -602,7 +601,7 @@ namespace RenviRen
 
     private void saveMessagesToFile()
     {
-      string str = xJSON.Serialize((object) this._messageData);
+      string str = xJSON.Serialize(this._messageData);
       string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
       string path = Path.Combine(folderPath, gxProfile._messagesFilename);
       File.WriteAllText(path, str, Encoding.UTF8);
@@ -728,7 +727,7 @@ namespace RenviRen
       gxProfile.Instance.SaveProfile();
       if (this.DataChanged == null)
         return;
-      this.DataChanged((object) this, (EventArgs) null);
+      this.DataChanged(this, null);
     }
 
     private void sendCloudSaveDataCallback(IAsyncResult result)
@@ -741,7 +740,7 @@ namespace RenviRen
         gxProfile.Instance.SaveProfile();
         if (this.SavedToCloud == null)
           return;
-        this.SavedToCloud((object) this, (EventArgs) null);
+        this.SavedToCloud(this, null);
       }
       catch (Exception)
       {
