@@ -694,8 +694,8 @@ namespace RenviRen
     {
       this._profileData = new gxProfileData();
       this._profileData.Nickname = "anonymous";
-      this._profileData.Highscores = new gxLocalHighscoreData[10];
-      for (int index = 0; index < 10; ++index)
+      this._profileData.Highscores = new gxLocalHighscoreData[gxProfile.NumScoresToKeep];
+      for (int index = 0; index < gxProfile.NumScoresToKeep; ++index)
         this._profileData.Highscores[index].Timestamp = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
       this._profileData.OverallMetrics = new gxTotalMetrics();
       this._profileData.Inventory = new gxInventoryData();
