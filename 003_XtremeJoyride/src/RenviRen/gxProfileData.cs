@@ -87,7 +87,7 @@ namespace RenviRen
     }
     [DataMember] public bool IsMusicEnabled = true;
     [DataMember] public bool IsSoundFxEnabled = true;
-    private int _controlType = 1;
+    private int _controlType = (int) gxControlType.Tilt;
   }
 
   [DataContract]
