@@ -90,7 +90,7 @@ namespace RenviRen
 
             // make vehicles
             _vehicles = new List<gxVehicleButtonWidget>();
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < gxVehicle.NumVehicleTypes; ++i)
             {
                 _vehicles.Add(new gxVehicleButtonWidget(i, 0, i, parent));
                 _vehicles[i].Selected += onVehicleSelected;
@@ -100,7 +100,7 @@ namespace RenviRen
 
             // position vehicles
             int numOnThisRow = 0;
-            for (int i = 0; i < 19; ++i)
+            for (int i = 0; i < gxVehicle.NumVehicleTypes; ++i)
             {
                 _vehicles[i].Index = i;
                 _vehicles[i].Position = new Vector2()
