@@ -10,14 +10,14 @@ namespace RenviRen
     {
         public int Speed;
         public int Control;
-        public int Strenght;
+        public int Strength;
         public int Price;
 
-        public gxVehicleRating(int speed, int control, int strenght, int price)
+        public gxVehicleRating(int speed, int control, int strength, int price)
         {
             Speed = speed;
             Control = control;
-            Strenght = strenght;
+            Strength = strength;
             Price = price;
         }
     }
