@@ -148,19 +148,19 @@ namespace RenviRen
             _decalType = data.DecalType;
 
             // Get the necessary sprite names.
-            string vehicleSheet = GetVehicleSprite(type);
-            string decalSheet = GetDecalSprite(type, data.DecalType);
-            string rimSheet = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
+            string vehicleSpriteName = GetVehicleSprite(type);
+            string decalSpriteName = GetDecalSprite(type, data.DecalType);
+            string rimSpriteName = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
 
             // Chassis sprite.
-            _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSheet, "ss_objects", assets);
+            _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSpriteName, "ss_objects", assets);
             _chassisSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _chassisSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _chassisSprite.Layer = 0.8f;
             _chassisSprite.Color = data.ChassisColor;
 
             // Decal sprite.
-            _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
+            _decalSprite = xSprite.CreateFromSpritesheet(decalSpriteName, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
@@ -173,13 +173,13 @@ namespace RenviRen
 
             // Create wheel sprites.
             xSpritesheet sheet = assets.GetSpritesheet("ss_objects");
-            string suffix = "obj_wheel_" + GetFileNameSuffix(Type);
-            Rectangle sourceRect = sheet.SourceRects[suffix];
+            string wheelSpriteName = "obj_wheel_" + GetFileNameSuffix(Type);
+            Rectangle sourceRect = sheet.SourceRects[wheelSpriteName];
             float wheelWidthMultiplier = sourceRect.Width / 32.0f;
             for (int i = 0; i < 4; i++)
             {
                 if (i < 2)
-                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSheet, "ss_objects", assets);
+                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSpriteName, "ss_objects", assets);
                 else
                     _wheelSprites[i] = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
 
@@ -233,14 +233,14 @@ namespace RenviRen
             gxVehicleData data = gxProfile.Instance.GetVehicleData(Type);
             
             // Get the new decal sprite name.
-            string decalSheet = GetDecalSprite(Type, decalType);
+            string decalSpriteName = GetDecalSprite(Type, decalType);
 
             // Update member data.
             _vehicleData = data;
             _decalType = decalType;
 
             // Decal sprite.
-            _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
+            _decalSprite = xSprite.CreateFromSpritesheet(decalSpriteName, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
@@ -265,12 +265,12 @@ namespace RenviRen
             Vector2 oldPosition = _chassisSprite.Position;
 
             // Get the necessary sprite names.
-            string vehicleSheet = GetVehicleSprite(type);
-            string decalSheet = GetDecalSprite(type, data.DecalType);
-            string rimSheet = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
+            string vehicleSpriteName = GetVehicleSprite(type);
+            string decalSpriteName = GetDecalSprite(type, data.DecalType);
+            string rimSpriteName = "rim_pack_" + rimData.PackType + "_" + rimData.RimType;
 
             // Chassis sprite.
-            _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSheet, "ss_objects", assets);
+            _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSpriteName, "ss_objects", assets);
             _chassisSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _chassisSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _chassisSprite.Layer = 0.8f;
@@ -278,7 +278,7 @@ namespace RenviRen
             _chassisSprite.Position = oldPosition;
 
             // Decal sprite.
-            _decalSprite = xSprite.CreateFromSpritesheet(decalSheet, "ss_objects", assets);
+            _decalSprite = xSprite.CreateFromSpritesheet(decalSpriteName, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
@@ -293,14 +293,14 @@ namespace RenviRen
 
             // Create wheel sprites.
             xSpritesheet sheet = assets.GetSpritesheet("ss_objects");
-            string suffix = "obj_wheel_" + GetFileNameSuffix(Type);
-            Rectangle sourceRect = sheet.SourceRects[suffix];
+            string wheelSpriteName = "obj_wheel_" + GetFileNameSuffix(Type);
+            Rectangle sourceRect = sheet.SourceRects[wheelSpriteName];
             float wheelWidthMultiplier = sourceRect.Width / 32.0f;
             for (int i = 0; i < 4; i++)
             {
                 // Rim sprite.
                 if (i < 2)
-                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSheet, "ss_objects", assets);
+                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSpriteName, "ss_objects", assets);
                 else
                     _wheelSprites[i] = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
 
@@ -350,10 +350,10 @@ namespace RenviRen
 
         public void SetWheelRimType(int packType, int rimType, Color color, xAssetManager assets)
         {
-            string rimSheet = "rim_pack_" + packType + "_" + rimType;
+            string rimSpriteName = "rim_pack_" + packType + "_" + rimType;
             for (int i = 0; i < 2; i++)
             {
-                _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSheet, "ss_objects", assets);
+                _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSpriteName, "ss_objects", assets);
                 _wheelSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
                 _wheelSprites[i].VerticalAlignment = xVerticalAlignment.Middle;
                 _wheelSprites[i].Layer = 0.5f;
