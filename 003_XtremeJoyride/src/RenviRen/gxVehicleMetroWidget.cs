@@ -44,19 +44,19 @@ namespace RenviRen
         public gxVehicleMetroWidget(gxHighscoreVehicleData data, xAssetManager assets)
         {
             VehicleType = data.ChassisType;
-            string chassisSprite = gxVehicleIconWidget.GetVehicleSprite(data.ChassisType);
-            string decalSprite = gxVehicleIconWidget.GetDecalSprite(data.ChassisType, data.DecalType);
-            string wheelRimSprite = "rim_pack_" + data.WheelRimData.PackType + "_" + data.WheelRimData.RimType;
+            string vehicleSpriteName = gxVehicleIconWidget.GetVehicleSprite(data.ChassisType);
+            string decalSpriteName = gxVehicleIconWidget.GetDecalSprite(data.ChassisType, data.DecalType);
+            string rimSpriteName = "rim_pack_" + data.WheelRimData.PackType + "_" + data.WheelRimData.RimType;
 
             // chassis
-            _chassisSprite = xSprite.CreateFromSpritesheet(chassisSprite, "ss_objects", assets);
+            _chassisSprite = xSprite.CreateFromSpritesheet(vehicleSpriteName, "ss_objects", assets);
             _chassisSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _chassisSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _chassisSprite.Layer = 0.8f;
             _chassisSprite.Color = data.ChassisColor;
 
             // decal
-            _decalSprite = xSprite.CreateFromSpritesheet(decalSprite, "ss_objects", assets);
+            _decalSprite = xSprite.CreateFromSpritesheet(decalSpriteName, "ss_objects", assets);
             _decalSprite.HorizontalAlignment = xHorizontalAlignment.Center;
             _decalSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _decalSprite.Layer = 0.7f;
@@ -69,13 +69,13 @@ namespace RenviRen
             // wheels
             xSpritesheet spritesheet = assets.GetSpritesheet("ss_objects");
 
-            string wheelBaseName = "obj_wheel_" + gxVehicleIconWidget.GetFileNameSuffix(VehicleType);
-            Rectangle wheelRect = spritesheet.SourceRects[wheelBaseName];
+            string wheelSpriteName = "obj_wheel_" + gxVehicleIconWidget.GetFileNameSuffix(VehicleType);
+            Rectangle wheelRect = spritesheet.SourceRects[wheelSpriteName];
             float wheelScale = wheelRect.Width / 32f;
             for (int i = 0; i < 4; ++i)
             {
                 if (i < 2)
-                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(wheelRimSprite, "ss_objects", assets);
+                    _wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSpriteName, "ss_objects", assets);
                 else
                     _wheelSprites[i] = xSprite.CreateFromSpritesheet("obj_wheel_base", "ss_objects", assets);
 
