@@ -257,12 +257,12 @@ namespace RenviRen {
 			_button.ConvertToTap();
 			_button.Released += onButtonReleased;
 
-			string partName = "hi_rim_pack_" + packType + "_" + rimType;
+			string rimSpriteName = "hi_rim_pack_" + packType + "_" + rimType;
 			var vehData = gxProfile.Instance.GetVehicleData(gxCustomizeScreen.VehicleType);
 
 			for (int i = 0; i < 4; i++) {
 				if (i < 2)
-					_wheelSprites[i] = xSprite.CreateFromSpritesheet(partName, "ss_objects", parent.SharedAssets);
+					_wheelSprites[i] = xSprite.CreateFromSpritesheet(rimSpriteName, "ss_objects", parent.SharedAssets);
 				else
 					_wheelSprites[i] = xSprite.CreateFromSpritesheet("hi_obj_wheel_base", "ss_objects", parent.SharedAssets);
 				_wheelSprites[i].HorizontalAlignment = xHorizontalAlignment.Center;
