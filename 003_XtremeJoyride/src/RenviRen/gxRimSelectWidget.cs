@@ -193,13 +193,13 @@ namespace RenviRen {
 				_wheelSprites[2].Position = _wheelSprites[0].Position;
 				_wheelSprites[3].Position = _wheelSprites[1].Position;
 
-				float width = _bgSprite.SourceRectangle.Width;
-				float height = _bgSprite.SourceRectangle.Height;
+				int width = _bgSprite.SourceRectangle.Width;
+				int height = _bgSprite.SourceRectangle.Height;
 				_button.SetHitRect(
 					(int)(_bgSprite.Position.X - width * 0.5f),
 					(int)(_bgSprite.Position.Y - height * 0.5f),
-					(int)width,
-					(int)height
+					width,
+					height
 				);
 			}
 		}
