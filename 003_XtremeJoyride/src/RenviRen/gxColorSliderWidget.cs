@@ -215,7 +215,7 @@ namespace RenviRen
 
         private void refreshColor()
         {
-            float colorValue;
+            float sliderPos;
 
             if (_colorValue.R == _colorValue.G && _colorValue.R == _colorValue.B)
             {
@@ -227,25 +227,25 @@ namespace RenviRen
             {
                 if (_colorValue.R == 255 && _colorValue.G > 0)
                 {
-                    colorValue = 1f - ((255 - _colorValue.G) / 255f);
-                    colorValue = colorValue * .25f;
+                    sliderPos = 1f - ((255 - _colorValue.G) / 255f);
+                    sliderPos = sliderPos * .25f;
                 }
                 else if (_colorValue.R > 0 && _colorValue.G > 0)
                 {
-                    colorValue = (255 - _colorValue.R) / 255f;
-                    colorValue = .25f + colorValue * .25f;
+                    sliderPos = (255 - _colorValue.R) / 255f;
+                    sliderPos = .25f + sliderPos * .25f;
                 }
                 else if (_colorValue.G > 0 && _colorValue.B > 0)
                 {
-                    colorValue = 1f - ((255 - _colorValue.B) / 255f);
-                    colorValue = .5f + colorValue * .25f;
+                    sliderPos = 1f - ((255 - _colorValue.B) / 255f);
+                    sliderPos = .5f + sliderPos * .25f;
                 }
                 else
                 {
-                    colorValue = 1f - ((255 - _colorValue.R) / 255f);
-                    colorValue = .75f + colorValue * .25f;
+                    sliderPos = 1f - ((255 - _colorValue.R) / 255f);
+                    sliderPos = .75f + sliderPos * .25f;
                 }
-                _slider.Position.X = _button.Position.X + colorValue * 460;
+                _slider.Position.X = _button.Position.X + sliderPos * 460;
                 _mode = gxColorWidgetMode.Color;
             }
 
