@@ -143,7 +143,7 @@ namespace RenviRen
 
 		public void SetSingleRunData(gxSingleRunHighscoreData data, gxLeaderboardsType type)
 		{
-			string multi = string.Empty;
+			string score = string.Empty;
 		
 			setHeaders(type);
 			setThreeColumns();
@@ -154,14 +154,14 @@ namespace RenviRen
 				{
 					switch(type)
 					{
-						case gxLeaderboardsType.Distance_Single: multi = data.Highscores[i].Distance.ToString("#,###m", xCore.Culture); break;
-						case gxLeaderboardsType.Cash_Single: multi = data.Highscores[i].CashEarned.ToString("$#,###", xCore.Culture); break;
-						case gxLeaderboardsType.MostFlips: multi = data.Highscores[i].MostFlips.ToString("#,###", xCore.Culture); break;
-						case gxLeaderboardsType.LongestJump: multi = data.Highscores[i].LongestJump.ToString("#,###m", xCore.Culture); break;
+						case gxLeaderboardsType.Distance_Single: score = data.Highscores[i].Distance.ToString("#,###m", xCore.Culture); break;
+						case gxLeaderboardsType.Cash_Single: score = data.Highscores[i].CashEarned.ToString("$#,###", xCore.Culture); break;
+						case gxLeaderboardsType.MostFlips: score = data.Highscores[i].MostFlips.ToString("#,###", xCore.Culture); break;
+						case gxLeaderboardsType.LongestJump: score = data.Highscores[i].LongestJump.ToString("#,###m", xCore.Culture); break;
 					}
 
 					_data[i][1].Text = Uri.UnescapeDataString(data.Highscores[i].Nickname);
-					_data[i][2].Text = multi;
+					_data[i][2].Text = score;
 					
 					setFlag(data.Highscores[i].NationCode, i);
 					setCar(data.Highscores[i].VehicleData, i);
@@ -182,7 +182,7 @@ namespace RenviRen
 		
 		public void SetOverallData(gxOverallHighscoreData data, gxLeaderboardsType type)
 		{
-			string multi = string.Empty;
+			string score = string.Empty;
 			
 			setHeaders(type);
 			setTwoColumns();
@@ -193,14 +193,14 @@ namespace RenviRen
 				{
 					switch(type)
 					{
-						case gxLeaderboardsType.Distance_Overall: multi = data.Highscores[i].TotalDistance.ToString("#,###m", xCore.Culture); break;
-						case gxLeaderboardsType.Cash_Overall: multi = data.Highscores[i].TotalCashEarned.ToString("$#,###", xCore.Culture); break;
-						case gxLeaderboardsType.Cars: multi = data.Highscores[i].NumCars.ToString("#,###", xCore.Culture); break;
+						case gxLeaderboardsType.Distance_Overall: score = data.Highscores[i].TotalDistance.ToString("#,###m", xCore.Culture); break;
+						case gxLeaderboardsType.Cash_Overall: score = data.Highscores[i].TotalCashEarned.ToString("$#,###", xCore.Culture); break;
+						case gxLeaderboardsType.Cars: score = data.Highscores[i].NumCars.ToString("#,###", xCore.Culture); break;
 					}
 					
 					_data[i][0].Text = "----";
 					_data[i][1].Text = Uri.UnescapeDataString(data.Highscores[i].Nickname);
-					_data[i][2].Text = multi;
+					_data[i][2].Text = score;
 					
 					setFlag(data.Highscores[i].NationCode, i);
 					
