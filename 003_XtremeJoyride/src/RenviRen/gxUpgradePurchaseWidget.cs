@@ -6,7 +6,7 @@ using System;
 namespace RenviRen {
 	public class gxUpgradePurchaseWidget : gxPurchaseWidget {
 		public int UpgradeType;
-		private static string[] _assets = new string[] {
+		private static string[] _iconNames = new string[] {
 			"icon_upgrade_engine",
 			"icon_upgrade_nitro",
 			"icon_upgrade_health"
@@ -92,7 +92,7 @@ namespace RenviRen {
 
 			_details[3].Scale = 0.8f;
 
-			_iconSprite = xSprite.CreateFromSpritesheet(_assets[upgradeType], "ss_shop", screen.SharedAssets);
+			_iconSprite = xSprite.CreateFromSpritesheet(_iconNames[upgradeType], "ss_shop", screen.SharedAssets);
 			_iconSprite.HorizontalAlignment = xHorizontalAlignment.Center;
 			_iconSprite.VerticalAlignment = xVerticalAlignment.Middle;
 			_iconSprite.Layer = 0.9f;
