@@ -164,7 +164,7 @@ namespace RenviRen
             _frameSprite.VerticalAlignment = xVerticalAlignment.Middle;
             _frameSprite.Layer = 0.5f;
 
-            _halfWidth = (float)xCore.Settings.BackBufferWidth * 0.5f;
+            _halfWidth = xCore.Settings.BackBufferWidth * 0.5f;
 
             if (vehicleData.IsDecalUnlocked[DecalType]) SetToPurchased(screen.SharedAssets);
         }
