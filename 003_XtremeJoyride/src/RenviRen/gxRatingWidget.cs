@@ -121,8 +121,7 @@ namespace RenviRen
             _starSprites[1].Color = Color.White;
             _starSprites[1].Layer = 0.4f;
 
-            float totalWidth = _starSpacing * (_numStarsAvailable - 1);
-            _width = totalWidth;
+            _width = _starSpacing * (_numStarsAvailable - 1);
         }
 
         public gxRatingWidget(int numStarsAchieved, xAssetManager assets)
