@@ -66,10 +66,6 @@ namespace RenviRen
 
 		public gxLeaderboardsWidget(xScreen screen)
 		{
-			float w = xCore.Settings.BackBufferWidth;
-			float h = xCore.Settings.BackBufferHeight;
-			float wdelta = 30 + (w - 800) / 2;
-
 			for(int i = 0; i < _numScores; i++)
 			{
 				_data.Add(new xTextList("mainfont_36", gxAssets.Common, 3));
