@@ -40,9 +40,6 @@ namespace RenviRen
                 _bgSprite.Position = new Vector2(20.0f, value - 40.0f);
                 _icon.Position = new Vector2(115.0f, value);
 
-                int screenWidth = xCore.Settings.BackBufferWidth;
-                int screenHeight = xCore.Settings.BackBufferHeight;
-
                 _details[2].Position = new Vector2(40.0f, value);
                 _details[3].Position = new Vector2(40.0f, value + RatingSpacing);
                 _details[4].Position = new Vector2(40.0f, value + RatingSpacing * 2);
