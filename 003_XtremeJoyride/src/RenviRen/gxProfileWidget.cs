@@ -32,7 +32,6 @@ namespace RenviRen
                 for (int i = 0; i < _textSprites.Length; ++i)
                 {
                     _textSprites[i].Position = value + new Vector2(0, 30);
-                    Vector2 dimensions = _textSprites[i].Dimensions;
                     int width = (int)(_textSprites[i].Dimensions).X;
                     if (width > maxWidth)
                     { 
