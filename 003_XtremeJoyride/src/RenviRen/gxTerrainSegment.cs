@@ -614,6 +614,7 @@ namespace RenviRen
 		public static void Reset()
 		{
 			xGraphics.Instance.Flush();
+			xGraphics.Instance.Clear();
 			_isOdd = false;
 		}
 	}  // end of gxTerrainSegment

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using Dragonfly;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using RenviRen;
 using Xunit;
@@ -127,6 +128,15 @@ namespace XtremeJoyride.Tests.Gameplay
             // on the upper lane, 1.7 m above the lower one, and moving
             Assert.InRange(TestGame.Run(() => vehicle.WheelPositions[0].Y), -1.7f - 0.5f, -1.7f);
             Assert.True(TestGame.Run(() => vehicle.Position.X) > x + 10.0f);
+
+            // a Classic run next draws only its own hills, up to where the next hill is added: every textured vertex it draws
+            // lies at a point of their outline (its stroke reaches 1 px past it)
+            start(gxGameModes.Classic);
+            gxTerrainSegment[] hills = TestGame.Run(() => (gxTerrainSegment[])member(gameMode, "_terrain"));
+            TestGame.FramesUntil(() => hills[1] != null, 60);
+            VertexPositionColorTexture[] drawn = (VertexPositionColorTexture[])member(xGraphics.Instance, "_texVertsFill");
+            for (int i = 0; i < TestGame.Run(() => xGraphics.Instance.TextureFillCount) * 3; i++)
+                Assert.True(drawn[i].Color == Color.Transparent || Array.Exists(hills, h => Array.Exists(h.Pts, p => Math.Abs(p.X * 100f - drawn[i].Position.X) < 2.0f)), "stale vertex " + i);
         }
 
         [Fact]
