@@ -135,7 +135,8 @@ namespace XtremeJoyride.Tests.Gameplay
             gxTerrainSegment[] hills = TestGame.Run(() => (gxTerrainSegment[])member(gameMode, "_terrain"));
             TestGame.FramesUntil(() => hills[1] != null, 60);
             VertexPositionColorTexture[] drawn = (VertexPositionColorTexture[])member(xGraphics.Instance, "_texVertsFill");
-            for (int i = 0; i < TestGame.Run(() => xGraphics.Instance.TextureFillCount) * 3; i++)
+            int drawnCount = TestGame.Run(() => xGraphics.Instance.TextureFillCount) * 3;
+            for (int i = 0; i < drawnCount; i++)
                 Assert.True(drawn[i].Color == Color.Transparent || Array.Exists(hills, h => Array.Exists(h.Pts, p => Math.Abs(p.X * 100f - drawn[i].Position.X) < 2.0f)), "stale vertex " + i);
         }
 
